@@ -1,0 +1,9 @@
+namespace ZalnoNix
+{
+    class contactUsBLL
+    {
+        public contactUsBLL()
+        {
+        }
+    }
+}
