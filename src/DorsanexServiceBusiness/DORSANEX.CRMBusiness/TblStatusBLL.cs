@@ -1,7 +1,5 @@
 #region Using
 
-using DORSANEX.CRMData;
-using DORSANEX.CRMModel;
 #endregion
 namespace ZalnoNix
 {

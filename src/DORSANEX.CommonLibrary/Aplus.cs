@@ -1,0 +1,14 @@
+namespace DORSANEX.CommonLibrary
+{
+    public enum Aplus
+    {
+        Jalnovo,
+        Argess,
+        ARGESS,
+        Artina,
+        Accounting,
+        Hesabdari,
+        Standard,
+        Debit
+    }
+}
