@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using ArgessAccModel;
-using ArgessAccData;
+using JalnovoAccModel;
+using JalnovoAccData;
 using System.Data.SqlClient;
 
 namespace ZalnoNix

@@ -111,7 +111,7 @@ namespace ZalnoNix
             sanadModel.LastUpdatedBy = TreasuryAuto.GLastUpdateBy;
             sanadModel.LastUpdatedDate = TreasuryAuto.LastUpdateDate;
             sanadModel.OkDate = "";
-            sanadModel.OperKind = (byte)CommonLibrary.OperationKind.دریافت_پرداخت_خودکار;
+            sanadModel.OperKind = (byte)DORSANEX.CommonLibrary.OperationKind.دریافت_پرداخت_خودکار;
             sanadModel.SanadDate = TreasuryAuto.TreasuryAutoDate;
             sanadModel.SanadDesc = TreasuryAuto.TreasuryAutoDesc;
             sanadModel.Status = "0";

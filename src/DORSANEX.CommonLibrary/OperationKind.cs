@@ -1,0 +1,8 @@
+namespace DORSANEX.CommonLibrary
+{
+    // the kind of document that made a voucher (SanadModel.OperKind)
+    public enum OperationKind : byte
+    {
+        دریافت_پرداخت_خودکار = 118
+    }
+}
