@@ -5,8 +5,6 @@ using System.ComponentModel;
 using JalnovoAccData;
 using JalnovoAccModel;
 using System.Transactions;
-using DORSANEX.CRMModel;
-using DORSANEX.CRMDAL;
 
 namespace ZalnoNix
 {

@@ -28,7 +28,7 @@ namespace ZalnoNix
 
             Guid retVal = new Guid();
 
-            SqlConnection Conn = DpaConnectionManager.GetConnection();
+            SqlConnection Conn = DorsanexConnectionManager.GetConnection();
             SqlTransaction Trans = Conn.BeginTransaction();
             try
             {
@@ -37,7 +37,7 @@ namespace ZalnoNix
 
                 Trans.Commit();
                 Trans = null;
-                DpaConnectionManager.CloseConnection(Conn, Trans);
+                DorsanexConnectionManager.CloseConnection(Conn, Trans);
 
             }
             catch
@@ -45,7 +45,7 @@ namespace ZalnoNix
 
                 Trans.Rollback();
                 Trans = null;
-                DpaConnectionManager.CloseConnection(Conn, Trans);
+                DorsanexConnectionManager.CloseConnection(Conn, Trans);
 
                 throw;
 
@@ -73,7 +73,7 @@ namespace ZalnoNix
         public void Update(BankTemplateModel BankTemplate)
         {
 
-            SqlConnection Conn = DpaConnectionManager.GetConnection();
+            SqlConnection Conn = DorsanexConnectionManager.GetConnection();
             SqlTransaction Trans = Conn.BeginTransaction();
 
             try
@@ -83,13 +83,13 @@ namespace ZalnoNix
 
                 Trans.Commit();
                 Trans = null;
-                DpaConnectionManager.CloseConnection(Conn, Trans);
+                DorsanexConnectionManager.CloseConnection(Conn, Trans);
             }
             catch
             {
                 Trans.Rollback();
                 Trans = null;
-                DpaConnectionManager.CloseConnection(Conn, Trans);
+                DorsanexConnectionManager.CloseConnection(Conn, Trans);
                 throw;
             }
         }
@@ -104,7 +104,7 @@ namespace ZalnoNix
             if (!CanDelete(BankTemplate))
                 return;
 
-            SqlConnection Conn = DpaConnectionManager.GetConnection();
+            SqlConnection Conn = DorsanexConnectionManager.GetConnection();
             SqlTransaction Trans = Conn.BeginTransaction();
             try
             {
@@ -113,7 +113,7 @@ namespace ZalnoNix
 
                 Trans.Commit();
                 Trans = null;
-                DpaConnectionManager.CloseConnection(Conn, Trans);
+                DorsanexConnectionManager.CloseConnection(Conn, Trans);
 
             }
             catch
@@ -121,7 +121,7 @@ namespace ZalnoNix
 
                 Trans.Rollback();
                 Trans = null;
-                DpaConnectionManager.CloseConnection(Conn, Trans);
+                DorsanexConnectionManager.CloseConnection(Conn, Trans);
                 throw;
 
             }

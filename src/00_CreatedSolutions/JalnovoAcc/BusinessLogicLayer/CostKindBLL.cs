@@ -5,7 +5,7 @@ using JalnovoAccData;
 using System.Transactions;
 using System.ComponentModel;
 using System.Data.SqlClient;
-using DPA.CommonLibrary;
+using DORSANEX.CommonLibrary;
 
 namespace ZalnoNix
 {

@@ -7,7 +7,7 @@ using JalnovoAccData;
 using System.Transactions;
 using System.ComponentModel;
 using System.Data;
-using DPA.CommonLibrary;
+using DORSANEX.CommonLibrary;
 using System.Data.SqlClient;
 
 namespace ZalnoNix

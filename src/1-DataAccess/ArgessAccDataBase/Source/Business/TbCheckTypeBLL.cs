@@ -3,8 +3,8 @@ using System.Data;
 using System.Transactions;
 using System.Data.SqlClient;
 using System.Collections.Generic;
-using ArgessAccModel;
-using ArgessAccData;
+using JalnovoAccModel;
+using JalnovoAccData;
 using DORSANEX.CommonLibrary;
 using System.ComponentModel;
 

@@ -1,0 +1,8 @@
+namespace JalnovoAccModel
+{
+    public class CenterBaseTypeModel
+    {
+        public int CenterBaseTypeCode { get; set; }
+        public string CenterBaseTypeName { get; set; }
+    }
+}

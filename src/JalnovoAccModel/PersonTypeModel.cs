@@ -1,0 +1,8 @@
+namespace JalnovoAccModel
+{
+    public class PersonTypeModel
+    {
+        public int PersonTypeID { get; set; }
+        public string PersonTypeName { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace JalnovoAccModel
+{
+    public class TreasuryAutoTypeModel
+    {
+        public int TreasuryAutoTypeCode { get; set; }
+        public string TreasuryAutoTypeName { get; set; }
+    }
+}
