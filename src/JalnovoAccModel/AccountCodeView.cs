@@ -1,0 +1,6 @@
+namespace JalnovoAccModel
+{
+    public class AccountCodeView : AccountCodeModel
+    {
+    }
+}
