@@ -13,9 +13,9 @@ namespace ZalnoNix
 
         public FormsPropertiesBLL() { }
 
-        public System.Guid Insert(FormsPropertiesModel formspropertiesModel, string DatabaseName = "")
+        public int Insert(FormsPropertiesModel formspropertiesModel, string DatabaseName = "")
         {
-            System.Guid id = new System.Guid();
+            int id = 0;
             try
             {
                 using (TransactionScope scope = new TransactionScope())

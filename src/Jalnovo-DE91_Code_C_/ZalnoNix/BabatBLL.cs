@@ -25,7 +25,7 @@ namespace ZalnoNix
 
             Guid retVal = new Guid();
 
-            SqlConnection Conn = DpaConnectionManager.GetConnection();
+            SqlConnection Conn = DorsanexConnectionManager.GetConnection();
             SqlTransaction Trans = Conn.BeginTransaction();
             try
             {
@@ -34,7 +34,7 @@ namespace ZalnoNix
 
                 Trans.Commit();
                 Trans = null;
-                DpaConnectionManager.CloseConnection(Conn, Trans);
+                DorsanexConnectionManager.CloseConnection(Conn, Trans);
 
             }
             catch
@@ -42,7 +42,7 @@ namespace ZalnoNix
 
                 Trans.Rollback();
                 Trans = null;
-                DpaConnectionManager.CloseConnection(Conn, Trans);
+                DorsanexConnectionManager.CloseConnection(Conn, Trans);
 
                 throw;
 
@@ -65,7 +65,7 @@ namespace ZalnoNix
         public void Update(BabatModel Babat)
         {
       
-            SqlConnection Conn = DpaConnectionManager.GetConnection();
+            SqlConnection Conn = DorsanexConnectionManager.GetConnection();
             SqlTransaction Trans = Conn.BeginTransaction();
 
             try
@@ -75,13 +75,13 @@ namespace ZalnoNix
 
                 Trans.Commit();
                 Trans = null;
-                DpaConnectionManager.CloseConnection(Conn, Trans);
+                DorsanexConnectionManager.CloseConnection(Conn, Trans);
             }
             catch
             {
                 Trans.Rollback();
                 Trans = null;
-                DpaConnectionManager.CloseConnection(Conn, Trans);
+                DorsanexConnectionManager.CloseConnection(Conn, Trans);
                 throw;
             }
         }
@@ -96,7 +96,7 @@ namespace ZalnoNix
             if (!CanDelete(Babat))
                 return;
 
-            SqlConnection Conn = DpaConnectionManager.GetConnection();
+            SqlConnection Conn = DorsanexConnectionManager.GetConnection();
             SqlTransaction Trans = Conn.BeginTransaction();
             try
             {
@@ -105,7 +105,7 @@ namespace ZalnoNix
 
                 Trans.Commit();
                 Trans = null;
-                DpaConnectionManager.CloseConnection(Conn, Trans);
+                DorsanexConnectionManager.CloseConnection(Conn, Trans);
 
             }
             catch
@@ -113,7 +113,7 @@ namespace ZalnoNix
 
                 Trans.Rollback();
                 Trans = null;
-                DpaConnectionManager.CloseConnection(Conn, Trans);
+                DorsanexConnectionManager.CloseConnection(Conn, Trans);
                 throw;
 
             }
