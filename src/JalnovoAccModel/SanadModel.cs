@@ -20,6 +20,8 @@ namespace JalnovoAccModel
         public Guid OkBy { get; set; }
         public string OkDate { get; set; }
         public int Count { get; set; }
+        public string OperKindName { get; set; }
+        public int Fasl { get; set; }
         public List<SanadradModel> lstSanadrad { get; set; }
     }
 }

@@ -35,8 +35,8 @@ namespace ZalnoNix
                 decimal debitOrder = sradM.CurrencyPrice * sradM.CurrencyRate;
                 decimal Balnce = sradM.Debit - sradM.Credit;
 
-                model.Debit = Balnce > 0 ? Math.Abs(debitOrder - Balnce) : 0;
-                model.Credit = Balnce < 0 ? Math.Abs(debitOrder - Balnce) : 0;
+                model.Debit = debitOrder - Balnce > 0 ? debitOrder - Balnce : 0;
+                model.Credit = debitOrder - Balnce < 0 ? Balnce - debitOrder : 0;
 
                 model.CurrencyPrice = 0;
                 model.CurrencyRate = 0;
