@@ -7,7 +7,7 @@ namespace JalnovoAccData
 {
     public static class TankhahCostDAL
     {
-        private const string SelectSql = "SELECT c.*, t.TankhahName, s.SanadNo FROM tblTankhahCost c JOIN tblTankhah t ON t.GTankhahID = c.GTankhahID LEFT JOIN tblSanad s ON s.GSanadID = c.GSanadId ";
+        private const string SelectSql = "SELECT c.*, t.TankhahName, s.SanadNo FROM tblTankhahCost c JOIN tblTankhah t ON t.GTankhahID = c.GTankhahID LEFT JOIN tblSanad s ON s.GSanadID = c.GSanadId AND s.IsDeleted = 0 ";
 
         public static Guid Insert(TankhahCostModel TankhahCost, SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
         {

@@ -7,7 +7,7 @@ namespace JalnovoAccData
 {
     public static class TasvKartkhanDAL
     {
-        private const string SelectSql = "SELECT t.*, k.KartkhanName, s.SanadNo FROM tblTasvKartkhan t JOIN tblKartkhan k ON k.GKartkhanID = t.GKartkhanID LEFT JOIN tblSanad s ON s.GSanadID = t.GSanadID ";
+        private const string SelectSql = "SELECT t.*, k.KartkhanName, s.SanadNo FROM tblTasvKartkhan t JOIN tblKartkhan k ON k.GKartkhanID = t.GKartkhanID LEFT JOIN tblSanad s ON s.GSanadID = t.GSanadID AND s.IsDeleted = 0 ";
 
         public static Guid Upsert(TasvKartkhanModel TasvKartkhan, SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
         {

@@ -231,7 +231,7 @@ namespace ZalnoNix
                     Price1 = TankhahCostDetail.ReceiptStockPrice;
                 SanadradModel Sanadrad = new SanadradModel();
                 Sanadrad.GSanadID = Result.GSanadID;
-                Sanadrad.Debit = TankhahCostDetail.Price;
+                Sanadrad.Debit = Price1;
                 Sanadrad.Credit = 0;
                 Sanadrad.AccKind = 0;
                 Sanadrad.Description = TankhahCostDetail.Description;
