@@ -20,6 +20,6 @@ namespace JalnovoAccModel
         public Guid OkBy { get; set; }
         public string OkDate { get; set; }
         public int Count { get; set; }
-        public List<SanadradModel> lstSanadrad { get; set; }
+        public List<SanadradModel> lstSanadrad { get; set; } = new List<SanadradModel>();
     }
 }
