@@ -52,6 +52,18 @@ namespace ZalnoNix.Tests
         }
 
         [Fact]
+        public void Cash_DeleteIsRefusedWhileChequesAreInTheBox()
+        {
+            CashBLL bll = new CashBLL();
+            CashModel box = new CashModel { CashName = "صندوق" };
+            box.GCashID = bll.Insert(box);
+            Sql("INSERT INTO tblChkd (GChkdID, ChkdID, CheckPrice, OperKind, OwnerChkdType, OwnerMantaghe, DaryaftTypeCode, IsRegSayad, GCashID) VALUES (@id, 1, 100, 0, 0, 0, 1, 0, @GCashID)",
+                new { id = Guid.NewGuid(), box.GCashID });
+            bll.Delete(box);
+            Assert.NotNull(bll.Select(box));
+        }
+
+        [Fact]
         public void Cash_DuplicateAccountChecksAndAccountUse()
         {
             CashBLL bll = new CashBLL();
