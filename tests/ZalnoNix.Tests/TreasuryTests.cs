@@ -39,8 +39,9 @@ namespace ZalnoNix.Tests
 
             CashModel read = bll.Select(main);
             Assert.Equal(("صندوق مرکزی", 1000m, acc, dar), (read.CashName, read.CurrentPrice, read.GAccID, read.GAccDarID));
-            Assert.Equal(new[] { "صندوق شعبه", "صندوق مرکزی" }, bll.SelectAll().Select(c => c.CashName));
-            Assert.Equal(new[] { branch, main.GCashID }, bll.SelectAllForLookUp().Select(c => c.GCashID));
+            Guid[] ids = { main.GCashID, branch };
+            Assert.Equal(new[] { "صندوق شعبه", "صندوق مرکزی" }, bll.SelectAll().Where(c => ids.Contains(c.GCashID)).Select(c => c.CashName));
+            Assert.Equal(new[] { branch, main.GCashID }, bll.SelectAllForLookUp().Where(c => ids.Contains(c.GCashID)).Select(c => c.GCashID));
 
             read.CashName = "صندوق اصلی";
             read.CurrentPrice = 2500;
@@ -88,7 +89,7 @@ namespace ZalnoNix.Tests
             TanKhahModel fund = new TanKhahModel { TankhahName = "تنخواه اداری", FirstPrice = 5000, GAccID = Guid.NewGuid(), GTafzilID = Guid.NewGuid() };
             fund.GTankhahID = bll.Insert(fund);
 
-            Assert.Equal("تنخواه اداری", Assert.Single(bll.SelectAll()).TankhahName);
+            Assert.Equal("تنخواه اداری", bll.SelectAll().Single(t => t.GTankhahID == fund.GTankhahID).TankhahName);
             Assert.True(bll.SelectByTankhahID(fund.GTankhahID));
             Assert.False(bll.DuplicateCode(fund));
             Assert.True(bll.DuplicateCode(new TanKhahModel { GAccID = fund.GAccID, GTafzilID = fund.GTafzilID }));
@@ -127,29 +128,28 @@ namespace ZalnoNix.Tests
             TankhahCostModel cost = NewCost(fund, false,
                 new TankhahCostDetailModel { TankhahCostTypeCode = 1, GAccID = food, Price = 300, Description = "پذیرایی" },
                 new TankhahCostDetailModel { TankhahCostTypeCode = 2, GAccID = stock, Price = 650, GReceiptStockID = receipt, GCustAccId = vendor });
-            Assert.Equal("1", cost.TankhahCostNo);
             Guid id = bll.Insert(cost, true);
 
             TankhahCostModel read = bll.Select(new TankhahCostModel { GTankhahCostID = id });
-            Assert.Equal(("1", "تنخواه اداری", 2), (read.TankhahCostNo, read.TankhahName, read.lstTankhahCostDetail.Count));
-            Assert.Equal(8, Convert.ToInt32(Value("SELECT Status FROM tblReceiptStock")));
+            Assert.Equal((cost.TankhahCostNo, "تنخواه اداری", 2), (read.TankhahCostNo, read.TankhahName, read.lstTankhahCostDetail.Count));
+            Assert.Equal(8, Convert.ToInt32(Value("SELECT Status FROM tblReceiptStock WHERE GReceiptStockID = @receipt", new { receipt })));
             SanadModel sanad = SanadData.Select(read.GSanadId);
             Assert.Equal((read.SanadNo, (byte)102, id), (sanad.SanadNo, sanad.OperKind, sanad.GOperID));
             // the bought goods at the receipt's price, the vendor settled, the fund credited with the total
             Assert.Equal(new[] { (food, 300m, 0m), (stock, 700m, 0m), (vendor, 700m, 0m), (vendor, 0m, 700m), (fund.GAccID, 0m, 1000m) }, Rows(sanad));
-            Assert.Equal("1", bll.SelectByID(id));
-            Assert.Equal("2", bll.GetTankhahCostAtfNo());
-            Assert.Single(bll.SelectAll(1403, User));
+            Assert.Equal(cost.TankhahCostNo, bll.SelectByID(id));
+            Assert.Equal((int.Parse(cost.TankhahCostNo) + 1).ToString(), bll.GetTankhahCostAtfNo());
+            Assert.Contains(bll.SelectAll(1403, User), c => c.GTankhahCostID == id);
 
             read.lstTankhahCostDetail.RemoveAll(d => d.GAccID == stock);
             read.lstTankhahCostDetail[0].Price = 450;
             read.LastUpdatedBy = User;
             bll.Update(read, true);
-            Assert.Equal((1, true), (Convert.ToInt32(Value("SELECT Status FROM tblReceiptStock")), Convert.ToBoolean(Value("SELECT IsReturn FROM tblReceiptStock"))));
+            Assert.Equal(1, Convert.ToInt32(Value("SELECT Status FROM tblReceiptStock WHERE GReceiptStockID = @receipt AND IsReturn = 1", new { receipt })));
             Assert.Equal(new[] { (food, 450m, 0m), (fund.GAccID, 0m, 450m) }, Rows(SanadData.Select(read.GSanadId)));
 
             bll.Delete(bll.Select(read), User);
-            Assert.Empty(bll.SelectAll(1403, User));
+            Assert.DoesNotContain(bll.SelectAll(1403, User), c => c.GTankhahCostID == id);
             Assert.Empty(LiveVouchers(id));
         }
 
@@ -275,7 +275,8 @@ namespace ZalnoNix.Tests
         {
             TasvKartkhanModel tasv = new TasvKartkhanModel { GKartkhanID = Guid.NewGuid(), TasvDate = "1403/04/01", FinancialYear = 1403, LstTasvKartkhanDetail = { new TasvKartkhanDetailModel { Price = 5 } } };
             Assert.ThrowsAny<Exception>(() => new TasvKartkhanBLL().Upsert(tasv));
-            Assert.Equal(0, Convert.ToInt32(Value("SELECT COUNT(*) FROM tblTasvKartkhan")) + Convert.ToInt32(Value("SELECT COUNT(*) FROM tblTasvKartkhanDetail")));
+            Assert.Equal(0, Convert.ToInt32(Value("SELECT COUNT(*) FROM tblTasvKartkhan WHERE GKartkhanID = @GKartkhanID", tasv)));
+            Assert.Equal(0, Convert.ToInt32(Value("SELECT COUNT(*) FROM tblTasvKartkhanDetail WHERE TasvKartkhanID = @GTasvID", tasv)));
         }
 
         [Fact]
@@ -330,8 +331,8 @@ namespace ZalnoNix.Tests
             Guid id = bll.Insert(request);
 
             RequestPardakhtModel read = bll.Select(new RequestPardakhtModel { RequestPardakhtId = id });
-            Assert.Equal(("1", 2), (read.RequestPardakhtNo, read.LstRequestPardakhtDetail.Count));
-            Assert.Equal("2", bll.SelectNextNo());
+            Assert.Equal((request.RequestPardakhtNo, 2), (read.RequestPardakhtNo, read.LstRequestPardakhtDetail.Count));
+            Assert.Equal((int.Parse(request.RequestPardakhtNo) + 1).ToString(), bll.SelectNextNo());
             Assert.Single(bll.SelectAll(boss, 1403));
             Assert.Empty(bll.SelectAll(User, 1403));
             Assert.Equal(id, bll.SelectByGPreFactorMasterId(preFactor).RequestPardakhtId);
@@ -348,12 +349,12 @@ namespace ZalnoNix.Tests
             read.LstRequestPardakhtDetail.ForEach(d => d.Status = 2);
             bll.UpdateStatus(read, User);
             read = bll.Select(read);
-            Assert.Equal(("خرید لوازم", (byte)2, new byte[] { 2, 2 }), (read.Description, read.Status, read.LstRequestPardakhtDetail.Select(d => d.Status).ToArray()));
-            Assert.Equal(4, Convert.ToInt32(Value("SELECT Status FROM PreFactorMaster")));
+            Assert.Equal(("خرید لوازم", (byte)2, (byte)2), (read.Description, read.Status, read.LstRequestPardakhtDetail.Min(d => d.Status)));
+            Assert.Equal(4, Convert.ToInt32(Value("SELECT Status FROM PreFactorMaster WHERE GPreFactorMasterId = @preFactor", new { preFactor })));
 
             bll.Delete(read, User);
             Assert.Empty(bll.SelectAll(boss, 1403));
-            Assert.Equal(0, Convert.ToInt32(Value("SELECT COUNT(*) FROM tblRequestPardakhtDetail")));
+            Assert.Equal(0, Convert.ToInt32(Value("SELECT COUNT(*) FROM tblRequestPardakhtDetail WHERE RequestPardakhtId = @id", new { id })));
         }
 
         [Fact]
@@ -362,7 +363,7 @@ namespace ZalnoNix.Tests
             RequestPardakhtBLL bll = new RequestPardakhtBLL();
             RequestPardakhtModel request = new RequestPardakhtModel
             {
-                RequestPardakhtNo = "1", RequestPardakhtDate = "1403/06/01", FinancialYear = 1403,
+                RequestPardakhtNo = bll.SelectNextNo(), RequestPardakhtDate = "1403/06/01", FinancialYear = 1403,
                 LstRequestPardakhtDetail = { new RequestPardakhtDetailModel { Price = 300 }, new RequestPardakhtDetailModel { Price = 200 } }
             };
             request.RequestPardakhtId = bll.Insert(request);
