@@ -1,0 +1,10 @@
+namespace JalnovoAccModel.FinancialReporting
+{
+    public class FinancialDisclosureScheduleRowModel
+    {
+        public int SortOrder { get; set; }
+        public string RowTitleFa { get; set; }
+        public decimal CurrentAmount { get; set; }
+        public decimal? ComparativeAmount { get; set; }
+    }
+}
