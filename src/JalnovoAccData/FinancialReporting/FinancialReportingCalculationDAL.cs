@@ -9,7 +9,8 @@ namespace JalnovoAccData.FinancialReporting
     public static class FinancialReportingCalculationDAL
     {
         // Sums the voucher rows of the accounts mapped by the year's active set into the lines (balance-sheet lines from
-        // the start of the year, the others within the period), evaluates totals, formulas and validation rules, and keeps it all as a run.
+        // the start of the year, the others within the period; the year's profit so far also into the equity line of the
+        // current year's profit), evaluates totals, formulas and validation rules, and keeps it all as a run.
         public static FinancialCalculationResultModel CalculateCore(int financialYear, string periodStart, string periodEnd, SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
         {
             return FinancialReportingDb.InTransaction(SqlCon, SqlTran, DatabaseName, (con, tran) =>
@@ -30,15 +31,19 @@ namespace JalnovoAccData.FinancialReporting
                     CreatedAt = DateTime.Now
                 };
                 List<FinancialTaxonomyLineModel> lines = FinancialReportingTaxonomyDAL.SelectLines(set.TaxonomyVersionID, "", true, con, tran, DatabaseName);
+                Action<Guid, Guid, string> addSources = (taxonomyLineID, gAccID, fromDate) => DbHelper.Execute(
+                    @"INSERT INTO tblFinancialReportingRunSource (ReportingRunID, TaxonomyLineID, SanadradId, GSanadID, GAccID, SanadDate, Debit, Credit)
+                      SELECT @reportingRunID, @taxonomyLineID, r.SanadradId, r.GSanadID, r.GAccID, s.SanadDate, r.Debit, r.Credit FROM " + FinancialReportingMappingDAL.PeriodRows + " AND r.GAccID = @gAccID",
+                    new { reportingRunID = run.ReportingRunID, taxonomyLineID, gAccID, financialYear, fromDate, toDate = periodEnd }, con, tran, DatabaseName);
+                FinancialTaxonomyLineModel profitLine = lines.FirstOrDefault(l => l.LineCode == "FS.SFP.E.CURRENT_PROFIT");
                 foreach (FinancialAccountMappingViewModel account in FinancialReportingMappingDAL.SelectAccountMappingOverviewForCalculation(set.MappingSetID, financialYear, periodEnd, con, tran, DatabaseName))
                 {
                     FinancialTaxonomyLineModel line = lines.FirstOrDefault(l => l.TaxonomyLineID == account.TaxonomyLineID);
                     if (!account.IsMapped || line == null)
                         continue;
-                    DbHelper.Execute(@"INSERT INTO tblFinancialReportingRunSource (ReportingRunID, TaxonomyLineID, SanadradId, GSanadID, GAccID, SanadDate, Debit, Credit)
-                        SELECT @reportingRunID, @taxonomyLineID, r.SanadradId, r.GSanadID, r.GAccID, s.SanadDate, r.Debit, r.Credit FROM " + FinancialReportingMappingDAL.PeriodRows + " AND r.GAccID = @gAccID",
-                        new { reportingRunID = run.ReportingRunID, taxonomyLineID = line.TaxonomyLineID, gAccID = account.GAccID, financialYear, fromDate = line.StatementCode == "SFP" ? "" : periodStart, toDate = periodEnd },
-                        con, tran, DatabaseName);
+                    addSources(line.TaxonomyLineID, account.GAccID, line.StatementCode == "SFP" ? "" : periodStart);
+                    if (line.StatementCode == "PL" && profitLine != null)
+                        addSources(profitLine.TaxonomyLineID, account.GAccID, "");
                 }
                 Dictionary<Guid, FinancialReportingRunLineModel> sums = DbHelper.Select<FinancialReportingRunLineModel>(
                     "SELECT TaxonomyLineID, SUM(Debit) AS Debit, SUM(Credit) AS Credit FROM tblFinancialReportingRunSource WHERE ReportingRunID = @ReportingRunID GROUP BY TaxonomyLineID",
@@ -87,7 +92,7 @@ namespace JalnovoAccData.FinancialReporting
             return DbHelper.Select<FinancialRunSourceDetailModel>(
                 @"SELECT s.GSanadID, d.SanadNo, s.SanadDate, s.GAccID, a.AccCode, a.AccName, r.Description, s.Debit, s.Credit, (s.Debit - s.Credit) * l.BalanceSign AS Amount
                   FROM tblFinancialReportingRunSource s JOIN tblFinancialTaxonomyLine l ON l.TaxonomyLineID = s.TaxonomyLineID
-                  LEFT JOIN tblSanad d ON d.GSanadID = s.GSanadID LEFT JOIN tblSanadrad r ON r.SanadradId = s.SanadradId LEFT JOIN tblAccountCode a ON a.GAccID = s.GAccID
+                  LEFT JOIN tblSanad d ON d.GSanadID = s.GSanadID LEFT JOIN tblSanadrad r ON r.SanadradId = s.SanadradId LEFT JOIN tblCoding a ON a.GAccID = s.GAccID
                   WHERE s.ReportingRunID = @reportingRunID AND s.TaxonomyLineID = @taxonomyLineID ORDER BY s.SanadDate, d.SanadNo",
                 new { reportingRunID, taxonomyLineID }, SqlCon, SqlTran, DatabaseName);
         }

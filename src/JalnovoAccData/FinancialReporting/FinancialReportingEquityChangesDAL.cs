@@ -6,9 +6,9 @@ using JalnovoAccModel.FinancialReporting;
 
 namespace JalnovoAccData.FinancialReporting
 {
-    // The statement of changes in equity of a run: its rows are the SOCE lines, its columns the equity lines;
-    // a row gathers the run's source rows on equity lines dated before the period (opening) or within it (other changes),
-    // the period's profit and loss rows (profit, into retained earnings), or all of them (closing).
+    // The statement of changes in equity of a run: its rows are the SOCE lines, its columns the equity lines (the current
+    // year's profit goes with retained earnings); a row gathers the run's source rows on equity lines dated before the period
+    // (opening), the period's rows of the current year's profit (profit) or the other equity rows within it, or all of them (closing).
     public static class FinancialReportingEquityChangesDAL
     {
         public static List<FinancialEquityChangeRowModel> SelectMatrix(Guid reportingRunID, SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
@@ -46,12 +46,12 @@ namespace JalnovoAccData.FinancialReporting
 
         private static bool InRow(string rowCode, FinancialEquityChangeTraceModel source, string periodStart)
         {
-            bool isProfit = !source.ColumnLineCode.StartsWith("FS.SFP.", StringComparison.Ordinal);
+            bool isProfit = source.ColumnLineCode == "FS.SFP.E.CURRENT_PROFIT", inPeriod = string.CompareOrdinal(source.SanadDate, periodStart) >= 0;
             switch (rowCode)
             {
-                case "FS.SOCE.OPENING": return !isProfit && string.CompareOrdinal(source.SanadDate, periodStart) < 0;
-                case "FS.SOCE.OTHER": return !isProfit && string.CompareOrdinal(source.SanadDate, periodStart) >= 0;
-                case "FS.SOCE.PROFIT": return isProfit;
+                case "FS.SOCE.OPENING": return !inPeriod;
+                case "FS.SOCE.OTHER": return inPeriod && !isProfit;
+                case "FS.SOCE.PROFIT": return inPeriod && isProfit;
                 case "FS.SOCE.CLOSING": return true;
                 default: return false;
             }
@@ -65,15 +65,15 @@ namespace JalnovoAccData.FinancialReporting
                 new { reportingRunID }, SqlCon, SqlTran, DatabaseName);
         }
 
-        // The run's source rows on equity lines and on profit and loss lines, each as an increase of equity (credit less debit).
+        // The run's source rows on equity lines, each as an increase of equity (credit less debit).
         private static List<FinancialEquityChangeTraceModel> SelectSources(Guid reportingRunID, out string periodStart, SqlConnection SqlCon, SqlTransaction SqlTran, string DatabaseName)
         {
             periodStart = Convert.ToString(DbHelper.Scalar("SELECT PeriodStart FROM tblFinancialReportingRun WHERE ReportingRunID = @reportingRunID", new { reportingRunID }, SqlCon, SqlTran, DatabaseName));
             return DbHelper.Select<FinancialEquityChangeTraceModel>(
                 @"SELECT l.LineCode AS ColumnLineCode, s.GSanadID, d.SanadNo, s.SanadDate, a.AccCode, a.AccName, s.Debit, s.Credit, s.Credit - s.Debit AS Amount
                   FROM tblFinancialReportingRunSource s JOIN tblFinancialTaxonomyLine l ON l.TaxonomyLineID = s.TaxonomyLineID
-                  LEFT JOIN tblSanad d ON d.GSanadID = s.GSanadID LEFT JOIN tblAccountCode a ON a.GAccID = s.GAccID
-                  WHERE s.ReportingRunID = @reportingRunID AND (l.ParentLineCode = 'FS.SFP.E' OR l.StatementCode = 'PL') ORDER BY s.SanadDate, d.SanadNo",
+                  LEFT JOIN tblSanad d ON d.GSanadID = s.GSanadID LEFT JOIN tblCoding a ON a.GAccID = s.GAccID
+                  WHERE s.ReportingRunID = @reportingRunID AND l.ParentLineCode = 'FS.SFP.E' ORDER BY s.SanadDate, d.SanadNo",
                 new { reportingRunID }, SqlCon, SqlTran, DatabaseName);
         }
     }

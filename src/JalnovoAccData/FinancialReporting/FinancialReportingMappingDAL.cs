@@ -10,7 +10,7 @@ namespace JalnovoAccData.FinancialReporting
     {
         // Voucher rows of a financial year between @fromDate and @toDate (both as Shamsi text).
         internal const string PeriodRows = @"tblSanadrad r JOIN tblSanad s ON s.GSanadID = r.GSanadID
-            WHERE s.FinancialYear = @financialYear AND s.SanadDate >= @fromDate AND s.SanadDate <= @toDate";
+            WHERE s.IsDeleted = 0 AND s.FinancialYear = @financialYear AND s.SanadDate >= @fromDate AND s.SanadDate <= @toDate";
 
         public static FinancialMappingAssignmentModel SelectAssignment(int financialYear, SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
         {
@@ -34,7 +34,7 @@ namespace JalnovoAccData.FinancialReporting
         {
             return DbHelper.Select<FinancialMappingRuleModel>(
                 @"SELECT m.*, a.AccCode, a.AccName, l.LineCode FROM tblFinancialMappingRule m
-                  LEFT JOIN tblAccountCode a ON a.GAccID = m.GAccID LEFT JOIN tblFinancialTaxonomyLine l ON l.TaxonomyLineID = m.TaxonomyLineID
+                  LEFT JOIN tblCoding a ON a.GAccID = m.GAccID LEFT JOIN tblFinancialTaxonomyLine l ON l.TaxonomyLineID = m.TaxonomyLineID
                   WHERE m.MappingSetID = @mappingSetID ORDER BY a.AccCode, m.Priority",
                 new { mappingSetID }, SqlCon, SqlTran, DatabaseName);
         }
@@ -73,27 +73,20 @@ namespace JalnovoAccData.FinancialReporting
             return SelectAccountMappingOverview(mappingSetID, financialYear, "", periodEnd, SqlCon, SqlTran, DatabaseName);
         }
 
+        // Each account with the movement of its own rows and of the accounts below it (by code).
         public static List<FinancialAccountTreeItemModel> SelectAccountTreeWithMovement(int financialYear, string fromDate, string toDate, SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
         {
+            List<FinancialAccountTreeItemModel> tree = DbHelper.Select<FinancialAccountTreeItemModel>(
+                "SELECT a.GAccID, a.AccCode, a.AccName, a.AccLevel, p.AccCode AS ParentAccCode FROM tblCoding a LEFT JOIN tblCoding p ON p.GAccID = a.GParentID ORDER BY a.AccCode",
+                null, SqlCon, SqlTran, DatabaseName);
             List<FinancialAccountMappingViewModel> accounts = SelectAccountsWithMovement(financialYear, fromDate, toDate, SqlCon, SqlTran, DatabaseName);
-            List<FinancialAccountTreeItemModel> tree = new List<FinancialAccountTreeItemModel>();
-            foreach (FinancialAccountMappingViewModel account in accounts)
+            foreach (FinancialAccountTreeItemModel item in tree)
             {
-                List<FinancialAccountMappingViewModel> below = accounts.Where(a => a.AccCode.StartsWith(account.AccCode, StringComparison.Ordinal)).ToList();
-                FinancialAccountMappingViewModel parent = accounts.Where(a => IsAncestor(a.AccCode, account.AccCode)).OrderByDescending(a => a.AccCode.Length).FirstOrDefault();
-                FinancialAccountTreeItemModel item = new FinancialAccountTreeItemModel
-                {
-                    GAccID = account.GAccID,
-                    AccCode = account.AccCode,
-                    AccName = account.AccName,
-                    ParentAccCode = parent == null ? null : parent.AccCode,
-                    AccLevel = accounts.Count(a => IsAncestor(a.AccCode, account.AccCode)) + 1,
-                    Debit = below.Sum(a => a.Debit),
-                    Credit = below.Sum(a => a.Credit),
-                    HasMovement = below.Any(a => a.HasMovement)
-                };
+                List<FinancialAccountMappingViewModel> below = accounts.Where(a => a.AccCode.StartsWith(item.AccCode, StringComparison.Ordinal)).ToList();
+                item.Debit = below.Sum(a => a.Debit);
+                item.Credit = below.Sum(a => a.Credit);
                 item.Balance = item.Debit - item.Credit;
-                tree.Add(item);
+                item.HasMovement = below.Any(a => a.HasMovement);
             }
             return tree;
         }
@@ -103,7 +96,7 @@ namespace JalnovoAccData.FinancialReporting
             return DbHelper.Select<FinancialAccountMappingViewModel>(
                 @"SELECT a.GAccID, a.AccCode, a.AccName, COALESCE(v.Debit, 0) AS Debit, COALESCE(v.Credit, 0) AS Credit,
                     CASE WHEN v.GAccID IS NULL THEN 0 ELSE 1 END AS HasMovement
-                  FROM tblAccountCode a LEFT JOIN (SELECT r.GAccID, SUM(r.Debit) AS Debit, SUM(r.Credit) AS Credit FROM " + PeriodRows + @" GROUP BY r.GAccID) v
+                  FROM tblCoding a LEFT JOIN (SELECT r.GAccID, SUM(r.Debit) AS Debit, SUM(r.Credit) AS Credit FROM " + PeriodRows + @" GROUP BY r.GAccID) v
                   ON v.GAccID = a.GAccID ORDER BY a.AccCode",
                 new { financialYear, fromDate, toDate }, SqlCon, SqlTran, DatabaseName);
         }
