@@ -8,8 +8,6 @@ using System.Transactions;
 
 using JalnovoAccData;
 using JalnovoAccModel;
-using DORSANEX.CRMData;
-using DORSANEX.CRMModel;
 using UserAccessDAL;
 #endregion
 

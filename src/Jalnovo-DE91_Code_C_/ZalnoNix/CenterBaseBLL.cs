@@ -17,7 +17,7 @@ namespace ZalnoNix
         {
             Guid retVal = new Guid();
            
-            var conn = DpaConnectionManager.GetConnection(DatabaseName);
+            var conn = DorsanexConnectionManager.GetConnection(DatabaseName);
             var trans = conn.BeginTransaction();
 
             try
@@ -36,7 +36,7 @@ namespace ZalnoNix
 
                 trans.Commit();
                 trans = null;
-                DpaConnectionManager.CloseConnection(conn, trans);
+                DorsanexConnectionManager.CloseConnection(conn, trans);
 
             }
             catch
@@ -44,7 +44,7 @@ namespace ZalnoNix
 
                 trans.Rollback();
                 trans = null;
-                DpaConnectionManager.CloseConnection(conn, trans);
+                DorsanexConnectionManager.CloseConnection(conn, trans);
 
                 throw;
 
@@ -55,7 +55,7 @@ namespace ZalnoNix
         public void Delete(CenterBaseModel tblcenterbaseModel, string DatabaseName = "")
         {
 
-            SqlConnection Conn = DpaConnectionManager.GetConnection(DatabaseName);
+            SqlConnection Conn = DorsanexConnectionManager.GetConnection(DatabaseName);
             SqlTransaction Trans = Conn.BeginTransaction();
 
             try
@@ -65,7 +65,7 @@ namespace ZalnoNix
 
                 Trans.Commit();
                 Trans = null;
-                DpaConnectionManager.CloseConnection(Conn, Trans);
+                DorsanexConnectionManager.CloseConnection(Conn, Trans);
 
             }
             catch
@@ -73,7 +73,7 @@ namespace ZalnoNix
 
                 Trans.Rollback();
                 Trans = null;
-                DpaConnectionManager.CloseConnection(Conn, Trans);
+                DorsanexConnectionManager.CloseConnection(Conn, Trans);
 
                 throw;
 
@@ -88,7 +88,7 @@ namespace ZalnoNix
         public void UpdateWithSubDetailGroup(CenterBaseModel CenterBaseM, Guid GDetailID, Guid GuCode, string DatabaseName = "")
         {
            
-            var conn = DpaConnectionManager.GetConnection(DatabaseName);
+            var conn = DorsanexConnectionManager.GetConnection(DatabaseName);
             var trans = conn.BeginTransaction();
 
             try
@@ -107,7 +107,7 @@ namespace ZalnoNix
 
                 trans.Commit();
                 trans = null;
-                DpaConnectionManager.CloseConnection(conn, trans);
+                DorsanexConnectionManager.CloseConnection(conn, trans);
 
             }
             catch
@@ -115,7 +115,7 @@ namespace ZalnoNix
 
                 trans.Rollback();
                 trans = null;
-                DpaConnectionManager.CloseConnection(conn, trans);
+                DorsanexConnectionManager.CloseConnection(conn, trans);
 
                 throw;
 

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data.SqlClient;
 using System.Linq;
-using DPA.CommonLibrary;
+using DORSANEX.CommonLibrary;
 
 namespace ZalnoNix
 {

@@ -17,7 +17,7 @@ namespace ZalnoNix
         public Guid Insert(ProjectInfoModel ProjectInfo, Guid GDetailID, Guid GuCode, string DatabaseName = "")
         {
             Guid result = Guid.Empty;
-            SqlConnection conn = DpaConnectionManager.GetConnection(DatabaseName);
+            SqlConnection conn = DorsanexConnectionManager.GetConnection(DatabaseName);
             SqlTransaction tran = conn.BeginTransaction();
             try
             {
@@ -35,13 +35,13 @@ namespace ZalnoNix
                                                 , ProjectInfo.pDescription, ProjectInfo.GCompanyID, conn, tran, DatabaseName);
                 tran.Commit();
                 tran = null;
-                DpaConnectionManager.CloseConnection(conn, tran);
+                DorsanexConnectionManager.CloseConnection(conn, tran);
             }
             catch
             {
                 tran.Rollback();
                 tran = null;
-                DpaConnectionManager.CloseConnection(conn, tran);
+                DorsanexConnectionManager.CloseConnection(conn, tran);
                 throw;
             }
             return result;
@@ -64,7 +64,7 @@ namespace ZalnoNix
 
         public void Update(ProjectInfoModel ProjectInfo, Guid GDetailID, Guid GuCode, string DatabaseName = "")
         {
-            SqlConnection conn = DpaConnectionManager.GetConnection(DatabaseName);
+            SqlConnection conn = DorsanexConnectionManager.GetConnection(DatabaseName);
             SqlTransaction tran = conn.BeginTransaction();
 
             try
@@ -78,20 +78,20 @@ namespace ZalnoNix
                                       , ProjectInfo.pDescription, conn, tran, DatabaseName);
                 tran.Commit();
                 tran = null;
-                DpaConnectionManager.CloseConnection(conn, tran);
+                DorsanexConnectionManager.CloseConnection(conn, tran);
             }
             catch
             {
                 tran.Rollback();
                 tran = null;
-                DpaConnectionManager.CloseConnection(conn, tran);
+                DorsanexConnectionManager.CloseConnection(conn, tran);
                 throw;
             }
         }
 
         public void Delete(ProjectInfoModel projectinfoModel, string DatabaseName = "")
         {
-            SqlConnection conn = DpaConnectionManager.GetConnection(DatabaseName);
+            SqlConnection conn = DorsanexConnectionManager.GetConnection(DatabaseName);
             SqlTransaction tran = conn.BeginTransaction();
 
             try
@@ -100,13 +100,13 @@ namespace ZalnoNix
                 ProjectInfoDAL.Delete(projectinfoModel.GProjectInfoID, conn, tran, DatabaseName);
                 tran.Commit();
                 tran = null;
-                DpaConnectionManager.CloseConnection(conn, tran);
+                DorsanexConnectionManager.CloseConnection(conn, tran);
             }
             catch
             {
                 tran.Rollback();
                 tran = null;
-                DpaConnectionManager.CloseConnection(conn, tran);
+                DorsanexConnectionManager.CloseConnection(conn, tran);
                 throw;
             }
         }

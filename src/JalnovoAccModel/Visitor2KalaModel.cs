@@ -1,0 +1,9 @@
+using System;
+
+namespace JalnovoAccModel
+{
+    public class Visitor2KalaModel
+    {
+        public Guid GKalaID { get; set; }
+    }
+}

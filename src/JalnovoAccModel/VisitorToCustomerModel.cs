@@ -1,0 +1,9 @@
+using System;
+
+namespace JalnovoAccModel
+{
+    public class VisitorToCustomerModel
+    {
+        public Guid GCustomerID { get; set; }
+    }
+}

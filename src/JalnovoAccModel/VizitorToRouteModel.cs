@@ -1,0 +1,9 @@
+using System;
+
+namespace JalnovoAccModel
+{
+    public class VizitorToRouteModel
+    {
+        public Guid GRouteID { get; set; }
+    }
+}
