@@ -22,6 +22,6 @@ namespace JalnovoAccModel
         public int Count { get; set; }
         public string OperKindName { get; set; }
         public int Fasl { get; set; }
-        public List<SanadradModel> lstSanadrad { get; set; }
+        public List<SanadradModel> lstSanadrad { get; set; } = new List<SanadradModel>();
     }
 }
