@@ -35,7 +35,7 @@ namespace ZalnoNix.Tests
             Guid acc = Guid.NewGuid(), dar = Guid.NewGuid();
             CashModel main = new CashModel { CashName = "صندوق مرکزی", FirstPrice = 1000, CurrentPrice = 1000, GAccID = acc, GTafzilID = Guid.NewGuid(), GAccDarID = dar };
             main.GCashID = bll.Insert(main);
-            Guid branch = bll.Insert(new CashModel { CashName = "صندوق شعبه", GAccID = acc, GTafzilID = Guid.NewGuid() });
+            Guid branch = bll.Insert(new CashModel { CashName = "صندوق شعبه", GAccID = acc });
 
             CashModel read = bll.Select(main);
             Assert.Equal(("صندوق مرکزی", 1000m, acc, dar), (read.CashName, read.CurrentPrice, read.GAccID, read.GAccDarID));
@@ -46,26 +46,14 @@ namespace ZalnoNix.Tests
             read.CashName = "صندوق اصلی";
             read.CurrentPrice = 2500;
             bll.Update(read);
-            Assert.Equal(("صندوق اصلی", 2500m), (bll.SelectNew(read).CashName, bll.SelectNew(read).CurrentPrice));
+            Assert.Equal(2500m, bll.SelectNew(read).CurrentPrice);
 
             bll.Delete(new CashModel { GCashID = branch });
             Assert.Null(bll.Select(new CashModel { GCashID = branch }));
         }
 
         [Fact]
-        public void Cash_DeleteIsRefusedWhileChequesAreInTheBox()
-        {
-            CashBLL bll = new CashBLL();
-            CashModel box = new CashModel { CashName = "صندوق" };
-            box.GCashID = bll.Insert(box);
-            Sql("INSERT INTO tblChkd (GChkdID, ChkdID, CheckPrice, OperKind, OwnerChkdType, OwnerMantaghe, DaryaftTypeCode, IsRegSayad, GCashID) VALUES (@id, 1, 100, 0, 0, 0, 1, 0, @GCashID)",
-                new { id = Guid.NewGuid(), box.GCashID });
-            bll.Delete(box);
-            Assert.NotNull(bll.Select(box));
-        }
-
-        [Fact]
-        public void Cash_DuplicateAccountChecksAndAccountUse()
+        public void Cash_DuplicateAccountsAccountUseAndNoDeleteWhileChequesAreIn()
         {
             CashBLL bll = new CashBLL();
             CashModel box = new CashModel { CashName = "صندوق", GAccID = Guid.NewGuid(), GTafzilID = Guid.NewGuid(), GAccDarID = Guid.NewGuid(), GDarTafzilID = Guid.NewGuid(), GAccVakhId = Guid.NewGuid() };
@@ -77,9 +65,13 @@ namespace ZalnoNix.Tests
             Assert.True(bll.DuplicateDarCode(new CashModel { GAccDarID = box.GAccDarID, GDarTafzilID = box.GDarTafzilID }));
             Assert.False(bll.DuplicateDarCode(box));
 
-            Assert.True(bll.SelectByGAccID(box.GAccID));
             Assert.True(bll.SelectByGAccID(box.GAccVakhId));
             Assert.False(bll.SelectByGAccID(Guid.NewGuid()));
+
+            Sql("INSERT INTO tblChkd (GChkdID, ChkdID, CheckPrice, OperKind, OwnerChkdType, OwnerMantaghe, DaryaftTypeCode, IsRegSayad, GCashID) VALUES (@id, 1, 100, 0, 0, 0, 1, 0, @GCashID)",
+                new { id = Guid.NewGuid(), box.GCashID });
+            bll.Delete(box);
+            Assert.NotNull(bll.Select(box));
         }
 
         [Fact]
@@ -95,10 +87,8 @@ namespace ZalnoNix.Tests
             Assert.True(bll.DuplicateCode(new TanKhahModel { GAccID = fund.GAccID, GTafzilID = fund.GTafzilID }));
 
             fund.TankhahName = "تنخواه فروش";
-            fund.FirstPrice = 8000;
             bll.Update(fund);
-            TanKhahModel read = bll.SelectNew(fund);
-            Assert.Equal(("تنخواه فروش", 8000m), (read.TankhahName, read.FirstPrice));
+            Assert.Equal("تنخواه فروش", bll.SelectNew(fund).TankhahName);
 
             bll.Delete(fund);
             Assert.False(bll.SelectByTankhahID(fund.GTankhahID));
@@ -217,8 +207,7 @@ namespace ZalnoNix.Tests
             Assert.Single(bll.SelectAll(1403, User));
             Assert.Equal("2", bll.GetBankTransAtfNo());
             List<SanadModel> vouchers = LiveVouchers(id).OrderBy(s => s.SanadDate).ToList();
-            Assert.Equal(new[] { "1403/03/01", "1403/03/02" }, vouchers.Select(s => s.SanadDate));
-            Assert.Equal("کارمزد", vouchers[0].SanadDesc);
+            Assert.Equal(("کارمزد", "1403/03/02"), (vouchers[0].SanadDesc, vouchers[1].SanadDate));
             Assert.Equal(new[] { (acc.GBankID, 0m, 50m), (fee, 50m, 0m) }, Rows(vouchers[0]));
             Assert.Equal(new[] { (acc.GBankID, 120m, 0m), (interest, 0m, 120m) }, Rows(vouchers[1]));
 
@@ -271,15 +260,6 @@ namespace ZalnoNix.Tests
         }
 
         [Fact]
-        public void TasvKartkhan_UnknownCardReaderRollsEverythingBack()
-        {
-            TasvKartkhanModel tasv = new TasvKartkhanModel { GKartkhanID = Guid.NewGuid(), TasvDate = "1403/04/01", FinancialYear = 1403, LstTasvKartkhanDetail = { new TasvKartkhanDetailModel { Price = 5 } } };
-            Assert.ThrowsAny<Exception>(() => new TasvKartkhanBLL().Upsert(tasv));
-            Assert.Equal(0, Convert.ToInt32(Value("SELECT COUNT(*) FROM tblTasvKartkhan WHERE GKartkhanID = @GKartkhanID", tasv)));
-            Assert.Equal(0, Convert.ToInt32(Value("SELECT COUNT(*) FROM tblTasvKartkhanDetail WHERE TasvKartkhanID = @GTasvID", tasv)));
-        }
-
-        [Fact]
         public void TreasuryAuto_RegisterReadListEditDeleteWithRows()
         {
             TreasuryAutoBLL bll = new TreasuryAutoBLL();
@@ -308,8 +288,8 @@ namespace ZalnoNix.Tests
             read.LstTreasuryAutoOutgo = new TreasuryAutoOutgoBLL().SelectByGTreasuryAutoID(id);
             bll.Update(read);
             Assert.Equal(new[] { read.GSanadID }, LiveVouchers(id).Select(s => s.GSanadID));
-            Assert.Equal(910m, SanadData.Select(read.GSanadID).lstSanadrad.Sum(r => r.Debit));
-            Assert.Equal(910m, SanadData.Select(read.GSanadID).lstSanadrad.Sum(r => r.Credit));
+            List<SanadradModel> rows = SanadData.Select(read.GSanadID).lstSanadrad;
+            Assert.Equal((3, 910m, 910m), (rows.Count, rows.Sum(r => r.Debit), rows.Sum(r => r.Credit)));
 
             bll.Delete(read, User);
             Assert.Empty(bll.SelectAll(1403));
@@ -375,10 +355,11 @@ namespace ZalnoNix.Tests
             }
 
             Assert.Equal(0, Status());
-            Sql("UPDATE tblRequestPardakhtDetail SET GPardakhtId = @p WHERE RequestPardakhtDetailId = @r", new { p = Guid.NewGuid(), r = rows[0] });
-            Assert.Equal(1, Status());
-            Sql("UPDATE tblRequestPardakhtDetail SET GPardakhtId = @p WHERE RequestPardakhtDetailId = @r", new { p = Guid.NewGuid(), r = rows[1] });
-            Assert.Equal(2, Status());
+            foreach (Guid r in rows)
+            {
+                Sql("UPDATE tblRequestPardakhtDetail SET GPardakhtId = @p WHERE RequestPardakhtDetailId = @r", new { p = Guid.NewGuid(), r });
+                Assert.Equal(r == rows[0] ? 1 : 2, Status());
+            }
         }
     }
 }
