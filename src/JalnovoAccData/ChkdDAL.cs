@@ -75,7 +75,7 @@ namespace JalnovoAccData
 
         public static List<ChkdModel> SelectByOperID(Guid GOperID, SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
         {
-            return DbHelper.Select<ChkdModel>(WithLastRow + "WHERE tblChkd.GOperID = @GOperID ORDER BY tblChkd.ChkdID", new { GOperID }, SqlCon, SqlTran, DatabaseName);
+            return Fill(DbHelper.Select<ChkdModel>(WithLastRow + "WHERE tblChkd.GOperID = @GOperID ORDER BY tblChkd.ChkdID", new { GOperID }, SqlCon, SqlTran, DatabaseName), SqlCon, SqlTran, DatabaseName);
         }
 
         public static List<ChkdModel> SelectAllByStatus(string FilterString, Guid GuCode, Guid GCashId, SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
@@ -83,19 +83,19 @@ namespace JalnovoAccData
             string Sql = WithLastRow + "WHERE " + FilterString;
             if (GCashId != Guid.Empty)
                 Sql += " AND tblChkd.GCashID = @GCashId";
-            return DbHelper.Select<ChkdModel>(Sql + " ORDER BY tblChkd.SarDate, tblChkd.ChkdID", new { GCashId }, SqlCon, SqlTran, DatabaseName);
+            return Fill(DbHelper.Select<ChkdModel>(Sql + " ORDER BY tblChkd.SarDate, tblChkd.ChkdID", new { GCashId }, SqlCon, SqlTran, DatabaseName), SqlCon, SqlTran, DatabaseName);
         }
 
         public static List<ChkdModel> SelectAllByTransChkdMasterId(Guid GTransChkdMasterId, byte OperKind, SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
         {
-            return DbHelper.Select<ChkdModel>(WithOperRow + "WHERE tblTransChkd.GTransChkdMasterId = @GTransChkdMasterId AND (@OperKind = 0 OR tblTransChkd.OperKind = @OperKind) ORDER BY tblChkd.ChkdID",
-                new { GTransChkdMasterId, OperKind }, SqlCon, SqlTran, DatabaseName);
+            return Fill(DbHelper.Select<ChkdModel>(WithOperRow + "WHERE tblTransChkd.GTransChkdMasterId = @GTransChkdMasterId AND (@OperKind = 0 OR tblTransChkd.OperKind = @OperKind) ORDER BY tblChkd.ChkdID",
+                new { GTransChkdMasterId, OperKind }, SqlCon, SqlTran, DatabaseName), SqlCon, SqlTran, DatabaseName);
         }
 
         public static List<ChkdModel> SelectAll_Kharj(byte OperKind, Guid GParID, SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
         {
-            return DbHelper.Select<ChkdModel>(WithOperRow + "WHERE tblTransChkd.GOperId = @GParID AND tblTransChkd.OperKind = @OperKind ORDER BY tblChkd.ChkdID",
-                new { OperKind, GParID }, SqlCon, SqlTran, DatabaseName);
+            return Fill(DbHelper.Select<ChkdModel>(WithOperRow + "WHERE tblTransChkd.GOperId = @GParID AND tblTransChkd.OperKind = @OperKind ORDER BY tblChkd.ChkdID",
+                new { OperKind, GParID }, SqlCon, SqlTran, DatabaseName), SqlCon, SqlTran, DatabaseName);
         }
 
         public static bool SelectByCash(Guid GCashID, SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
@@ -135,7 +135,12 @@ namespace JalnovoAccData
         {
             foreach (ChkdModel Chkd in LstChkd)
                 DbHelper.Execute("UPDATE tblChkd SET CheckStatus = @CheckStatus, GAccountId = @GAccountId, VakhastFromBankDate = @VakhastFromBankDate, VakhastFromCustomerDate = @VakhastFromCustomerDate, " +
-                    "NaghdDate = @NaghdDate, ReturnToCustomerDate = @ReturnToCustomerDate, DarJarDate = @DarJarDate, VosolDate = @VosolDate WHERE GChkdID = @GChkdID", Chkd, SqlCon, SqlTran, DatabaseName);
+                    "NaghdDate = @NaghdDate, ReturnToCustomerDate = @ReturnToCustomerDate, DarJarDate = @DarJarDate, VosolDate = @VosolDate WHERE GChkdID = @GChkdID",
+                    new
+                    {
+                        Chkd.GChkdID, Chkd.CheckStatus, GAccountId = Chkd.AccountNo != null ? Chkd.AccountNo.GAccountId : Chkd.GAccountId, Chkd.VakhastFromBankDate, Chkd.VakhastFromCustomerDate,
+                        Chkd.NaghdDate, Chkd.ReturnToCustomerDate, Chkd.DarJarDate, Chkd.VosolDate
+                    }, SqlCon, SqlTran, DatabaseName);
         }
 
         public static void UpdateSarDate(List<ChkdModel> LstChkd, SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
@@ -148,6 +153,17 @@ namespace JalnovoAccData
         {
             foreach (ChkdModel Chkd in LstChkd)
                 DbHelper.Execute("UPDATE tblChkd SET GCashID = @GCashID, CashDate = @CashDate, LockDate = @LockDate WHERE GChkdID = @GChkdID", Chkd, SqlCon, SqlTran, DatabaseName);
+        }
+
+        // Each cheque with its cash box and its bank account.
+        private static List<ChkdModel> Fill(List<ChkdModel> LstChkd, SqlConnection SqlCon, SqlTransaction SqlTran, string DatabaseName)
+        {
+            foreach (ChkdModel Chkd in LstChkd)
+            {
+                Chkd.Cash = CashDAL.Select(Chkd.GCashID, SqlCon, SqlTran, DatabaseName) ?? new CashModel();
+                Chkd.AccountNo = AccountNoDAL.Select(Chkd.GAccountId, SqlCon, SqlTran, DatabaseName) ?? new AccountNoModel();
+            }
+            return LstChkd;
         }
     }
 }

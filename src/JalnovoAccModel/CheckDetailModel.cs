@@ -10,6 +10,7 @@ namespace JalnovoAccModel
         public int CheckSerial { get; set; }
         public Guid GAccountId { get; set; }
         public Guid GAccID { get; set; }
+        public AccountNoModel AccountNo { get; set; }
         public string CheckDate { get; set; }
         public double CheckPrice { get; set; }
         public string CheckFor { get; set; }

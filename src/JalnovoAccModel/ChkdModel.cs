@@ -24,6 +24,9 @@ namespace JalnovoAccModel
         public string BackNumber { get; set; }
         public string DarJarDate { get; set; }
         public Guid GAccountId { get; set; }
+        public AccountNoModel AccountNo { get; set; }
+        public CashModel Cash { get; set; }
+        public CashModel OldCash { get; set; }
         public string VosolDate { get; set; }
         public Guid GSubDetailId_Dar { get; set; }
         public Guid GSubDetailId5_Dar { get; set; }
