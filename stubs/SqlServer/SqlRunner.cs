@@ -29,6 +29,18 @@ namespace SqlServerStandIn
 
     internal sealed class SqlRunner
     {
+        private static readonly Dictionary<string, (ColumnKind, int)> DeclaredTypes = new Dictionary<string, (ColumnKind, int)>
+        {
+            ["UNIQUEIDENTIFIER"] = (ColumnKind.Guid, 16), ["BIT"] = (ColumnKind.Bit, 1), ["BOOLEAN"] = (ColumnKind.Bit, 1),
+            ["INT"] = (ColumnKind.Int, 4), ["INTEGER"] = (ColumnKind.Int, 4), ["BIGINT"] = (ColumnKind.Int, 8),
+            ["SMALLINT"] = (ColumnKind.Int, 2), ["TINYINT"] = (ColumnKind.Int, 1), ["FLOAT"] = (ColumnKind.Float, 8),
+            ["REAL"] = (ColumnKind.Float, 8), ["DOUBLE"] = (ColumnKind.Float, 8), ["DECIMAL"] = (ColumnKind.Decimal, 0),
+            ["NUMERIC"] = (ColumnKind.Decimal, 0), ["MONEY"] = (ColumnKind.Decimal, 0), ["SMALLMONEY"] = (ColumnKind.Decimal, 0),
+            ["DATETIME"] = (ColumnKind.DateTime, 8), ["DATETIME2"] = (ColumnKind.DateTime, 8), ["SMALLDATETIME"] = (ColumnKind.DateTime, 8),
+            ["DATE"] = (ColumnKind.DateTime, 8), ["VARBINARY"] = (ColumnKind.Binary, 0), ["BINARY"] = (ColumnKind.Binary, 0),
+            ["BLOB"] = (ColumnKind.Binary, 0), ["IMAGE"] = (ColumnKind.Binary, 0),
+        };
+
         private readonly sqlite3 db;
 
         public SqlRunner(sqlite3 db)
@@ -131,8 +143,7 @@ namespace SqlServerStandIn
                 writer.Byte(0xD1);
                 for (int i = 0; i < count; i++)
                 {
-                    TryConvert(row[i], columns[i], out object value);
-                    WriteValue(columns[i], value, writer);
+                    WriteValue(columns[i], row[i] == null ? null : Convert(row[i], columns[i]), writer);
                 }
             }
 
@@ -158,7 +169,7 @@ namespace SqlServerStandIn
                     string text => raw.sqlite3_bind_text(statement, i, text),
                     byte[] { Length: 0 } => raw.sqlite3_bind_zeroblob(statement, i, 0),
                     byte[] bytes => raw.sqlite3_bind_blob(statement, i, bytes),
-                    _ => raw.sqlite3_bind_text(statement, i, Convert.ToString(value, CultureInfo.InvariantCulture)),
+                    _ => raw.sqlite3_bind_text(statement, i, value.ToString()),
                 };
                 if (rc != raw.SQLITE_OK)
                 {
@@ -197,9 +208,9 @@ namespace SqlServerStandIn
         private static Column Describe(sqlite3_stmt statement, int index, List<object[]> rows)
         {
             string name = raw.sqlite3_column_name(statement, index).utf8_to_string() ?? string.Empty;
-            var column = new Column { Name = name.Length > 128 ? name.Substring(0, 128) : name };
-            string declared = raw.sqlite3_column_decltype(statement, index).utf8_to_string();
-            if (declared != null && FromDeclared(declared.ToUpperInvariant(), column) && rows.All(row => TryConvert(row[index], column, out _)))
+            var column = new Column { Name = name.Length > 128 ? name.Substring(0, 128) : name, Size = 8 };
+            string declared = raw.sqlite3_column_decltype(statement, index).utf8_to_string()?.ToUpperInvariant();
+            if (declared != null && FromDeclared(declared, column) && rows.All(row => row[index] == null || Convert(row[index], column) != null))
             {
                 return column;
             }
@@ -218,164 +229,66 @@ namespace SqlServerStandIn
         {
             int open = declared.IndexOf('(');
             string baseName = (open < 0 ? declared : declared.Substring(0, open)).Trim();
-            int[] numbers = open < 0 ? Array.Empty<int>() : declared.Substring(open + 1).TrimEnd(')', ' ').Split(',')
-                .Select(part => int.TryParse(part.Trim(), out int n) ? n : -1).ToArray();
-            column.Size = 8;
-            switch (baseName)
+            if (!DeclaredTypes.TryGetValue(baseName, out var type))
             {
-                case "UNIQUEIDENTIFIER":
-                    column.Kind = ColumnKind.Guid;
-                    return true;
-                case "INT":
-                case "INTEGER":
-                    column.Kind = ColumnKind.Int;
-                    column.Size = 4;
-                    return true;
-                case "BIGINT":
-                    column.Kind = ColumnKind.Int;
-                    return true;
-                case "SMALLINT":
-                case "TINYINT":
-                    column.Kind = ColumnKind.Int;
-                    column.Size = baseName == "SMALLINT" ? 2 : 1;
-                    return true;
-                case "BIT":
-                case "BOOLEAN":
-                    column.Kind = ColumnKind.Bit;
-                    return true;
-                case "DECIMAL":
-                case "NUMERIC":
-                case "MONEY":
-                case "SMALLMONEY":
-                    column.Kind = ColumnKind.Decimal;
-                    column.Precision = baseName == "MONEY" ? 19 : baseName == "SMALLMONEY" ? 10 : 18;
-                    column.Scale = baseName.EndsWith("MONEY", StringComparison.Ordinal) || numbers.Length == 0 ? 4 : 0;
-                    if (numbers.Length > 0 && numbers[0] is >= 1 and <= 38)
-                    {
-                        column.Precision = numbers[0];
-                        column.Scale = numbers.Length > 1 && numbers[1] >= 0 && numbers[1] <= numbers[0] ? numbers[1] : 0;
-                    }
-
-                    return true;
-                case "FLOAT":
-                case "REAL":
-                case "DOUBLE":
-                    column.Kind = ColumnKind.Float;
-                    return true;
-                case "DATETIME":
-                case "DATETIME2":
-                case "SMALLDATETIME":
-                case "DATE":
-                    column.Kind = ColumnKind.DateTime;
-                    return true;
-                case "VARBINARY":
-                case "BINARY":
-                case "BLOB":
-                case "IMAGE":
-                    column.Kind = ColumnKind.Binary;
-                    return true;
-                default:
-                    column.Kind = ColumnKind.String;
-                    return baseName.Contains("CHAR", StringComparison.Ordinal) || baseName.Contains("TEXT", StringComparison.Ordinal)
-                        || baseName == "CLOB" || baseName == "XML";
+                column.Kind = ColumnKind.String;
+                return baseName.Contains("CHAR", StringComparison.Ordinal) || baseName.Contains("TEXT", StringComparison.Ordinal);
             }
+
+            (column.Kind, column.Size) = type;
+            if (column.Kind == ColumnKind.Decimal)
+            {
+                int[] numbers = open < 0 ? Array.Empty<int>() : declared.Substring(open + 1).TrimEnd(')', ' ').Split(',')
+                    .Select(part => int.TryParse(part, out int n) ? n : -1).ToArray();
+                bool money = baseName.EndsWith("MONEY", StringComparison.Ordinal);
+                bool valid = numbers.Length > 0 && numbers[0] is >= 1 and <= 38;
+                column.Precision = valid ? numbers[0] : baseName == "MONEY" ? 19 : baseName == "SMALLMONEY" ? 10 : 18;
+                column.Scale = valid ? (numbers.Length > 1 && numbers[1] >= 0 && numbers[1] <= numbers[0] ? numbers[1] : 0) : 4;
+            }
+
+            return true;
         }
 
-        // Converts a SQLite value (null, long, double, string, byte[]) to what the column's TDS type carries.
-        private static bool TryConvert(object value, Column column, out object result)
+        // Converts a non-null SQLite value (long, double, string, byte[]) to what the column's TDS type carries; null if it does not fit.
+        private static object Convert(object value, Column column)
         {
-            result = null;
-            if (value == null)
-            {
-                return true;
-            }
-
             var invariant = CultureInfo.InvariantCulture;
+            string text = value as string;
+            double? real = value is long whole ? whole : value is double d ? d : double.TryParse(text, NumberStyles.Float, invariant, out double parsed) ? parsed : null;
             try
             {
                 switch (column.Kind)
                 {
                     case ColumnKind.Guid:
-                        result = value is string guidText && Guid.TryParse(guidText, out Guid guid) ? guid
-                            : value is byte[] { Length: 16 } bytes ? new Guid(bytes) : null;
-                        break;
+                        return Guid.TryParse(text, out Guid guid) ? guid : value is byte[] { Length: 16 } bytes ? new Guid(bytes) : null;
                     case ColumnKind.String:
-                        result = value is byte[] blob ? Convert.ToHexString(blob) : Convert.ToString(value, invariant);
-                        break;
+                        return value is byte[] blob ? System.Convert.ToHexString(blob) : System.Convert.ToString(value, invariant);
                     case ColumnKind.Int:
-                        long? number = value switch
-                        {
-                            long whole => whole,
-                            double real when real == Math.Floor(real) && Math.Abs(real) < 9.2e18 => (long)real,
-                            string intText when long.TryParse(intText, NumberStyles.Integer, invariant, out long parsed) => parsed,
-                            _ => null,
-                        };
+                        long? number = value is long exact ? exact : real == Math.Floor(real ?? 0.5) && Math.Abs(real.Value) < 9e18 ? (long)real.Value : null;
                         long max = column.Size == 1 ? byte.MaxValue : column.Size == 2 ? short.MaxValue : column.Size == 4 ? int.MaxValue : long.MaxValue;
-                        long min = column.Size == 1 ? 0 : -max - 1;
-                        result = number >= min && number <= max ? number : null;
-                        break;
+                        return number <= max && number >= (column.Size == 1 ? 0 : -max - 1) ? number : null;
                     case ColumnKind.Bit:
-                        result = value switch
-                        {
-                            long whole => whole != 0,
-                            double real => real != 0,
-                            string bitText when bitText == "1" || bitText == "0" => bitText == "1",
-                            string boolText when bool.TryParse(boolText, out bool flag) => flag,
-                            _ => null,
-                        };
-                        break;
+                        return real != null ? real != 0 : bool.TryParse(text, out bool flag) ? flag : null;
                     case ColumnKind.Float:
-                        result = value switch
-                        {
-                            long whole => (double)whole,
-                            double real => real,
-                            string floatText when double.TryParse(floatText, NumberStyles.Float, invariant, out double parsed) => parsed,
-                            _ => null,
-                        };
-                        break;
+                        return real;
                     case ColumnKind.Decimal:
-                        decimal? amount = value switch
-                        {
-                            long whole => whole,
-                            double real => (decimal)real,
-                            string decimalText when decimal.TryParse(decimalText, NumberStyles.Float, invariant, out decimal parsed) => parsed,
-                            _ => null,
-                        };
-                        if (amount != null)
-                        {
-                            decimal rounded = Math.Round(amount.Value, column.Scale, MidpointRounding.AwayFromZero);
-                            decimal limit = column.Precision - column.Scale >= 28 ? decimal.MaxValue : Pow10(column.Precision - column.Scale);
-                            result = Math.Abs(rounded) < limit ? rounded : null;
-                        }
-
-                        break;
+                        decimal? amount = value is long integer ? integer
+                            : decimal.TryParse(text ?? real?.ToString("R", invariant), NumberStyles.Float, invariant, out decimal exactAmount) ? exactAmount : null;
+                        decimal? rounded = amount == null ? null : Math.Round(amount.Value, column.Scale, MidpointRounding.AwayFromZero);
+                        return column.Precision - column.Scale >= 28 || Math.Abs(rounded ?? 0) < Pow10(column.Precision - column.Scale) ? rounded : null;
                     case ColumnKind.DateTime:
-                        result = value is string stamp && DateTime.TryParse(stamp, invariant, DateTimeStyles.None, out DateTime date)
-                            && date.Year >= 1753 ? date : null;
-                        break;
-                    case ColumnKind.Binary:
-                        result = value as byte[];
-                        break;
+                        return DateTime.TryParse(text, invariant, DateTimeStyles.None, out DateTime date) && date.Year >= 1753 ? date : null;
+                    default:
+                        return value as byte[];
                 }
             }
             catch (OverflowException)
             {
-                result = null;
+                return null;
             }
-
-            return result != null;
         }
 
-        private static decimal Pow10(int exponent)
-        {
-            decimal value = 1;
-            for (int i = 0; i < exponent; i++)
-            {
-                value *= 10;
-            }
-
-            return value;
-        }
+        private static decimal Pow10(int exponent) => exponent <= 0 ? 1 : 10 * Pow10(exponent - 1);
 
         private static int DecimalLength(int precision) => precision <= 9 ? 5 : precision <= 19 ? 9 : precision <= 28 ? 13 : 17;
 
@@ -387,68 +300,31 @@ namespace SqlServerStandIn
             {
                 writer.Int(0);
                 writer.UShort(0x0001);
-                switch (column.Kind)
+                writer.Bytes(column.Kind switch
                 {
-                    case ColumnKind.Guid:
-                        writer.Byte(0x24);
-                        writer.Byte(16);
-                        break;
-                    case ColumnKind.String:
-                        writer.Byte(0xE7);
-                        writer.UShort(0xFFFF);
-                        writer.Bytes(TdsWriter.Collation);
-                        break;
-                    case ColumnKind.Int:
-                        writer.Byte(0x26);
-                        writer.Byte(column.Size);
-                        break;
-                    case ColumnKind.Bit:
-                        writer.Byte(0x68);
-                        writer.Byte(1);
-                        break;
-                    case ColumnKind.Decimal:
-                        writer.Byte(0x6A);
-                        writer.Byte(DecimalLength(column.Precision));
-                        writer.Byte(column.Precision);
-                        writer.Byte(column.Scale);
-                        break;
-                    case ColumnKind.Float:
-                        writer.Byte(0x6D);
-                        writer.Byte(8);
-                        break;
-                    case ColumnKind.DateTime:
-                        writer.Byte(0x6F);
-                        writer.Byte(8);
-                        break;
-                    case ColumnKind.Binary:
-                        writer.Byte(0xA5);
-                        writer.UShort(0xFFFF);
-                        break;
-                }
-
+                    ColumnKind.Guid => new byte[] { 0x24, 16 },
+                    ColumnKind.String => new byte[] { 0xE7, 0xFF, 0xFF }.Concat(TdsWriter.Collation).ToArray(),
+                    ColumnKind.Int => new byte[] { 0x26, (byte)column.Size },
+                    ColumnKind.Bit => new byte[] { 0x68, 1 },
+                    ColumnKind.Decimal => new byte[] { 0x6A, (byte)DecimalLength(column.Precision), (byte)column.Precision, (byte)column.Scale },
+                    ColumnKind.Float => new byte[] { 0x6D, 8 },
+                    ColumnKind.DateTime => new byte[] { 0x6F, 8 },
+                    _ => new byte[] { 0xA5, 0xFF, 0xFF },
+                });
                 writer.BVarChar(column.Name);
             }
         }
 
         private static void WriteValue(Column column, object value, TdsWriter writer)
         {
-            bool plp = column.Kind == ColumnKind.String || column.Kind == ColumnKind.Binary;
-            if (value == null)
-            {
-                if (plp)
-                {
-                    writer.Long(-1);
-                }
-                else
-                {
-                    writer.Byte(0);
-                }
-
-                return;
-            }
-
             switch (value)
             {
+                case null when column.Kind == ColumnKind.String || column.Kind == ColumnKind.Binary:
+                    writer.Long(-1);
+                    break;
+                case null:
+                    writer.Byte(0);
+                    break;
                 case Guid guid:
                     writer.Byte(16);
                     writer.Bytes(guid.ToByteArray());
@@ -461,11 +337,7 @@ namespace SqlServerStandIn
                     break;
                 case long number:
                     writer.Byte(column.Size);
-                    for (int i = 0; i < column.Size; i++)
-                    {
-                        writer.Byte((int)(number >> (8 * i)));
-                    }
-
+                    writer.Bytes(BitConverter.GetBytes(number).AsSpan(0, column.Size).ToArray());
                     break;
                 case bool flag:
                     writer.Byte(1);
@@ -477,25 +349,16 @@ namespace SqlServerStandIn
                     break;
                 case decimal amount:
                     int length = DecimalLength(column.Precision);
-                    var magnitude = new BigInteger(decimal.Truncate(Math.Abs(amount) * Pow10(column.Scale)));
-                    byte[] digits = magnitude.ToByteArray(true);
+                    byte[] digits = new BigInteger(decimal.Truncate(Math.Abs(amount) * Pow10(column.Scale))).ToByteArray(true);
                     writer.Byte(length);
                     writer.Byte(amount < 0 ? 0 : 1);
-                    writer.Bytes(digits);
-                    writer.Bytes(new byte[length - 1 - digits.Length]);
+                    writer.Bytes(digits.Concat(new byte[length - 1 - digits.Length]).ToArray());
                     break;
                 case DateTime date:
                     long ticks300 = (long)Math.Round(date.TimeOfDay.Ticks * 3 / 100000.0);
-                    int days = (date.Date - new DateTime(1900, 1, 1)).Days;
-                    if (ticks300 >= 25920000)
-                    {
-                        days++;
-                        ticks300 = 0;
-                    }
-
                     writer.Byte(8);
-                    writer.Int(days);
-                    writer.Int((int)ticks300);
+                    writer.Int((date.Date - new DateTime(1900, 1, 1)).Days + (ticks300 >= 25920000 ? 1 : 0));
+                    writer.Int(ticks300 >= 25920000 ? 0 : (int)ticks300);
                     break;
             }
         }
