@@ -16,6 +16,7 @@ namespace JalnovoAccModel
         public Guid GBankId { get; set; }
         public Guid GSrcCashId { get; set; }
         public string CashName { get; set; }
+        public SanadModel Sanad { get; set; }
         public Guid GParID { get; set; }
         public Guid GCompanyID { get; set; }
         public Guid GVakhastCustomerTafzilId5 { get; set; }

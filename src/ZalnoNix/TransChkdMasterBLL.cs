@@ -2,8 +2,8 @@ using System;
 using System.Data;
 using System.Collections.Generic;
 
-using ArgessAccModel;
-using ArgessAccData;
+using JalnovoAccModel;
+using JalnovoAccData;
 using System.ComponentModel;
 using System.Data.SqlClient;
 using System.Transactions;

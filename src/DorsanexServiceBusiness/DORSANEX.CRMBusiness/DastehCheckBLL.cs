@@ -6,8 +6,6 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
 
-using DORSANEX.CRMData;
-using DORSANEX.CRMModel;
 using JalnovoAccData;
 using JalnovoAccModel;
 

@@ -2,8 +2,6 @@
 using System;
 using System.ComponentModel;
 
-using DORSANEX.CRMData;
-using DORSANEX.CRMModel;
 using JalnovoAccModel;
 using JalnovoAccData;
 #endregion

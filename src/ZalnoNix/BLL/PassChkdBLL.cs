@@ -4,7 +4,7 @@ using System.ComponentModel;
 using JalnovoAccModel;
 using JalnovoAccData;
 using System.Data.SqlClient;
-using DPA.CommonLibrary;
+using DORSANEX.CommonLibrary;
 
 namespace ZalnoNix
 {
@@ -16,7 +16,7 @@ namespace ZalnoNix
     {
         public void Delete(TransChkdMasterModel CurrentTransChkdMaster, PassChkdModel PassChkd, List<ChkdModel> LstChkd, Guid GuCode, string DatabaseName = "")
         {
-            SqlConnection conn = DpaConnectionManager.GetConnection(DatabaseName);
+            SqlConnection conn = DorsanexConnectionManager.GetConnection(DatabaseName);
             SqlTransaction tran = conn.BeginTransaction();
             try
             {
@@ -39,20 +39,20 @@ namespace ZalnoNix
                 TransChkdMasterDAL.Delete(CurrentTransChkdMaster.GTransChkdMasterId, conn, tran, DatabaseName);
                 tran.Commit();
                 tran = null;
-                DpaConnectionManager.CloseConnection(conn, tran);
+                DorsanexConnectionManager.CloseConnection(conn, tran);
             }
             catch
             {
                 tran.Rollback();
                 tran = null;
-                DpaConnectionManager.CloseConnection(conn, tran);
+                DorsanexConnectionManager.CloseConnection(conn, tran);
                 throw;
             }
         }
 
         public TransChkdMasterModel Insert_Update(TransChkdMasterModel TransChkdMaster, PassChkdModel CurrentPassChkd, List<ChkdModel> LstChkd, List<ChkdModel> ListOldChkd, string DatabaseName = "")
         {
-            SqlConnection conn = DpaConnectionManager.GetConnection(DatabaseName);
+            SqlConnection conn = DorsanexConnectionManager.GetConnection(DatabaseName);
             SqlTransaction tran = conn.BeginTransaction();
             try
             {
@@ -272,14 +272,14 @@ namespace ZalnoNix
                 tran.Commit();
                 tran = null;
 
-                DpaConnectionManager.CloseConnection(conn, tran);
+                DorsanexConnectionManager.CloseConnection(conn, tran);
 
             }
             catch
             {
                 tran.Rollback();
                 tran = null;
-                DpaConnectionManager.CloseConnection(conn, tran);
+                DorsanexConnectionManager.CloseConnection(conn, tran);
                 throw;
             }
             return TransChkdMaster;
@@ -290,7 +290,7 @@ namespace ZalnoNix
 
         public TransChkdMasterModel InsertUpdate(TransChkdMasterModel TransChkdMaster, PassChkdModel PassChkd, List<ChkdModel> LstChkd, string DatabaseName = "")
         {
-            SqlConnection conn = DpaConnectionManager.GetConnection(DatabaseName);
+            SqlConnection conn = DorsanexConnectionManager.GetConnection(DatabaseName);
             SqlTransaction tran = conn.BeginTransaction();
             try
             {    
@@ -336,14 +336,14 @@ namespace ZalnoNix
                 tran.Commit();
                 tran = null;
 
-                DpaConnectionManager.CloseConnection(conn, tran);
+                DorsanexConnectionManager.CloseConnection(conn, tran);
 
             }
             catch
             {
                 tran.Rollback();
                 tran = null;
-                DpaConnectionManager.CloseConnection(conn, tran);
+                DorsanexConnectionManager.CloseConnection(conn, tran);
                 throw;
             }
             return TransChkdMaster;

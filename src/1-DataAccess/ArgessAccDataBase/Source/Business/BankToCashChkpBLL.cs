@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using ArgessAccModel;
-using ArgessAccData;
+using JalnovoAccModel;
+using JalnovoAccData;
 using System.Data.SqlClient;
 using DORSANEX.CommonLibrary;
 using System.ComponentModel;
