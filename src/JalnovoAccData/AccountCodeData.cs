@@ -18,7 +18,7 @@ namespace JalnovoAccData
             int TaraznameId, bool UseBabat, bool UseMaliat, SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
         {
             Guid GAccID = Guid.NewGuid();
-            DbHelper.Execute("INSERT INTO tblCoding (" + Columns + ") VALUES (" + Values + ")",
+            DbHelper.Execute("INSERT INTO tblCoding (" + Columns + ") SELECT " + Values,
                 new { GAccID, AccCode, AccName, Credit, TempKind, CredKind, AccKind, GParentID, AccLevel, Status, GCompanyID, TaraznameId, UseBabat, UseMaliat, Offline = true },
                 SqlCon, SqlTran, DatabaseName);
             return GAccID;
@@ -75,7 +75,7 @@ namespace JalnovoAccData
             {
                 var args = new { a.GAccID, a.AccCode, a.AccName, a.Credit, a.TempKind, a.CredKind, a.AccKind, a.GParentID, a.AccLevel, a.Status, a.GCompanyID, a.TaraznameId, a.UseBabat, a.UseMaliat, Offline = false };
                 if (DbHelper.Execute("UPDATE tblCoding SET " + SetColumns + ", GCompanyID = @GCompanyID, Offline = @Offline WHERE GAccID = @GAccID", args, SqlCon, SqlTran, DatabaseName) == 0)
-                    DbHelper.Execute("INSERT INTO tblCoding (" + Columns + ") VALUES (" + Values + ")", args, SqlCon, SqlTran, DatabaseName);
+                    DbHelper.Execute("INSERT INTO tblCoding (" + Columns + ") SELECT " + Values, args, SqlCon, SqlTran, DatabaseName);
             }
         }
 

@@ -15,7 +15,7 @@ namespace JalnovoAccData
         {
             Guid GSubDetailID = Guid.NewGuid();
             DbHelper.Execute("INSERT INTO tblSubDetailGroup (GSubDetailID, GDetailID, SubDetailCode, SubDetailName, Description, Status, CostKindID, GCostKindID, GCompanyID) " +
-                "VALUES (@GSubDetailID, @GDetailID, @SubDetailCode, @SubDetailName, @Description, @Status, @CostKindID, @GCostKindID, (SELECT g.GCompanyID FROM tblDetailGroup g WHERE g.GDetailID = @GDetailID))",
+                "SELECT @GSubDetailID, @GDetailID, @SubDetailCode, @SubDetailName, @Description, @Status, @CostKindID, @GCostKindID, (SELECT g.GCompanyID FROM tblDetailGroup g WHERE g.GDetailID = @GDetailID)",
                 new { GSubDetailID, GDetailID, SubDetailCode, SubDetailName, Description, Status, CostKindID, GCostKindID }, SqlCon, SqlTran, DatabaseName);
             return GSubDetailID;
         }

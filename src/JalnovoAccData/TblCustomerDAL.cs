@@ -57,7 +57,7 @@ namespace JalnovoAccData
 
         private static void Add(object m, SqlConnection SqlCon, SqlTransaction SqlTran, string DatabaseName)
         {
-            DbHelper.Execute("INSERT INTO tblCustomer (GCustomerID, CustomerID, " + Columns + ") VALUES (@GCustomerID, (SELECT COALESCE(MAX(CustomerID), 0) + 1 FROM tblCustomer), " + Values + ")",
+            DbHelper.Execute("INSERT INTO tblCustomer (GCustomerID, CustomerID, " + Columns + ") SELECT @GCustomerID, (SELECT COALESCE(MAX(CustomerID), 0) + 1 FROM tblCustomer), " + Values,
                 m, SqlCon, SqlTran, DatabaseName);
         }
 
