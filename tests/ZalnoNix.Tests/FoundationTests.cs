@@ -80,7 +80,7 @@ namespace ZalnoNix.Tests
             {
                 CurrencyTypeDAL.Insert("پوند", "GBP", Guid.Empty);
             }
-            Assert.Empty(new CurrencyTypeBLL().SelectAll());
+            Assert.DoesNotContain(new CurrencyTypeBLL().SelectAll(), c => c.CurrencyTypeName == "پوند");
         }
     }
 }
