@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using JalnovoAccModel;
+using System.Linq;
+using UserAccessModel;
 
 namespace JalnovoAccData
 {
@@ -82,6 +84,32 @@ namespace JalnovoAccData
         public static void DeleteNotOffline(SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
         {
             DbHelper.Execute("DELETE FROM tblCoding WHERE Offline = 0", null, SqlCon, SqlTran, DatabaseName);
+        }
+
+        public static void InsertToOtherDB(List<AccountCodeView> LstAccountCode, string DestinationSqlConnectionString, string DatabaseName = "")
+        {
+            DbHelper.CopyToOtherDB("tblCoding", "GAccID", "GAccID IN (" + DbHelper.InList(LstAccountCode.Select(m => m.GAccID)) + ")", DestinationSqlConnectionString, DatabaseName);
+        }
+
+        public static List<Coding2DetailGroupModel> SelectAllCoding2DetailGroup(SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
+        {
+            return DbHelper.Select<Coding2DetailGroupModel>("SELECT * FROM tblCoding2DetailGroup", null, SqlCon, SqlTran, DatabaseName);
+        }
+
+        public static void InsertToOtherDB_Coding2Detail(List<Coding2DetailGroupModel> LstCoding2DetailGroup, string DestinationSqlConnectionString, string DatabaseName = "")
+        {
+            DbHelper.CopyToOtherDB("tblCoding2DetailGroup", "GCoding2DetailGroupID", "GCoding2DetailGroupID IN (" + DbHelper.InList(LstCoding2DetailGroup.Select(m => m.GCoding2DetailGroupID)) + ")",
+                DestinationSqlConnectionString, DatabaseName);
+        }
+
+        public static void InsertToOtherDB_TUA_User(List<TUA_UserModel> LstTUA_User, string DestinationSqlConnectionString, string DatabaseName = "")
+        {
+            DbHelper.CopyToOtherDB("TUA_User", "GuCode", "GuCode IN (" + DbHelper.InList(LstTUA_User.Select(m => m.GuCode)) + ")", DestinationSqlConnectionString, DatabaseName);
+        }
+
+        public static void InsertToOtherDB_TUA_ChildUser(List<TUA_ChildUserModel> LstTUA_ChildUser, string DestinationSqlConnectionString, string DatabaseName = "")
+        {
+            DbHelper.CopyToOtherDB("TUA_ChildUser", "GChildUserID", "GChildUserID IN (" + DbHelper.InList(LstTUA_ChildUser.Select(m => m.GChildUserID)) + ")", DestinationSqlConnectionString, DatabaseName);
         }
     }
 }

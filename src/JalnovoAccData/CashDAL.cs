@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using JalnovoAccModel;
+using System.Linq;
 
 namespace JalnovoAccData
 {
@@ -69,6 +70,17 @@ namespace JalnovoAccData
         public static bool SelectByAccID(Guid GAccID, SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
         {
             return Convert.ToInt32(DbHelper.Scalar("SELECT COUNT(*) FROM tblCash WHERE GAccID = @GAccID OR GAccDarID = @GAccID OR GAccVakhId = @GAccID", new { GAccID }, SqlCon, SqlTran, DatabaseName)) > 0;
+        }
+
+        // the cash boxes of these received cheques
+        public static List<CashModel> SelectAllByChkds(string strLstId, SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
+        {
+            return DbHelper.Select<CashModel>("SELECT * FROM tblCash WHERE GCashID IN (SELECT GCashID FROM tblChkd WHERE GChkdID IN (" + strLstId + "))", null, SqlCon, SqlTran, DatabaseName);
+        }
+
+        public static void InsertInOtherDB(List<CashModel> LstCash, string DestinationSqlConnectionString, string DatabaseName = "")
+        {
+            DbHelper.CopyToOtherDB("tblCash", "GCashID", "GCashID IN (" + DbHelper.InList(LstCash.Where(m => m != null).Select(m => m.GCashID)) + ")", DestinationSqlConnectionString, DatabaseName);
         }
     }
 }

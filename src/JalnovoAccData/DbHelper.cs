@@ -5,6 +5,7 @@ using System.Data.SqlClient;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
+using System.Transactions;
 
 namespace JalnovoAccData
 {
@@ -82,9 +83,11 @@ namespace JalnovoAccData
 
         private static TResult Run<TResult>(string Sql, object Args, SqlConnection SqlCon, SqlTransaction SqlTran, string DatabaseName, Func<SqlCommand, TResult> action)
         {
-            bool ownConnection = SqlCon == null;
+            bool ownConnection = SqlCon == null, opened = !ownConnection && SqlCon.State == ConnectionState.Closed;
             if (ownConnection)
                 SqlCon = DorsanexConnectionManager.GetConnection(DatabaseName);
+            else if (opened)
+                SqlCon.Open();
             try
             {
                 using (SqlCommand cmd = new SqlCommand(Sql, SqlCon, SqlTran))
@@ -95,9 +98,47 @@ namespace JalnovoAccData
             }
             finally
             {
-                if (ownConnection)
+                if (ownConnection || opened)
                     DorsanexConnectionManager.CloseConnection(SqlCon);
             }
+        }
+
+        // "'id1', 'id2'" for an IN list; "NULL" for none.
+        public static string InList<T>(IEnumerable<T> Ids)
+        {
+            string list = string.Join(", ", Ids.Select(id => "'" + id + "'"));
+            return list == "" ? "NULL" : list;
+        }
+
+        // Copies the rows of Table that meet Where from this database into the one at DestinationSqlConnectionString, with their values
+        // unchanged except the columns given in Set ("Column = sql expression"); a row whose Key is already there is left out.
+        // Returns the keys of the rows it inserted.
+        public static List<string> CopyToOtherDB(string Table, string Key, string Where, string DestinationSqlConnectionString, string DatabaseName = "", params string[] Set)
+        {
+            DataTable rows;
+            using (new TransactionScope(TransactionScopeOption.Suppress))
+                rows = SelectDataSet("SELECT * FROM " + Table + " WHERE " + Where, null, null, null, DatabaseName).Tables[0];
+            List<string> inserted = new List<string>();
+            if (rows.Rows.Count == 0)
+                return inserted;
+            Dictionary<string, string> set = Set.ToDictionary(x => x.Split('=')[0].Trim(), x => x.Substring(x.IndexOf('=') + 1).Trim(), StringComparer.OrdinalIgnoreCase);
+            List<DataColumn> columns = rows.Columns.Cast<DataColumn>().ToList();
+            string sql = "INSERT INTO " + Table + " (" + string.Join(", ", columns.Select(c => c.ColumnName)) + ") SELECT " +
+                string.Join(", ", columns.Select(c => set.ContainsKey(c.ColumnName) ? set[c.ColumnName] : "@" + c.ColumnName)) +
+                (set.ContainsKey(Key) ? "" : " WHERE NOT EXISTS (SELECT 1 FROM " + Table + " WHERE " + Key + " = @" + Key + ")");
+            using (SqlConnection SqlCon = new SqlConnection(DestinationSqlConnectionString))
+            {
+                SqlCon.Open();
+                foreach (DataRow row in rows.Rows)
+                    using (SqlCommand cmd = new SqlCommand(sql, SqlCon))
+                    {
+                        foreach (DataColumn c in columns)
+                            cmd.Parameters.AddWithValue("@" + c.ColumnName, row[c]);
+                        if (cmd.ExecuteNonQuery() > 0)
+                            inserted.Add(row[Key].ToString());
+                    }
+            }
+            return inserted;
         }
 
         private static void AddParameters(SqlCommand cmd, object Args)

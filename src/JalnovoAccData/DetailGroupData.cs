@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using DORSANEX.CommonLibrary;
 using JalnovoAccModel;
+using System.Linq;
 
 namespace JalnovoAccData
 {
@@ -57,6 +58,11 @@ namespace JalnovoAccData
                     });
             }
             return errors;
+        }
+
+        public static void InsertToOtherDB(List<DetailGroupModel> LstDetailGroup, string DestinationSqlConnectionString, string DatabaseName = "")
+        {
+            DbHelper.CopyToOtherDB("tblDetailGroup", "GDetailID", "GDetailID IN (" + DbHelper.InList(LstDetailGroup.Select(m => m.GDetailID)) + ")", DestinationSqlConnectionString, DatabaseName);
         }
     }
 }

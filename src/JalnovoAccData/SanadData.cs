@@ -461,5 +461,25 @@ namespace JalnovoAccData
                 Sanad.lstSanadrad = SanadradData.SelectAll(Sanad.GSanadID, "SanadradId", SqlCon, SqlTran, DatabaseName);
             return Sanad;
         }
+
+        public static List<SanadModel> SelectAllByListID(string strLstID, SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
+        {
+            return DbHelper.Select<SanadModel>("SELECT * FROM tblSanad WHERE GSanadID IN (" + strLstID + ") ORDER BY SanadDate, SanadNo", null, SqlCon, SqlTran, DatabaseName);
+        }
+
+        // Copies the vouchers that the destination does not have yet, as plain vouchers (their documents are not there yet: UpdateOperKindInOtherDB
+        // links them when they are); returns the ids it copied as an IN list, or "" when there were none.
+        public static string InsertToOtherDB(List<SanadModel> LstSanad, string DestinationSqlConnectionString, string DatabaseName = "")
+        {
+            List<string> inserted = DbHelper.CopyToOtherDB("tblSanad", "GSanadID", "GSanadID IN (" + DbHelper.InList(LstSanad.Select(m => m.GSanadID)) + ")", DestinationSqlConnectionString, DatabaseName,
+                "OperKind = 0", "GOperID = NULL");
+            return inserted.Count == 0 ? "" : DbHelper.InList(inserted);
+        }
+
+        public static void UpdateOperKindInOtherDB(SanadModel Sanad, string DestinationSqlConnectionString)
+        {
+            DbHelper.Execute("UPDATE tblSanad SET OperKind = @OperKind, GOperID = @GOperID WHERE GSanadID = @GSanadID", new { Sanad.OperKind, Sanad.GOperID, Sanad.GSanadID },
+                new SqlConnection(DestinationSqlConnectionString), null, "");
+        }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using JalnovoAccModel;
+using System.Linq;
 
 namespace JalnovoAccData
 {
@@ -45,6 +46,18 @@ namespace JalnovoAccData
         {
             return DbHelper.Select<SanadradModel>(SelectSql + "WHERE r.GSanadID = @GSanadID AND (@AccKind = 0 OR r.AccKind = @AccKind) ORDER BY r.SanadradId",
                 new { GSanadID, AccKind }, SqlCon, SqlTran, DatabaseName);
+        }
+
+        public static List<SanadradModel> SelectAllByListID(string strLstID, SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
+        {
+            return DbHelper.Select<SanadradModel>("SELECT * FROM tblSanadrad WHERE GSanadID IN (" + strLstID + ") ORDER BY SanadradId", null, SqlCon, SqlTran, DatabaseName);
+        }
+
+        // The rows of these vouchers, numbered on in the destination.
+        public static void InsertToOtherDB(List<SanadradModel> LstSanadrad, string DestinationSqlConnectionString, string DatabaseName = "")
+        {
+            DbHelper.CopyToOtherDB("tblSanadrad", "SanadradId", "GSanadID IN (" + DbHelper.InList(LstSanadrad.Select(m => m.GSanadID).Distinct()) + ")", DestinationSqlConnectionString, DatabaseName,
+                "SanadradId = (SELECT COALESCE(MAX(SanadradId), 0) + 1 FROM tblSanadrad)");
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using JalnovoAccModel;
+using System.Linq;
 
 namespace JalnovoAccData
 {
@@ -102,6 +103,16 @@ namespace JalnovoAccData
         private static Guid ToGuid(object id)
         {
             return id == null ? Guid.Empty : (Guid)DbHelper.ConvertTo(id, typeof(Guid));
+        }
+
+        public static List<SubDetailGroupModel> SelectAll(Guid GuCode, SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
+        {
+            return DbHelper.Select<SubDetailGroupModel>("SELECT * FROM tblSubDetailGroup ORDER BY SubDetailCode", null, SqlCon, SqlTran, DatabaseName);
+        }
+
+        public static void InsertToOtherDB(List<SubDetailGroupModel> LstSubDetailGroup, string DestinationSqlConnectionString, string DatabaseName = "")
+        {
+            DbHelper.CopyToOtherDB("tblSubDetailGroup", "GSubDetailID", "GSubDetailID IN (" + DbHelper.InList(LstSubDetailGroup.Select(m => m.GSubDetailID)) + ")", DestinationSqlConnectionString, DatabaseName);
         }
     }
 }

@@ -47,5 +47,16 @@ namespace JalnovoAccData
         {
             return Convert.ToInt32(DbHelper.Scalar("SELECT COUNT(*) FROM tblTankhah WHERE GTankhahID = @GTankhahID", new { GTankhahID }, SqlCon, SqlTran, DatabaseName)) > 0;
         }
+
+        public static TanKhahModel Select(Guid GTankhahID, SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
+        {
+            return SelectNew(GTankhahID, SqlCon, SqlTran, DatabaseName);
+        }
+
+        public static void InsertInOtherDB(TanKhahModel TanKhah, string DestinationSqlConnectionString, string DatabaseName = "")
+        {
+            if (TanKhah != null)
+                DbHelper.CopyToOtherDB("tblTankhah", "GTankhahID", "GTankhahID = " + DbHelper.InList(new[] { TanKhah.GTankhahID }), DestinationSqlConnectionString, DatabaseName);
+        }
     }
 }

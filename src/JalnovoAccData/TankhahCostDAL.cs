@@ -57,5 +57,10 @@ namespace JalnovoAccData
         {
             return Convert.ToString(DbHelper.Scalar("SELECT COALESCE(MAX(CAST(TankhahCostNo AS INT)), 0) + 1 FROM tblTankhahCost", null, SqlCon, SqlTran, DatabaseName));
         }
+
+        public static void InsertInOtherDB(TankhahCostModel TankhahCost, string DestinationSqlConnectionString, string DatabaseName = "")
+        {
+            DbHelper.CopyToOtherDB("tblTankhahCost", "GTankhahCostID", "GTankhahCostID = " + DbHelper.InList(new[] { TankhahCost.GTankhahCostID }), DestinationSqlConnectionString, DatabaseName);
+        }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using JalnovoAccModel;
+using System.Linq;
 
 namespace JalnovoAccData
 {
@@ -26,6 +27,12 @@ namespace JalnovoAccData
         public static List<TankhahCostDetailModel> SelectByTankhahCostId(Guid GTankhahCostID, SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
         {
             return DbHelper.Select<TankhahCostDetailModel>("SELECT d.*, COALESCE(r.Price, 0) AS ReceiptStockPrice FROM tblTankhahCostDetail d LEFT JOIN tblReceiptStock r ON r.GReceiptStockID = d.GReceiptStockID WHERE d.GTankhahCostID = @GTankhahCostID ORDER BY d.CreatedDate", new { GTankhahCostID }, SqlCon, SqlTran, DatabaseName);
+        }
+
+        public static void InsertInOtherDB(List<TankhahCostDetailModel> LstTankhahCostDetail, string DestinationSqlConnectionString, string DatabaseName = "")
+        {
+            DbHelper.CopyToOtherDB("tblTankhahCostDetail", "TankhahCostDetailID", "TankhahCostDetailID IN (" + DbHelper.InList(LstTankhahCostDetail.Select(m => m.TankhahCostDetailID)) + ")",
+                DestinationSqlConnectionString, DatabaseName);
         }
     }
 }

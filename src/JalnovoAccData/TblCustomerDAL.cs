@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using JalnovoAccModel;
+using System.Linq;
 
 namespace JalnovoAccData
 {
@@ -99,6 +100,20 @@ namespace JalnovoAccData
             {
                 return true;
             }
+        }
+
+        // Status "3" and code 0 take every person.
+        public static List<TblCustomerModel> SelectAll(Guid GuCode, string Status, int CustTypeCode, int CustomerTaxType, SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
+        {
+            return DbHelper.Select<TblCustomerModel>("SELECT * FROM tblCustomer WHERE (@Status = '3' OR Status = @Status) AND (@CustTypeCode = 0 OR CustTypeCode = @CustTypeCode) " +
+                "AND (@CustomerTaxType = 0 OR CustomerTaxType = @CustomerTaxType) ORDER BY CustNo", new { Status, CustTypeCode, CustomerTaxType }, SqlCon, SqlTran, DatabaseName);
+        }
+
+        public static void InsertToOtherDB(List<TblCustomerModel> LstCustomer, string DestinationSqlConnectionString, string DatabaseName = "")
+        {
+            string Where = "GCustomerID IN (" + DbHelper.InList(LstCustomer.Select(m => m.GCustomerID)) + ")";
+            DbHelper.CopyToOtherDB("tblCustomer", "GCustomerID", Where, DestinationSqlConnectionString, DatabaseName);
+            DbHelper.CopyToOtherDB("tblCustomerToPerson", "GCustomerToPersonID", Where, DestinationSqlConnectionString, DatabaseName);
         }
     }
 }
