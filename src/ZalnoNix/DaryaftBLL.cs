@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel;
 using JalnovoAccModel;
-using DPA.CommonLibrary;
+using DORSANEX.CommonLibrary;
 using System.Data.SqlClient;
 using JalnovoAccData;
 using BuyAndSale.Data;
@@ -45,7 +45,7 @@ namespace ZalnoNix
 
         public void Delete(DaryaftModel Daryaft, List<SaleFactorGhestModel> LstSaleFactorGhestOld, List<CRMFactorGhestModel> LstCRMFactorGhestOld, Guid GuCode, string DatabaseName = "")
         {
-            SqlConnection Connection = DpaConnectionManager.GetConnection(DatabaseName); ;
+            SqlConnection Connection = DorsanexConnectionManager.GetConnection(DatabaseName); ;
             SqlTransaction Transaction = Connection.BeginTransaction();
 
             try
@@ -73,13 +73,13 @@ namespace ZalnoNix
 
                 Transaction.Commit();
                 Transaction = null;
-                DpaConnectionManager.CloseConnection(Connection, Transaction);
+                DorsanexConnectionManager.CloseConnection(Connection, Transaction);
             }
             catch
             {
                 Transaction.Rollback();
                 Transaction = null;
-                DpaConnectionManager.CloseConnection(Connection, Transaction);
+                DorsanexConnectionManager.CloseConnection(Connection, Transaction);
                 throw;
             }
         }
@@ -103,7 +103,7 @@ namespace ZalnoNix
         {
             #region Bargeh
             Guid GCode = new Guid();
-            SqlConnection Connection = DpaConnectionManager.GetConnection(DatabaseName);
+            SqlConnection Connection = DorsanexConnectionManager.GetConnection(DatabaseName);
             SqlTransaction Transaction = Connection.BeginTransaction();
             try
             {
@@ -308,7 +308,7 @@ namespace ZalnoNix
                 bool CheckTaminKhodeshFlag = false;
                 foreach (ChkdModel CM in DaryaftM.lstChkd_All)
                 {
-                    if (CM.DaryaftTypeCode == (int)DPA.CommonLibrary.FormConstant.DaryaftType.Tamin)
+                    if (CM.DaryaftTypeCode == (int)DORSANEX.CommonLibrary.FormConstant.DaryaftType.Tamin)
                     {
                         string sanadRadifDesc = "چک تضمین " + CM.CheckNo + " " + AtfNo + " دریافت " + DaryaftM.DaryaftNo + " بابت " + CM.CheckSubject + " " + CM.SubDetailName_Dar + ": " + DaryaftM.Description;
                         if (!DaryaftM.RegSanadDateNo)
@@ -581,13 +581,13 @@ namespace ZalnoNix
 
                 Transaction.Commit();
                 Transaction = null;
-                DpaConnectionManager.CloseConnection(Connection, Transaction);
+                DorsanexConnectionManager.CloseConnection(Connection, Transaction);
             }
             catch
             {
                 Transaction.Rollback();
                 Transaction = null;
-                DpaConnectionManager.CloseConnection(Connection, Transaction);
+                DorsanexConnectionManager.CloseConnection(Connection, Transaction);
                 throw;
             }
             return GCode;
@@ -598,7 +598,7 @@ namespace ZalnoNix
         {
             Guid GCode = new Guid();
 
-            SqlConnection Connection = DpaConnectionManager.GetConnection(DatabaseName);
+            SqlConnection Connection = DorsanexConnectionManager.GetConnection(DatabaseName);
             SqlTransaction Transaction = Connection.BeginTransaction();
             try
             {
@@ -758,20 +758,20 @@ namespace ZalnoNix
 
                 Transaction.Commit();
                 Transaction = null;
-                DpaConnectionManager.CloseConnection(Connection, Transaction);
+                DorsanexConnectionManager.CloseConnection(Connection, Transaction);
             }
             catch
             {
                 Transaction.Rollback();
                 Transaction = null;
-                DpaConnectionManager.CloseConnection(Connection, Transaction);
+                DorsanexConnectionManager.CloseConnection(Connection, Transaction);
                 throw;
             }
             return GCode;
         }
         public Guid InsertDaryaftFromTablet(DaryaftModel DaryaftM, string DatabaseName = "")
         {
-            SqlConnection Connection = DpaConnectionManager.GetConnection(DatabaseName);
+            SqlConnection Connection = DorsanexConnectionManager.GetConnection(DatabaseName);
             SqlTransaction Transaction = Connection.BeginTransaction();
             Guid GCode = new Guid();
             try
@@ -1019,13 +1019,13 @@ namespace ZalnoNix
                 GCode = DaryaftM.GDaryaftID;
                 Transaction.Commit();
                 Transaction = null;
-                DpaConnectionManager.CloseConnection(Connection, Transaction);
+                DorsanexConnectionManager.CloseConnection(Connection, Transaction);
             }
             catch
             {
                 Transaction.Rollback();
                 Transaction = null;
-                DpaConnectionManager.CloseConnection(Connection, Transaction);
+                DorsanexConnectionManager.CloseConnection(Connection, Transaction);
                 throw;
             }
             return GCode;
@@ -1040,7 +1040,7 @@ namespace ZalnoNix
         {
             bool result = true;
             DaryaftModel DaryaftMold = DaryaftDAL.Select(DaryaftM.GDaryaftID, null, null, "");
-            SqlConnection Connection = DpaConnectionManager.GetConnection(DatabaseName);
+            SqlConnection Connection = DorsanexConnectionManager.GetConnection(DatabaseName);
             SqlTransaction Transaction = Connection.BeginTransaction();
             try
             {
@@ -1392,14 +1392,14 @@ namespace ZalnoNix
 
                 Transaction.Commit();
                 Transaction = null;
-                DpaConnectionManager.CloseConnection(Connection, Transaction);
+                DorsanexConnectionManager.CloseConnection(Connection, Transaction);
             }
             catch
             {
                 Transaction.Rollback();
                 Transaction = null;
                 result = false;
-                DpaConnectionManager.CloseConnection(Connection, Transaction);
+                DorsanexConnectionManager.CloseConnection(Connection, Transaction);
                 throw;
             }
             return result;

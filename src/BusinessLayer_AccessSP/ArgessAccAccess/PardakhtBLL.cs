@@ -5,8 +5,8 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using System.Data.SqlClient;
-using ArgessAccData;
-using ArgessAccModel;
+using JalnovoAccData;
+using JalnovoAccModel;
 using BuyAndSale.Data;
 using BuyAndSale.Entity;
 using DORSANEX.CommonLibrary;
@@ -42,7 +42,7 @@ namespace ZalnoNix
                 pardakhtM.sanad = SanadData.SelectByOperID_OperKind(pardakhtM.GPardakhtID, pardakhtM.OperKind, null, null, DatabaseName);
             if (pardakhtM.sanad == null)
                 pardakhtM.sanad = new SanadModel();
-            pardakhtM.accountNo = ArgessAccData.AccountNoDAL.SelectByBankID(pardakhtM.GBankID, null, null, DatabaseName);
+            pardakhtM.accountNo = JalnovoAccData.AccountNoDAL.SelectByBankID(pardakhtM.GBankID, null, null, DatabaseName);
             pardakhtM.GSanadID = pardakhtM.sanad.GSanadID;
             pardakhtM.SanadNo = pardakhtM.sanad.SanadNo;
             pardakhtM.lstKasrDetail = KasrDetailDAL.SelectByParDarID(pardakhtM.GPardakhtID, pardakhtM.OperKind, null, null, DatabaseName);
@@ -101,7 +101,7 @@ namespace ZalnoNix
                 return null;
             pardakhtM.lstPardakhtDetail = PardakhtDetailDAL.SelectAll(pardakhtM.GPardakhtID, pardakhtM.FinancialYear, null, null, DatabaseName);
             pardakhtM.lstCheckDetail = CheckDetailDAL.SelectByPardakhtID(pardakhtM.GPardakhtID, pardakhtM.OperKind, null, null, DatabaseName);
-            pardakhtM.accountNo = ArgessAccData.AccountNoDAL.SelectByBankID(pardakhtM.GBankID, null, null, DatabaseName);
+            pardakhtM.accountNo = JalnovoAccData.AccountNoDAL.SelectByBankID(pardakhtM.GBankID, null, null, DatabaseName);
             return pardakhtM;
         }
         #endregion
@@ -452,7 +452,7 @@ namespace ZalnoNix
                     sanadradM.Description = sanadradDesc;
                     sanadradM.SerialId = pardakhtM_CheckDetail.SerialId;
                     SumSanadradPrice += (decimal)pardakhtM_CheckDetail.CheckPrice;
-                    AccountNoModel accountNoM = ArgessAccData.AccountNoDAL.Select(pardakhtM_CheckDetail.GAccountId, null, null, DatabaseName);
+                    AccountNoModel accountNoM = JalnovoAccData.AccountNoDAL.Select(pardakhtM_CheckDetail.GAccountId, null, null, DatabaseName);
                     sanadradM.GSubDetailID = accountNoM.GAccSubDetailID4;
                     sanadradM.GSubDetailID5 = accountNoM.GAccSubDetailID5;
                     sanadradM.GSubDetailID6 = accountNoM.GAccSubDetailID6;
@@ -499,7 +499,7 @@ namespace ZalnoNix
                                           pardakhtM_CheckDetail.CheckSubject + " سررسید " +
                                           pardakhtM_CheckDetail.CheckDate + " " + pardakhtM_CheckDetail.Par_SubDetailName;
 
-                    AccountNoModel accountNoM = ArgessAccData.AccountNoDAL.Select(pardakhtM_CheckDetail.GAccountId, null, null, DatabaseName);
+                    AccountNoModel accountNoM = JalnovoAccData.AccountNoDAL.Select(pardakhtM_CheckDetail.GAccountId, null, null, DatabaseName);
 
                     sanadradM = new SanadradModel();
                     sanadradM.GSanadID = sanadM.GSanadID;
@@ -527,7 +527,7 @@ namespace ZalnoNix
                                           pardakhtM_CheckDetail.CheckFor + " بابت " +
                                           pardakhtM_CheckDetail.CheckSubject + " " + pardakhtM_CheckDetail.Par_SubDetailName;
 
-                    AccountNoModel accountNoM = ArgessAccData.AccountNoDAL.Select(pardakhtM_CheckDetail.GAccountId, null, null, DatabaseName);
+                    AccountNoModel accountNoM = JalnovoAccData.AccountNoDAL.Select(pardakhtM_CheckDetail.GAccountId, null, null, DatabaseName);
                     sanadradM = new SanadradModel();
                     sanadradM.GSanadID = sanadM.GSanadID;
                     sanadradM.GAccID = GEntezamAccID;
@@ -1003,7 +1003,7 @@ namespace ZalnoNix
                         sanadradM.Description = sanadradDesc;
                         sanadradM.SerialId = PM_CheckDetail.SerialId;
                         SumSanadradPrice += (decimal)PM_CheckDetail.CheckPrice;
-                        AccountNoModel accountNoM = ArgessAccData.AccountNoDAL.Select(PM_CheckDetail.GAccountId, cn, tr, DatabaseName);
+                        AccountNoModel accountNoM = JalnovoAccData.AccountNoDAL.Select(PM_CheckDetail.GAccountId, cn, tr, DatabaseName);
                         sanadradM.GSubDetailID = accountNoM.GAccSubDetailID4;
                         sanadradM.GSubDetailID5 = accountNoM.GAccSubDetailID5;
                         sanadradM.GSubDetailID6 = accountNoM.GAccSubDetailID6;
@@ -1045,7 +1045,7 @@ namespace ZalnoNix
                             continue;
                         string sanadradDesc = "چک نقدی " + PM_CheckDetail.CheckSerial.ToString() + " در وجه " + PM_CheckDetail.CheckFor + " بابت " + PM_CheckDetail.CheckSubject + " سررسید " + PM_CheckDetail.CheckDate + subDetailDesc + ": " + PM.Description;
 
-                        AccountNoModel accountNoM = ArgessAccData.AccountNoDAL.Select(PM_CheckDetail.GAccountId, cn, tr, DatabaseName);
+                        AccountNoModel accountNoM = JalnovoAccData.AccountNoDAL.Select(PM_CheckDetail.GAccountId, cn, tr, DatabaseName);
 
                         sanadradM = new SanadradModel();
                         sanadradM.GSanadID = sanadM.GSanadID;
@@ -1281,7 +1281,7 @@ namespace ZalnoNix
                 pardakhtM.lstPardakhtDetail = PardakhtDetailDAL.SelectAll(pardakhtM.GPardakhtID, pardakhtM.FinancialYear, null, null, DatabaseName);
                 pardakhtM.lstChkd = ChkdDAL.SelectAll_Kharj(pardakhtM.OperKind, pardakhtM.GPardakhtID, null, null, DatabaseName);
                 pardakhtM.cash = CashDAL.Select(pardakhtM.GCashID, null, null, DatabaseName);
-                pardakhtM.accountNo = ArgessAccData.AccountNoDAL.SelectByBankID(pardakhtM.GBankID, null, null, DatabaseName);
+                pardakhtM.accountNo = JalnovoAccData.AccountNoDAL.SelectByBankID(pardakhtM.GBankID, null, null, DatabaseName);
                 pardakhtM.lstKasrDetail = KasrDetailDAL.SelectByParDarID(pardakhtM.GPardakhtID, (int)pardakhtM.OperKind, null, null, DatabaseName);
                 pardakhtM.lstCheckDetail = CheckDetailDAL.SelectByPardakhtID(pardakhtM.GPardakhtID, pardakhtM.OperKind, null, null, DatabaseName);
                 pardakhtM.sanad = SanadData.Select(pardakhtM.GSanadID, null, null, DatabaseName);
