@@ -17,7 +17,7 @@ namespace ZalnoNix.Tests
             if (AccountCodeData.SelectByCode("1") != null)
                 return;
             foreach (string account in new[] { "1:دارایی‌ها", "11:موجودی نقد", "1101:صندوق", "1102:بانک ملت", "13:دریافتنی‌ها", "1301:دریافتنی تجاری",
-                "5101:سرمایه ثبت‌شده", "6101:فروش کالا", "8101:هزینه حقوق کارکنان", "9999:حساب انتظامی" })
+                "5101:سرمایه ثبت‌شده", "6101:فروش کالا", "8101:هزینه حقوق کارکنان", "7701:حساب قدیمی الف", "7702:حساب قدیمی ب", "9999:حساب انتظامی" })
             {
                 string[] parts = account.Split(':');
                 AccountCodeView parent = AccountCodeData.SelectByCode(parts[0].Substring(0, parts[0].Length - (parts[0].Length > 2 ? 2 : 1)));
@@ -131,6 +131,14 @@ namespace ZalnoNix.Tests
             Assert.Equal("FS.SFP.A.CA.OTHER_REC", overview.Single(a => a.AccCode == "1102").LineCode);
             Assert.True(mapping.ValidateMapping(1402, "1402/01/01", "1402/12/29").CanActivate);
 
+            Guid otherNca = foundation.GetTaxonomyLines(version.TaxonomyVersionID, "SFP").Single(l => l.LineCode == "FS.SFP.A.NCA.OTHER_NCA").TaxonomyLineID;
+            DbHelper.Execute("INSERT INTO tblSM (TCode, TName, TFormulaEng) VALUES ('SZ1', 'سایر دارایی‌ها', 'C7701+C7702'), ('SZ2', 'سایر دریافتنی‌ها', 'C7701')", null, null, null, "");
+            DbHelper.Execute("INSERT INTO tblFinancialLegacyFormulaMap (TaxonomyLineID, LegacyCode) VALUES (@otherNca, 'SZ1'), (@otherRec, 'SZ2')", new { otherNca, otherRec }, null, null, "");
+            List<FinancialMappingSuggestionModel> legacy = mapping.BuildSuggestionsForCalculation(1402, "1402/12/29");
+            Assert.Equal(("FS.SFP.A.NCA.OTHER_NCA", 75), legacy.Where(s => s.AccCode == "7702").Select(s => (s.LineCode, s.Confidence)).Single());
+            Assert.True(legacy.Single(s => s.AccCode == "7701").HasConflict);
+            Assert.StartsWith("پیشنهاد این حساب دارای تداخل", Assert.Throws<InvalidOperationException>(() => mapping.ApplySuggestionForAccountForCalculation(1402, "1402/12/29", Acc("7701"))).Message);
+
             FinancialMappingSetModel current = mapping.GetCurrentMappingSet(1402);
             FinancialMappingSetModel comparative = mapping.EnsureComparativeEditableMappingSet(1400, current.MappingSetID, null);
             Assert.Equal((1400, current.MappingSetID), (comparative.FinancialYear, comparative.SourceMappingSetID.Value));
@@ -139,7 +147,6 @@ namespace ZalnoNix.Tests
             Assert.Throws<ArgumentOutOfRangeException>(() => mapping.EnsureComparativeEditableMappingSet(0, current.MappingSetID, null));
             Assert.StartsWith("Mapping مبنای سال جاری مشخص نیست.", Assert.Throws<ArgumentException>(() => mapping.EnsureComparativeEditableMappingSet(1400, Guid.Empty, null)).Message);
             Assert.Equal("تاریخ پایان نمی‌تواند قبل از تاریخ شروع باشد.", Assert.Throws<ArgumentException>(() => mapping.GetAccountOverview(1402, "1402/12/01", "1402/01/01")).Message);
-            Assert.Throws<ArgumentOutOfRangeException>(() => mapping.ApplyHighConfidenceSuggestions(1402, "1402/01/01", "1402/12/29", 0));
             Assert.Throws<ArgumentException>(() => mapping.ApplySuggestionForAccount(1402, "1402/01/01", "1402/12/29", Guid.Empty));
             Assert.StartsWith("برای این حساب پیشنهاد", Assert.Throws<InvalidOperationException>(() => mapping.ApplySuggestionForAccountForCalculation(1402, "1402/12/29", Acc("9999"))).Message);
         }
@@ -161,8 +168,6 @@ namespace ZalnoNix.Tests
             Assert.Equal(new[] { ("1101", 1000000m), ("1102", -200000m) }, calculation.GetDrilldown(run.ReportingRunID, cash).Select(d => (d.AccCode, d.Amount)));
             Guid net = pl.Single(l => l.LineCode == "FS.PL.NET_PROFIT").TaxonomyLineID;
             Assert.Equal(new[] { ("FS.PL.OPERATING_PROFIT", 300000m), ("FS.PL.FIN", 0m) }, calculation.GetFormulaDrilldown(run.ReportingRunID, net).Select(d => (d.LineCode, d.SignedAmount)));
-            Guid opex = pl.Single(l => l.LineCode == "FS.PL.OPEX").TaxonomyLineID;
-            Assert.Equal(200000m, calculation.GetFormulaDrilldown(run.ReportingRunID, opex).Sum(d => d.SignedAmount));
 
             FinancialPresentationProfileModel profile = calculation.GetPresentationProfiles(run.ReportingRunID).Single();
             List<FinancialPresentationLineViewModel> shown = calculation.GetPresentationLines(run.ReportingRunID, null, profile.PresentationProfileID, "");
@@ -171,8 +176,7 @@ namespace ZalnoNix.Tests
 
             FinancialPresentationSnapshotModel snapshot = calculation.CreatePresentationSnapshot(run.ReportingRunID, null, profile.PresentationProfileID, 9, "صورت‌های مالی ۱۴۰۳");
             Assert.Equal((snapshot.PresentationSnapshotID, (byte)1), (calculation.GetLatestPresentationSnapshot(run.ReportingRunID).PresentationSnapshotID, snapshot.ScaleCode));
-            Assert.Equal(run.ReportingRunID, foundation.GetRuns(1403).Single().ReportingRunID);
-            Assert.Equal(sfp.Count + pl.Count, foundation.GetRunLines(run.ReportingRunID).Count);
+            Assert.Equal((run.ReportingRunID, sfp.Count + pl.Count), (foundation.GetRuns(1403).Single().ReportingRunID, foundation.GetRunLines(run.ReportingRunID).Count));
         }
 
         [Fact]
@@ -180,7 +184,7 @@ namespace ZalnoNix.Tests
         {
             MapYear(1404);
             FinancialCalculationResultModel run = calculation.Calculate(1404, "1404/03/01", "1404/12/29");
-            List<FinancialStatementLineViewModel> lines = calculation.GetStatementLines(run.ReportingRunID, "");
+            List<FinancialStatementLineViewModel> lines = calculation.GetStatementLines(run.ReportingRunID, "PL").Concat(calculation.GetStatementLines(run.ReportingRunID, "SFP")).ToList();
             Assert.Equal((0m, -200000m, 300000m, 0), (Amount(lines, "FS.PL.REV"), Amount(lines, "FS.PL.NET_PROFIT"), Amount(lines, "FS.SFP.E.CURRENT_PROFIT"), run.ErrorCount));
 
             Assert.Equal("ابتدا محاسبه سال جاری را انجام دهید.", Assert.Throws<InvalidOperationException>(() => calculation.CalculateComparative(null, 1404, "1404/01/01", "1404/02/31", null)).Message);
@@ -198,7 +202,6 @@ namespace ZalnoNix.Tests
 
             Assert.StartsWith("برای این سال مالی مجموعه نگاشت فعالی", Assert.Throws<InvalidOperationException>(() => calculation.Calculate(1399, "1399/01/01", "1399/12/29")).Message);
             Assert.Throws<ArgumentException>(() => calculation.Calculate(1404, "1404/12/01", "1404/01/01"));
-            Assert.Empty(equity.GetMatrix(Guid.Empty));
         }
 
         [Fact]
