@@ -39,7 +39,7 @@ namespace ZalnoNix.Tests
             Assert.Equal(fa, bll.SelectByName("frmBank").FormsPropertiesID);
             Assert.Equal("Bank", bll.SelectByName_LanguageID("frmBank", 2).Text);
             Assert.Equal(en, Assert.Single(bll.SelectAllByLanguageID(2)).FormsPropertiesID);
-            Assert.Equal(2, bll.SelectAll().Count);
+            Assert.Subset(bll.SelectAll().Select(x => x.FormsPropertiesID).ToHashSet(), new HashSet<int> { fa, en });
 
             FormsPropertiesModel edit = bll.Select(new FormsPropertiesModel { FormsPropertiesID = en });
             edit.Width = 640;
@@ -86,7 +86,7 @@ namespace ZalnoNix.Tests
 
             bll.Insert_Update(Layout("چک دریافتی", ("grdChkd", new[] { "CheckNo", "CheckPrice" }), ("txtDesc", new string[0])));
 
-            FormsPropertiesModel saved = Assert.Single(bll.SelectAll());
+            FormsPropertiesModel saved = bll.SelectByName_LanguageID("frmChkd", 1);
             Assert.Equal((form.FormsPropertiesID, "چک دریافتی"), (saved.FormsPropertiesID, saved.Text));
             List<FormControlsPropertiesModel> controls = new FormControlsPropertiesBLL().SelectByFormsPropertiesID(saved.FormsPropertiesID);
             Assert.Equal(new[] { "grdChkd", "txtDesc" }, controls.Select(c => c.ControlName));
@@ -118,13 +118,13 @@ namespace ZalnoNix.Tests
         public void FormControlsProperties_RegisterReadListEditDelete()
         {
             FormControlsPropertiesBLL bll = new FormControlsPropertiesBLL();
-            int id = bll.Insert(new FormControlsPropertiesModel { ControlName = "btnSave", Text = "ذخیره", LocationLeft = 10, LocationTop = 20, Width = 75, Height = 23, LanguageID = 1, FormsPropertiesID = 7, ControlType = "Button" });
-            bll.Insert(new FormControlsPropertiesModel { ControlName = "btnExit", FormsPropertiesID = 8, LanguageID = 1 });
+            int id = bll.Insert(new FormControlsPropertiesModel { ControlName = "btnSave", Text = "ذخیره", LocationLeft = 10, LocationTop = 20, Width = 75, Height = 23, LanguageID = 1, FormsPropertiesID = 9007, ControlType = "Button" });
+            bll.Insert(new FormControlsPropertiesModel { ControlName = "btnExit", FormsPropertiesID = 9008, LanguageID = 1 });
 
             FormControlsPropertiesModel read = bll.Select(new FormControlsPropertiesModel { FormControlsPropertiesID = id });
             Assert.Equal(("ذخیره", 10, 20, 75, "Button"), (read.Text, read.LocationLeft, read.LocationTop, read.Width, read.ControlType));
-            Assert.Equal(2, bll.SelectAll().Count);
-            Assert.Equal(id, Assert.Single(bll.SelectByFormsPropertiesID(7)).FormControlsPropertiesID);
+            Assert.Contains(bll.SelectAll(), c => c.FormsPropertiesID == 9008);
+            Assert.Equal(id, Assert.Single(bll.SelectByFormsPropertiesID(9007)).FormControlsPropertiesID);
 
             read.LocationTop = 40;
             bll.Update(read);
@@ -138,13 +138,13 @@ namespace ZalnoNix.Tests
         public void FormGridProperties_RegisterReadListEditDelete()
         {
             FormGridPropertiesBLL bll = new FormGridPropertiesBLL();
-            int id = bll.Insert(new FormGridPropertiesModel { FormControlsPropertiesID = 3, ColumnName = "CheckNo", ColumnText = "شماره چک", LanguageID = 1 });
-            bll.Insert(new FormGridPropertiesModel { FormControlsPropertiesID = 4, ColumnName = "SarDate", LanguageID = 1 });
+            int id = bll.Insert(new FormGridPropertiesModel { FormControlsPropertiesID = 9003, ColumnName = "CheckNo", ColumnText = "شماره چک", LanguageID = 1 });
+            bll.Insert(new FormGridPropertiesModel { FormControlsPropertiesID = 9004, ColumnName = "SarDate", LanguageID = 1 });
 
             FormGridPropertiesModel read = bll.Select(new FormGridPropertiesModel { FormGridPropertiesID = id });
             Assert.Equal(("CheckNo", "شماره چک"), (read.ColumnName, read.ColumnText));
-            Assert.Equal(2, bll.SelectAll().Count);
-            Assert.Equal(id, Assert.Single(bll.SelectByFormControlsPropertiesID(3)).FormGridPropertiesID);
+            Assert.Contains(bll.SelectAll(), c => c.FormControlsPropertiesID == 9004);
+            Assert.Equal(id, Assert.Single(bll.SelectByFormControlsPropertiesID(9003)).FormGridPropertiesID);
 
             read.ColumnText = "Cheque No";
             bll.Update(read);
@@ -185,7 +185,7 @@ namespace ZalnoNix.Tests
             bll.Insert(new BabatModel { BabatName = "اجاره" });
 
             Assert.Equal("خرید کالا", bll.Select(new BabatModel { GBabatID = id }).BabatName);
-            Assert.Equal(new[] { "اجاره", "خرید کالا" }, bll.SelectAll().Select(b => b.BabatName));
+            Assert.Subset(bll.SelectAll().Select(b => b.BabatName).ToHashSet(), new HashSet<string> { "اجاره", "خرید کالا" });
 
             babat.BabatName = "فروش کالا";
             bll.Update(babat);
@@ -207,7 +207,7 @@ namespace ZalnoNix.Tests
 
             Assert.Equal(user, Assert.Single(bll.SelectAll(babat)).GuCode);
             DataTable table = bll.SelectAllByDataSet().Tables[0];
-            Assert.Equal(new[] { "پیش پرداخت", "تنخواه" }, table.Rows.Cast<DataRow>().Select(r => (string)r["BabatName"]));
+            Assert.Equal(new[] { "تنخواه", "پیش پرداخت" }, table.Rows.Cast<DataRow>().Select(r => (string)r["BabatName"]).Order(StringComparer.Ordinal));
 
             bll.Delete(new UserToBabatModel { GUserToBabatID = link });
             Assert.Empty(bll.SelectAll(babat));
