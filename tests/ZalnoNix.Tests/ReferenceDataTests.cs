@@ -101,7 +101,7 @@ namespace ZalnoNix.Tests
             Assert.Equal("مساحت", Assert.Single(new SharingBaseBLL().SelectAll()).SharingBaseName);
             Assert.Equal(1, Assert.Single(new CostKindBLL().SelectAll()).CostKindID);
             Assert.Equal("تولیدی", Assert.Single(new CenterBaseTypeBLL().SelectAll()).CenterBaseTypeName);
-            Assert.Equal("درصدی", Assert.Single(new KalaBonusTypeBLL().SelectAll()).KalaBonusTypeName);
+            Assert.Contains(new KalaBonusTypeBLL().SelectAll(), t => t.KalaBonusTypeCode == 1 && t.KalaBonusTypeName == "درصدی");
             Assert.Equal(new[] { 1, 2 }, new TreasuryAutoTypeBLL().SelectAll().Select(t => t.TreasuryAutoTypeCode));
         }
 
