@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using JalnovoAccModel;
+using System.Linq;
 
 namespace JalnovoAccData
 {
@@ -182,6 +183,16 @@ namespace JalnovoAccData
                 CheckDetail.GAccID = CheckDetail.AccountNo.GAccID;
             }
             return Lst;
+        }
+
+        public static List<CheckDetailModel> SelectAllByChkps(string strLstId, SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
+        {
+            return DbHelper.Select<CheckDetailModel>("SELECT * FROM tblCheckDetail WHERE GSerialId IN (" + strLstId + ") ORDER BY CheckSerial", null, SqlCon, SqlTran, DatabaseName);
+        }
+
+        public static void InsertInOtherDB(List<CheckDetailModel> LstCheckDetail, string DestinationSqlConnectionString, string DatabaseName = "")
+        {
+            DbHelper.CopyToOtherDB("tblCheckDetail", "GSerialId", "GSerialId IN (" + DbHelper.InList(LstCheckDetail.Select(m => m.GSerialId)) + ")", DestinationSqlConnectionString, DatabaseName);
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using JalnovoAccModel;
+using System.Linq;
 
 namespace JalnovoAccData
 {
@@ -164,6 +165,16 @@ namespace JalnovoAccData
                 Chkd.AccountNo = AccountNoDAL.Select(Chkd.GAccountId, SqlCon, SqlTran, DatabaseName) ?? new AccountNoModel();
             }
             return LstChkd;
+        }
+
+        public static List<ChkdModel> SelectAllByChkds(string strLstId, SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
+        {
+            return DbHelper.Select<ChkdModel>("SELECT * FROM tblChkd WHERE GChkdID IN (" + strLstId + ") ORDER BY ChkdID", null, SqlCon, SqlTran, DatabaseName);
+        }
+
+        public static void InsertInOtherDB(List<ChkdModel> LstChkd, string DestinationSqlConnectionString, string DatabaseName = "")
+        {
+            DbHelper.CopyToOtherDB("tblChkd", "GChkdID", "GChkdID IN (" + DbHelper.InList(LstChkd.Select(m => m.GChkdID)) + ")", DestinationSqlConnectionString, DatabaseName);
         }
     }
 }

@@ -48,5 +48,10 @@ namespace JalnovoAccData
         {
             return DbHelper.Select<ChkpEbtalModel>(SelectSql + "WHERE tblChkpEbtal.OperKind = @OperKind ORDER BY tblChkpEbtal.EbtalDate", new { OperKind }, SqlCon, SqlTran, DatabaseName);
         }
+
+        public static void InsertInOtherDB(ChkpEbtalModel ChkpEbtal, string DestinationSqlConnectionString, string DatabaseName = "")
+        {
+            DbHelper.CopyToOtherDB("tblChkpEbtal", "GEbtalID", "GEbtalID = " + DbHelper.InList(new[] { ChkpEbtal.GEbtalID }), DestinationSqlConnectionString, DatabaseName);
+        }
     }
 }

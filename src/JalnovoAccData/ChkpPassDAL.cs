@@ -42,5 +42,10 @@ namespace JalnovoAccData
         {
             return DbHelper.Select<ChkpPassModel>(SelectSql + "WHERE tblChkpPass.PassDate LIKE @Year ORDER BY tblChkpPass.PassDate", new { Year = FinancialYear + "/%" }, SqlCon, SqlTran, DatabaseName);
         }
+
+        public static void InsertInOtherDB(ChkpPassModel ChkpPass, string DestinationSqlConnectionString, string DatabaseName = "")
+        {
+            DbHelper.CopyToOtherDB("tblChkpPass", "GPassID", "GPassID = " + DbHelper.InList(new[] { ChkpPass.GPassID }), DestinationSqlConnectionString, DatabaseName);
+        }
     }
 }

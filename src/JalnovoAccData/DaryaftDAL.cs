@@ -89,5 +89,10 @@ namespace JalnovoAccData
             object Max = DbHelper.Scalar("SELECT MAX(CAST(DaryaftNo AS BIGINT)) FROM tblDaryaft WHERE FinancialYear = @year", new { year }, SqlCon, SqlTran, DatabaseName);
             return Max == null ? Math.Max(long.Parse(FirstNo), 1).ToString() : (Convert.ToInt64(Max) + 1).ToString();
         }
+
+        public static void InsertInOtherDB(DaryaftModel Daryaft, string DestinationSqlConnectionString, string DatabaseName = "")
+        {
+            DbHelper.CopyToOtherDB("tblDaryaft", "GDaryaftID", "GDaryaftID = " + DbHelper.InList(new[] { Daryaft.GDaryaftID }), DestinationSqlConnectionString, DatabaseName);
+        }
     }
 }

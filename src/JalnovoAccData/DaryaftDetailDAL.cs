@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using JalnovoAccModel;
+using System.Linq;
 
 namespace JalnovoAccData
 {
@@ -28,6 +29,12 @@ namespace JalnovoAccData
         {
             return DbHelper.Select<DaryaftDetailModel>("SELECT tblDaryaftDetail.*, s.SubDetailName AS TafzilName FROM tblDaryaftDetail LEFT JOIN tblSubDetailGroup s ON s.GSubDetailID = tblDaryaftDetail.GTafzilID " +
                 "WHERE tblDaryaftDetail.GDaryaftID = @GDaryaftID ORDER BY tblDaryaftDetail.Price DESC", new { GDaryaftID }, SqlCon, SqlTran, DatabaseName);
+        }
+
+        public static void InsertInOtherDB(List<DaryaftDetailModel> LstDaryaftDetail, string DestinationSqlConnectionString, string DatabaseName = "")
+        {
+            DbHelper.CopyToOtherDB("tblDaryaftDetail", "GDaryaftDetailID", "GDaryaftDetailID IN (" + DbHelper.InList(LstDaryaftDetail.Select(m => m.GDaryaftDetailID)) + ")",
+                DestinationSqlConnectionString, DatabaseName);
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using JalnovoAccModel;
+using System.Linq;
 
 namespace JalnovoAccData
 {
@@ -43,6 +44,18 @@ namespace JalnovoAccData
         public static bool SelectByAccountIdBool(Guid GAccountId, SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
         {
             return Convert.ToInt32(DbHelper.Scalar("SELECT COUNT(*) FROM tblDastehCheck WHERE GAccountId = @GAccountId", new { GAccountId }, SqlCon, SqlTran, DatabaseName)) > 0;
+        }
+
+        // the cheque books of these issued cheques
+        public static List<DastehCheckModel> SelectAllByChkps(string strLstId, SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
+        {
+            return DbHelper.Select<DastehCheckModel>("SELECT * FROM tblDastehCheck WHERE GCheckId IN (SELECT GCheckId FROM tblCheckDetail WHERE GSerialId IN (" + strLstId + "))",
+                null, SqlCon, SqlTran, DatabaseName);
+        }
+
+        public static void InsertInOtherDB(List<DastehCheckModel> LstDastehCheck, string DestinationSqlConnectionString, string DatabaseName = "")
+        {
+            DbHelper.CopyToOtherDB("tblDastehCheck", "GCheckId", "GCheckId IN (" + DbHelper.InList(LstDastehCheck.Select(m => m.GCheckId)) + ")", DestinationSqlConnectionString, DatabaseName);
         }
     }
 }

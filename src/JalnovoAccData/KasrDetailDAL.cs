@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using JalnovoAccModel;
+using System.Linq;
 
 namespace JalnovoAccData
 {
@@ -34,6 +35,11 @@ namespace JalnovoAccData
         public static void Update_PardakhtId(Guid GPardakhtID, Guid OldGPardakhtID, SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
         {
             DbHelper.Execute("UPDATE tblKasrDetail SET GPardakhtDaryaftID = @GPardakhtID WHERE GPardakhtDaryaftID = @OldGPardakhtID", new { GPardakhtID, OldGPardakhtID }, SqlCon, SqlTran, DatabaseName);
+        }
+
+        public static void InsertInOtherDB(List<KasrDetailModel> LstKasrDetail, string DestinationSqlConnectionString, string DatabaseName = "")
+        {
+            DbHelper.CopyToOtherDB("tblKasrDetail", "GKasrDetailID", "GKasrDetailID IN (" + DbHelper.InList(LstKasrDetail.Select(m => m.GKasrDetailID)) + ")", DestinationSqlConnectionString, DatabaseName);
         }
     }
 }

@@ -98,5 +98,10 @@ namespace JalnovoAccData
             object Max = DbHelper.Scalar("SELECT MAX(CAST(PardakhtNo AS BIGINT)) FROM tblPardakht WHERE FinancialYear = @year", new { year }, SqlCon, SqlTran, DatabaseName);
             return Max == null ? Math.Max(long.Parse(FirstNo), 1).ToString() : (Convert.ToInt64(Max) + 1).ToString();
         }
+
+        public static void InsertInOtherDB(PardakhtModel Pardakht, string DestinationSqlConnectionString, string DatabaseName = "")
+        {
+            DbHelper.CopyToOtherDB("tblPardakht", "GPardakhtID", "GPardakhtID = " + DbHelper.InList(new[] { Pardakht.GPardakhtID }), DestinationSqlConnectionString, DatabaseName);
+        }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using JalnovoAccModel;
+using System.Linq;
 
 namespace JalnovoAccData
 {
@@ -40,6 +41,12 @@ namespace JalnovoAccData
         {
             List<PardakhtDetailModel> Lst = SelectAll(GPardakhtID, 0, SqlCon, SqlTran, DatabaseName);
             return Lst.Count == 0 ? null : Lst[0];
+        }
+
+        public static void InsertInOtherDB(List<PardakhtDetailModel> LstPardakhtDetail, string DestinationSqlConnectionString, string DatabaseName = "")
+        {
+            DbHelper.CopyToOtherDB("tblPardakhtDetail", "GPardakhtDetailID", "GPardakhtDetailID IN (" + DbHelper.InList(LstPardakhtDetail.Select(m => m.GPardakhtDetailID)) + ")",
+                DestinationSqlConnectionString, DatabaseName);
         }
     }
 }

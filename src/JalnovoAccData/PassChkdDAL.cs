@@ -26,5 +26,16 @@ namespace JalnovoAccData
         {
             DbHelper.Execute("DELETE FROM tblPassChkd WHERE GTransChkdMasterID = @GTransChkdMasterID", new { GTransChkdMasterID }, SqlCon, SqlTran, DatabaseName);
         }
+
+        public static PassChkdModel SelectByTransChkdMasterId(Guid GTransChkdMasterID, SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
+        {
+            return DbHelper.SelectOne<PassChkdModel>("SELECT * FROM tblPassChkd WHERE GTransChkdMasterID = @GTransChkdMasterID", new { GTransChkdMasterID }, SqlCon, SqlTran, DatabaseName);
+        }
+
+        public static void InsertInOtherDB(PassChkdModel PassChkd, string DestinationSqlConnectionString, string DatabaseName = "")
+        {
+            if (PassChkd != null)
+                DbHelper.CopyToOtherDB("tblPassChkd", "GPassChkdID", "GPassChkdID = " + DbHelper.InList(new[] { PassChkd.GPassChkdID }), DestinationSqlConnectionString, DatabaseName);
+        }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using JalnovoAccModel;
+using System.Linq;
 
 namespace JalnovoAccData
 {
@@ -71,6 +72,13 @@ namespace JalnovoAccData
             DbHelper.Execute("INSERT INTO tblTransChkd (GTransChkdID, GTransChkdMasterId, GChkdID, RowId, TransDate, OperKind, Description, GBankId, GCashId, GSrcCashId, TransNo, FinancialYear, CheckStatus, " +
                 "GCompanyID, GSubDetailId_Par, GOperId) VALUES (@GTransChkdID, @GTransChkdMasterId, @GChkdID, @RowId, @TransDate, @OperKind, @Description, @GBankId, @GCashId, @GSrcCashId, @TransNo, " +
                 "@FinancialYear, @CheckStatus, @GCompanyID, @GSubDetailId_Par, @GOperId)", TransChkd, SqlCon, SqlTran, DatabaseName);
+        }
+
+        // the rows of these cheques in this operation
+        public static void InsertInOtherDB(List<ChkdModel> LstChkd, TransChkdMasterModel TransChkdMaster, string DestinationSqlConnectionString, string DatabaseName = "")
+        {
+            DbHelper.CopyToOtherDB("tblTransChkd", "GTransChkdID", "GTransChkdMasterId = " + DbHelper.InList(new[] { TransChkdMaster.GTransChkdMasterId }) +
+                " AND GChkdID IN (" + DbHelper.InList(LstChkd.Select(m => m.GChkdID)) + ")", DestinationSqlConnectionString, DatabaseName);
         }
     }
 }

@@ -79,5 +79,10 @@ namespace JalnovoAccData
                 new { OperKind, FinancialYear }, SqlCon, SqlTran, DatabaseName);
             return (Convert.ToInt64(max ?? 0) + 1).ToString();
         }
+
+        public static void InsertInOtherDB(TransChkdMasterModel TransChkdMaster, string DestinationSqlConnectionString, string DatabaseName = "")
+        {
+            DbHelper.CopyToOtherDB("tblTransChkdMaster", "GTransChkdMasterId", "GTransChkdMasterId = " + DbHelper.InList(new[] { TransChkdMaster.GTransChkdMasterId }), DestinationSqlConnectionString, DatabaseName);
+        }
     }
 }

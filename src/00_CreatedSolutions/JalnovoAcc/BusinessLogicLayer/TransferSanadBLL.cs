@@ -8,7 +8,7 @@ using System.Transactions;
 using System.ComponentModel;
 using System.Data;
 using System.Data.SqlClient;
-using DPA.CommonLibrary;
+using DORSANEX.CommonLibrary;
 using UserAccessDAL;
 using UserAccessModel;
 
