@@ -17,7 +17,7 @@ namespace ZalnoNix.Tests
 
         private static AccountNoModel NewAccount()
         {
-            AccountNoModel a = new AccountNoModel { GAccountID = Guid.NewGuid(), GBankID = Guid.NewGuid(), GBankSubDetailID4 = Guid.NewGuid() };
+            AccountNoModel a = new AccountNoModel { GAccountId = Guid.NewGuid(), GBankID = Guid.NewGuid(), GBankSubDetailID4 = Guid.NewGuid() };
             Sql("INSERT INTO tblAccountNo (GAccountID, AccountNo, AccountName, GBankID, GBankSubDetailID4, YearMonth, Ask56) VALUES (@GAccountID, '0101', 'جاری ملی', @GBankID, @GBankSubDetailID4, 0, 0)", a);
             return a;
         }
@@ -193,7 +193,7 @@ namespace ZalnoNix.Tests
             Guid fee = Guid.NewGuid(), interest = Guid.NewGuid();
             BankTransModel trans = new BankTransModel
             {
-                GAccountID = acc.GAccountID, BankTransNo = bll.GetBankTransAtfNo(), BankTransDate = "1403/03/01", FinancialYear = 1403, BankTransCreatedBy = User,
+                GAccountID = acc.GAccountId, BankTransNo = bll.GetBankTransAtfNo(), BankTransDate = "1403/03/01", FinancialYear = 1403, BankTransCreatedBy = User,
                 LstBankTransDetail =
                 {
                     new BankTransDetailModel { BankTransDate = "1403/03/01", GAccID = fee, Credit = 50, Description = "کارمزد" },
@@ -224,7 +224,7 @@ namespace ZalnoNix.Tests
         private static Guid NewKartkhan(AccountNoModel acc)
         {
             Guid id = Guid.NewGuid();
-            Sql("INSERT INTO tblKartkhan (GKartkhanID, KartkhanName, TerminalNo, GAccountID) VALUES (@id, 'پوز فروشگاه', '7788', @GAccountID)", new { id, acc.GAccountID });
+            Sql("INSERT INTO tblKartkhan (GKartkhanID, KartkhanName, TerminalNo, GAccountID) VALUES (@id, 'پوز فروشگاه', '7788', @GAccountID)", new { id, acc.GAccountId });
             return id;
         }
 
@@ -270,7 +270,7 @@ namespace ZalnoNix.Tests
             {
                 TreasuryAutoDate = "1403/05/01", TreasuryAutoDesc = "انتقال وجه", FinancialYear = 1403, GCreatedBy = User,
                 LstTreasuryAutoIncome = { new TreasuryAutoIncomeModel { TreasuryAutoTypeCode = 1, TreasuryAutoTypeID = cash.GCashID, TreasuryAutoIncomePrice = 900 } },
-                LstTreasuryAutoOutgo = { new TreasuryAutoOutgoModel { TreasuryAutoTypeCode = 2, TreasuryAutoTypeID = acc.GAccountID, TreasuryAutoOutgoPrice = 900 } }
+                LstTreasuryAutoOutgo = { new TreasuryAutoOutgoModel { TreasuryAutoTypeCode = 2, TreasuryAutoTypeID = acc.GAccountId, TreasuryAutoOutgoPrice = 900 } }
             };
             Guid id = bll.Insert(doc);
 
