@@ -224,7 +224,7 @@ namespace ZalnoNix.Tests
         private static Guid NewKartkhan(AccountNoModel acc)
         {
             Guid id = Guid.NewGuid();
-            Sql("INSERT INTO tblKartkhan (GKartkhanID, KartkhanName, TerminalNo, GAccountID) VALUES (@id, 'پوز فروشگاه', '7788', @GAccountID)", new { id, acc.GAccountId });
+            Sql("INSERT INTO tblKartkhan (GKartkhanID, KartkhanName, TerminalNo, GAccountID) VALUES (@id, 'پوز فروشگاه', '7788', @GAccountID)", new { id, GAccountID = acc.GAccountId });
             return id;
         }
 
