@@ -30,16 +30,16 @@ namespace JalnovoAccData
                 GSubDetailId5_Dar, GSubDetailId6_Dar, IsRegSayad, SayadDate, SayadPeygiriNo, SayadDesc
             };
             string Set = "CheckNo = @CheckNo, SarDate = @SarDate, CheckPrice = @CheckPrice, CheckFor = @CheckFor, CheckSubject = @CheckSubject, DaryaftDate = @DaryaftDate, GOperID = @GOperID, OperKind = @OperKind, " +
-                "CheckStatus = @CheckStatus, HesabNo = @HesabNo, BranchName = @BranchName, GCashID = @GCashID, GParID = @GParID, GDarJarID = @GDarJarID, BackNumber = @BackNumber, DarJarDate = @DarJarDate, " +
-                "GAccountId = @GAccountId, VosolDate = @VosolDate, GSubDetailId_Dar = @GSubDetailId_Dar, GSubDetailId_Par = @GSubDetailId_Par, OwnerNationalId = @OwnerNationalId, OwnerChkdType = @OwnerChkdType, " +
+                "CheckStatus = COALESCE(@CheckStatus, ''), HesabNo = @HesabNo, BranchName = @BranchName, GCashID = @GCashID, GParID = @GParID, GDarJarID = @GDarJarID, BackNumber = @BackNumber, DarJarDate = COALESCE(@DarJarDate, ''), " +
+                "GAccountId = @GAccountId, VosolDate = COALESCE(@VosolDate, ''), GSubDetailId_Dar = @GSubDetailId_Dar, GSubDetailId_Par = @GSubDetailId_Par, OwnerNationalId = @OwnerNationalId, OwnerChkdType = @OwnerChkdType, " +
                 "ChkdBabat = @ChkdBabat, OwnerMantaghe = @OwnerMantaghe, GCompanyID = @GCompanyID, DaryaftTypeCode = @DaryaftTypeCode, GSubDetailId5_Dar = @GSubDetailId5_Dar, GSubDetailId6_Dar = @GSubDetailId6_Dar, " +
                 "IsRegSayad = @IsRegSayad, SayadDate = @SayadDate, SayadPeygiriNo = @SayadPeygiriNo, SayadDesc = @SayadDesc";
             if (DbHelper.Execute("UPDATE tblChkd SET " + Set + " WHERE GChkdID = @GChkdID", args, SqlCon, SqlTran, DatabaseName) == 0)
                 DbHelper.Execute("INSERT INTO tblChkd (GChkdID, ChkdID, CheckNo, SarDate, OrginalSarDate, CheckPrice, CheckFor, CheckSubject, DaryaftDate, GOperID, OperKind, CheckStatus, HesabNo, BranchName, GCashID, GParID, " +
                     "GDarJarID, BackNumber, DarJarDate, GAccountId, VosolDate, GSubDetailId_Dar, GSubDetailId_Par, OwnerNationalId, OwnerChkdType, ChkdBabat, OwnerMantaghe, GCompanyID, DaryaftTypeCode, " +
                     "GSubDetailId5_Dar, GSubDetailId6_Dar, IsRegSayad, SayadDate, SayadPeygiriNo, SayadDesc) " +
-                    "SELECT @GChkdID, COALESCE(MAX(ChkdID), 0) + 1, @CheckNo, @SarDate, @SarDate, @CheckPrice, @CheckFor, @CheckSubject, @DaryaftDate, @GOperID, @OperKind, @CheckStatus, @HesabNo, @BranchName, @GCashID, @GParID, " +
-                    "@GDarJarID, @BackNumber, @DarJarDate, @GAccountId, @VosolDate, @GSubDetailId_Dar, @GSubDetailId_Par, @OwnerNationalId, @OwnerChkdType, @ChkdBabat, @OwnerMantaghe, @GCompanyID, @DaryaftTypeCode, " +
+                    "SELECT @GChkdID, COALESCE(MAX(ChkdID), 0) + 1, @CheckNo, @SarDate, @SarDate, @CheckPrice, @CheckFor, @CheckSubject, @DaryaftDate, @GOperID, @OperKind, COALESCE(@CheckStatus, ''), @HesabNo, @BranchName, @GCashID, @GParID, " +
+                    "@GDarJarID, @BackNumber, COALESCE(@DarJarDate, ''), @GAccountId, COALESCE(@VosolDate, ''), @GSubDetailId_Dar, @GSubDetailId_Par, @OwnerNationalId, @OwnerChkdType, @ChkdBabat, @OwnerMantaghe, @GCompanyID, @DaryaftTypeCode, " +
                     "@GSubDetailId5_Dar, @GSubDetailId6_Dar, @IsRegSayad, @SayadDate, @SayadPeygiriNo, @SayadDesc FROM tblChkd", args, SqlCon, SqlTran, DatabaseName);
             return args.GChkdID;
         }
@@ -50,8 +50,8 @@ namespace JalnovoAccData
             SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
         {
             DbHelper.Execute("UPDATE tblChkd SET CheckNo = @CheckNo, SarDate = @SarDate, CheckPrice = @CheckPrice, CheckFor = @CheckFor, CheckSubject = @CheckSubject, DaryaftDate = @DaryaftDate, GOperID = @GOperID, " +
-                "OperKind = @OperKind, CheckStatus = @CheckStatus, HesabNo = @HesabNo, BranchName = @BranchName, GCashID = @GCashID, GParID = @GParID, GDarJarID = @GDarJarID, BackNumber = @BackNumber, " +
-                "DarJarDate = @DarJarDate, GAccountId = @GAccountId, VosolDate = @VosolDate, GSubDetailId_Dar = @GSubDetailId_Dar, OwnerNationalId = @OwnerNationalId, OwnerChkdType = @OwnerChkdType, " +
+                "OperKind = @OperKind, CheckStatus = COALESCE(@CheckStatus, ''), HesabNo = @HesabNo, BranchName = @BranchName, GCashID = @GCashID, GParID = @GParID, GDarJarID = @GDarJarID, BackNumber = @BackNumber, " +
+                "DarJarDate = COALESCE(@DarJarDate, ''), GAccountId = @GAccountId, VosolDate = COALESCE(@VosolDate, ''), GSubDetailId_Dar = @GSubDetailId_Dar, OwnerNationalId = @OwnerNationalId, OwnerChkdType = @OwnerChkdType, " +
                 "ChkdBabat = @ChkdBabat, OwnerMantaghe = @OwnerMantaghe, GSubDetailId_Par = @GSubDetailId_Par, DaryaftTypeCode = @DaryaftTypeCode, GSubDetailId5_Dar = @GSubDetailId5_Dar, " +
                 "GSubDetailId6_Dar = @GSubDetailId6_Dar WHERE GChkdID = @GChkdID",
                 new
@@ -128,14 +128,14 @@ namespace JalnovoAccData
 
         public static void ReturnToBaseStatus(ChkdModel Chkd, SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
         {
-            DbHelper.Execute("UPDATE tblChkd SET CheckStatus = @CheckStatus, GParID = NULL WHERE GChkdID = @GChkdID", new { Chkd.GChkdID, Chkd.CheckStatus }, SqlCon, SqlTran, DatabaseName);
+            DbHelper.Execute("UPDATE tblChkd SET CheckStatus = COALESCE(@CheckStatus, ''), GParID = NULL WHERE GChkdID = @GChkdID", new { Chkd.GChkdID, Chkd.CheckStatus }, SqlCon, SqlTran, DatabaseName);
         }
 
         public static void UpdateStatus(List<ChkdModel> LstChkd, SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
         {
             foreach (ChkdModel Chkd in LstChkd)
-                DbHelper.Execute("UPDATE tblChkd SET CheckStatus = @CheckStatus, GAccountId = @GAccountId, VakhastFromBankDate = @VakhastFromBankDate, VakhastFromCustomerDate = @VakhastFromCustomerDate, " +
-                    "NaghdDate = @NaghdDate, ReturnToCustomerDate = @ReturnToCustomerDate, DarJarDate = @DarJarDate, VosolDate = @VosolDate WHERE GChkdID = @GChkdID",
+                DbHelper.Execute("UPDATE tblChkd SET CheckStatus = COALESCE(@CheckStatus, ''), GAccountId = @GAccountId, VakhastFromBankDate = COALESCE(@VakhastFromBankDate, ''), VakhastFromCustomerDate = COALESCE(@VakhastFromCustomerDate, ''), " +
+                    "NaghdDate = COALESCE(@NaghdDate, ''), ReturnToCustomerDate = COALESCE(@ReturnToCustomerDate, ''), DarJarDate = COALESCE(@DarJarDate, ''), VosolDate = COALESCE(@VosolDate, '') WHERE GChkdID = @GChkdID",
                     new
                     {
                         Chkd.GChkdID, Chkd.CheckStatus, GAccountId = Chkd.AccountNo != null ? Chkd.AccountNo.GAccountId : Chkd.GAccountId, Chkd.VakhastFromBankDate, Chkd.VakhastFromCustomerDate,
@@ -152,7 +152,7 @@ namespace JalnovoAccData
         public static void UpdateCashDate(List<ChkdModel> LstChkd, SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
         {
             foreach (ChkdModel Chkd in LstChkd)
-                DbHelper.Execute("UPDATE tblChkd SET GCashID = @GCashID, CashDate = @CashDate, LockDate = @LockDate WHERE GChkdID = @GChkdID", Chkd, SqlCon, SqlTran, DatabaseName);
+                DbHelper.Execute("UPDATE tblChkd SET GCashID = @GCashID, CashDate = COALESCE(@CashDate, ''), LockDate = COALESCE(@LockDate, '') WHERE GChkdID = @GChkdID", Chkd, SqlCon, SqlTran, DatabaseName);
         }
 
         // Each cheque with its cash box and its bank account.

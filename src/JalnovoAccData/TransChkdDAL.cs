@@ -8,7 +8,8 @@ namespace JalnovoAccData
     // One row per cheque and operation; RowId numbers a cheque's rows in order, and CheckStatus is the status the cheque moved to.
     public static class TransChkdDAL
     {
-        // Adds the row and puts the cheque in its new status with its in-process and collection dates.
+        // Adds the row as the cheque's next one (its number is counted here, in the transaction, whatever RowId the caller holds)
+        // and puts the cheque in its new status with its in-process and collection dates.
         public static Guid Insert(Guid GChkdID, string TransDate, byte OperKind, string Description, Guid GBankId, Guid GCashId, Guid GSrcCashId, string TransNo, int FinancialYear, string CheckStatus,
             Guid GTransChkdMasterId, ChkdModel Chkd, Guid GCompanyID, Guid GSubDetailId_Par, int RowId, Guid GOperId, SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
         {
@@ -16,10 +17,10 @@ namespace JalnovoAccData
             {
                 GChkdID = GChkdID, TransDate = TransDate, OperKind = OperKind, Description = Description, GBankId = GBankId, GCashId = GCashId, GSrcCashId = GSrcCashId, TransNo = TransNo,
                 FinancialYear = FinancialYear, CheckStatus = string.IsNullOrEmpty(Chkd.CheckStatus) ? CheckStatus : Chkd.CheckStatus, GTransChkdMasterId = GTransChkdMasterId, GCompanyID = GCompanyID,
-                GSubDetailId_Par = GSubDetailId_Par, RowId = RowId, GOperId = GOperId
+                GSubDetailId_Par = GSubDetailId_Par, RowId = NextRowId(GChkdID, SqlCon, SqlTran, DatabaseName), GOperId = GOperId
             };
             Add(TransChkd, SqlCon, SqlTran, DatabaseName);
-            DbHelper.Execute("UPDATE tblChkd SET CheckStatus = @CheckStatus, DarJarDate = @DarJarDate, VosolDate = @VosolDate WHERE GChkdID = @GChkdID",
+            DbHelper.Execute("UPDATE tblChkd SET CheckStatus = COALESCE(@CheckStatus, ''), DarJarDate = COALESCE(@DarJarDate, ''), VosolDate = COALESCE(@VosolDate, '') WHERE GChkdID = @GChkdID",
                 new { GChkdID, TransChkd.CheckStatus, Chkd.DarJarDate, Chkd.VosolDate }, SqlCon, SqlTran, DatabaseName);
             return TransChkd.GTransChkdID;
         }
@@ -33,7 +34,7 @@ namespace JalnovoAccData
                 GChkdID = GChkdID, TransDate = TransDate, OperKind = OperKind, Description = Description, GBankId = GBankId, GCashId = GCashId, GSrcCashId = GSrcCashId, TransNo = TransNo,
                 FinancialYear = FinancialYear, CheckStatus = string.IsNullOrEmpty(Chkd.CheckStatus) ? CheckStatus : Chkd.CheckStatus, GTransChkdMasterId = GTransChkdMasterId,
                 GCompanyID = Chkd.GCompanyID, GSubDetailId_Par = GSubDetailId_Par,
-                RowId = Convert.ToInt32(DbHelper.Scalar("SELECT COALESCE(MAX(RowId), 0) + 1 FROM tblTransChkd WHERE GChkdID = @GChkdID", new { GChkdID }, SqlCon, SqlTran, DatabaseName))
+                RowId = NextRowId(GChkdID, SqlCon, SqlTran, DatabaseName)
             };
             Add(TransChkd, SqlCon, SqlTran, DatabaseName);
             return TransChkd.GTransChkdID;
@@ -43,7 +44,7 @@ namespace JalnovoAccData
         {
             if (TransChkd.GTransChkdID != Guid.Empty && DbHelper.Execute("UPDATE tblTransChkd SET GTransChkdMasterId = @GTransChkdMasterId, GChkdID = @GChkdID, RowId = @RowId, TransDate = @TransDate, " +
                 "OperKind = @OperKind, Description = @Description, GBankId = @GBankId, GCashId = @GCashId, GSrcCashId = @GSrcCashId, TransNo = @TransNo, FinancialYear = @FinancialYear, " +
-                "CheckStatus = @CheckStatus, GCompanyID = @GCompanyID, GSubDetailId_Par = @GSubDetailId_Par, GOperId = @GOperId WHERE GTransChkdID = @GTransChkdID", TransChkd, SqlCon, SqlTran, DatabaseName) > 0)
+                "CheckStatus = COALESCE(@CheckStatus, ''), GCompanyID = @GCompanyID, GSubDetailId_Par = @GSubDetailId_Par, GOperId = @GOperId WHERE GTransChkdID = @GTransChkdID", TransChkd, SqlCon, SqlTran, DatabaseName) > 0)
                 return true;
             Add(TransChkd, SqlCon, SqlTran, DatabaseName);
             return true;
@@ -64,13 +65,18 @@ namespace JalnovoAccData
             DbHelper.Execute("DELETE FROM tblTransChkd WHERE GTransChkdMasterId = @GTransChkdMasterId", new { GTransChkdMasterId }, SqlCon, SqlTran, DatabaseName);
         }
 
+        private static int NextRowId(Guid GChkdID, SqlConnection SqlCon, SqlTransaction SqlTran, string DatabaseName)
+        {
+            return Convert.ToInt32(DbHelper.Scalar("SELECT COALESCE(MAX(RowId), 0) + 1 FROM tblTransChkd WHERE GChkdID = @GChkdID", new { GChkdID }, SqlCon, SqlTran, DatabaseName));
+        }
+
         private static void Add(TransChkdModel TransChkd, SqlConnection SqlCon, SqlTransaction SqlTran, string DatabaseName)
         {
             if (TransChkd.GTransChkdID == Guid.Empty)
                 TransChkd.GTransChkdID = Guid.NewGuid();
             DbHelper.Execute("INSERT INTO tblTransChkd (GTransChkdID, GTransChkdMasterId, GChkdID, RowId, TransDate, OperKind, Description, GBankId, GCashId, GSrcCashId, TransNo, FinancialYear, CheckStatus, " +
                 "GCompanyID, GSubDetailId_Par, GOperId) VALUES (@GTransChkdID, @GTransChkdMasterId, @GChkdID, @RowId, @TransDate, @OperKind, @Description, @GBankId, @GCashId, @GSrcCashId, @TransNo, " +
-                "@FinancialYear, @CheckStatus, @GCompanyID, @GSubDetailId_Par, @GOperId)", TransChkd, SqlCon, SqlTran, DatabaseName);
+                "@FinancialYear, COALESCE(@CheckStatus, ''), @GCompanyID, @GSubDetailId_Par, @GOperId)", TransChkd, SqlCon, SqlTran, DatabaseName);
         }
     }
 }

@@ -1551,7 +1551,7 @@ namespace ZalnoNix
 
                 Item.Sanad = SanadData.Select(Item.GSanadId, null, null, DatabaseName);
                 if (Item.Sanad != null)
-                    Item.Sanad.lstSanadrad = SanadradData.SelectByGSanadID(Item.GTransChkdMasterId, 0, null, null, DatabaseName);
+                    Item.Sanad.lstSanadrad = SanadradData.SelectByGSanadID(Item.GSanadId, 0, null, null, DatabaseName);
             }
 
             return LstTransChkdMaster;
@@ -1577,7 +1577,7 @@ namespace ZalnoNix
                 }
                 else
                 {
-                    TransChkdDAL.DeleteByTransChkdMasterId(OldTM.GSanadId, SqlCon, SqlTran, "");
+                    TransChkdDAL.DeleteByTransChkdMasterId(OldTM.GTransChkdMasterId, SqlCon, SqlTran, "");
                     SanadData.Delete(OldTM.GSanadId, GuCode, SqlCon, SqlTran, "");
                 }
                 #endregion

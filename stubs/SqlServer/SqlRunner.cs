@@ -51,6 +51,8 @@ namespace SqlServerStandIn
         // Runs each statement of sql; every DONE (DONEINPROC when inProc) carries DONE_MORE but the last of a batch.
         public void Run(string sql, Dictionary<string, object> arguments, TdsWriter writer, bool inProc)
         {
+            // ISNULL is an operator word in SQLite, so T-SQL's ISNULL(value, replacement) runs as COALESCE.
+            sql = System.Text.RegularExpressions.Regex.Replace(sql, @"\bISNULL\s*\(", "COALESCE(", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
             byte[] text = Encoding.UTF8.GetBytes(sql);
             int offset = 0;
             int lastDone = -1;

@@ -56,10 +56,10 @@ namespace ZalnoNix
                     SanadradM.GSubDetailID6 = item.AccountNo.GAccSubDetailID6;
                     if (item.AccountNo.YearMonth == true)
                     {
-                        System.Guid GDetailIDYearMonth = SubDetailGroupDAL.SelectOrganDesYearMonth(null, null, DatabaseName);
+                        System.Guid GDetailIDYearMonth = SubDetailGroupDAL.SelectOrganDesYearMonth(conn, trans, DatabaseName);
                         string[] arrDate = item.CheckDate.Split('/');
                         string SubDetailCode = arrDate[0] + arrDate[1];
-                        System.Guid GSubDetailID = SubDetailGroupDAL.SelectByDetailID_SubDetailCode(GDetailIDYearMonth, SubDetailCode, null, null, DatabaseName);
+                        System.Guid GSubDetailID = SubDetailGroupDAL.SelectByDetailID_SubDetailCode(GDetailIDYearMonth, SubDetailCode, conn, trans, DatabaseName);
                         if (GSubDetailID == new System.Guid())
                         {
                             SubDetailGroupModel SubDetailYearMonthM = new SubDetailGroupModel();
@@ -185,10 +185,10 @@ namespace ZalnoNix
                     SanadradM.GSubDetailID6 = item.AccountNo.GAccSubDetailID6;
                     if (item.AccountNo.YearMonth == true)
                     {
-                        System.Guid GDetailIDYearMonth = SubDetailGroupDAL.SelectOrganDesYearMonth(null, null, DatabaseName);
+                        System.Guid GDetailIDYearMonth = SubDetailGroupDAL.SelectOrganDesYearMonth(conn, trans, DatabaseName);
                         string[] arrDate = item.CheckDate.Split('/');
                         string SubDetailCode = arrDate[0] + arrDate[1];
-                        System.Guid GSubDetailID = SubDetailGroupDAL.SelectByDetailID_SubDetailCode(GDetailIDYearMonth, SubDetailCode, null, null, DatabaseName);
+                        System.Guid GSubDetailID = SubDetailGroupDAL.SelectByDetailID_SubDetailCode(GDetailIDYearMonth, SubDetailCode, conn, trans, DatabaseName);
                         if (GSubDetailID == new System.Guid())
                         {
                             SubDetailGroupModel SubDetailYearMonthM = new SubDetailGroupModel();
