@@ -226,7 +226,7 @@ namespace ZalnoNix
 
             #endregion
 
-            return "تعداد " + strLstID.Where(c => c == ',').Count() + " سند انتقال داده شد.";
+            return "تعداد " + (strLstID.Where(c => c == ',').Count() + 1) + " سند انتقال داده شد.";
         }
 
         public void TransferSanad_Operation(List<SanadModel> LstSanad, string DestinationSqlConnectionString)
