@@ -1,4 +1,6 @@
 using System.Data.SqlClient;
+using BuyAndSale.Entity;
+using DPA.CRMModel;
 using DORSANEX.CommonLibrary;
 using JalnovoAccData;
 using JalnovoAccModel;
@@ -123,7 +125,7 @@ namespace ZalnoNix.Tests
         }
 
         [Fact]
-        public void TransferSanad_Operation_CopiesPettyCashAndChequeDocumentsAndLinksTheirVouchers()
+        public void TransferSanad_Operation_CopiesReceiptPettyCashAndChequeDocumentsAndLinksTheirVouchers()
         {
             TanKhahModel fund = new TanKhahModel { TankhahName = "تنخواه اداری", GAccID = Guid.NewGuid(), GTafzilID = Guid.NewGuid() };
             fund.GTankhahID = new TanKhahBLL().Insert(fund);
@@ -144,18 +146,35 @@ namespace ZalnoNix.Tests
                 new TransChkdMasterModel { TransChkdNo = "12", TransDate = "1403/05/10", OperKind = 120, FinancialYear = 1403, CreatedBy = User }, new List<ChkdModel> { c }, new List<ChkdModel>());
             SanadModel djSanad = SanadData.Select(dj.GSanadId);
 
-            List<SanadModel> chosen = new List<SanadModel> { costSanad, djSanad };
+            AccountNoModel account = new AccountNoModel { GAccountId = Guid.NewGuid(), GBankID = Guid.NewGuid() };
+            Sql("INSERT INTO tblAccountNo (GAccountID, AccountNo, GBankID, YearMonth, Ask56) VALUES (@GAccountId, '0101', @GBankID, 0, 0)", account);
+            DaryaftModel d = new DaryaftModel
+            {
+                DaryaftNo = "1", AtfNo = "", DaryaftDate = "1403/02/10", Description = "", FinancialYear = 1403, OperKind = 100, TotPrice = 1040, CreatedBy = User,
+                GCashID = cash.GCashID, Cash = cash, CashPrice = 300, GBankID = account.GAccountId, accountNo = account, FishNo = "55", FishPrice = 300,
+                lstDaryaftDetail = { new DaryaftDetailModel { GAccID = Guid.NewGuid(), GTafzilID = Guid.NewGuid(), Price = 1040, pDescription = "" } },
+                lstKasrDetail = { new KasrDetailModel { OperKindID = 100, GAccID = Guid.NewGuid(), Price = 40, Description = "کارمزد" } }
+            };
+            ChkdModel rc = new ChkdModel { CheckNo = "88", SarDate = "1403/05/01", CheckPrice = 400, OperKind = 100, CheckStatus = "1", GCashID = cash.GCashID, Cash = cash, DaryaftTypeCode = 1 };
+            d.lstChkd.Add(rc);
+            d.lstChkd_All.Add(rc);
+            Guid daryaft = new DaryaftBLL().InsertUpdateBargeDaryaft(d, new List<SaleFactorGhestModel>(), new List<SaleFactorGhestModel>(), new List<CRMFactorGhestModel>(), new List<CRMFactorGhestModel>());
+            SanadModel dSanad = SanadData.SelectByOperID_OperKind(daryaft, 100);
+
+            List<SanadModel> chosen = new List<SanadModel> { costSanad, djSanad, dSanad };
             bll.TransferSanad(chosen, Dst);
             Assert.Equal(0, AtDst(() => SanadData.Select(costSanad.GSanadID)).OperKind);
             bll.TransferSanad_Operation(chosen, Dst);
 
             AtDst(() =>
             {
-                SanadModel s = SanadData.Select(costSanad.GSanadID), t = SanadData.Select(djSanad.GSanadID);
-                Assert.Equal(((byte)102, costId, (byte)120, dj.GTransChkdMasterId), (s.OperKind, s.GOperID, t.OperKind, t.GOperID));
+                SanadModel s = SanadData.Select(costSanad.GSanadID), t = SanadData.Select(djSanad.GSanadID), u = SanadData.Select(dSanad.GSanadID);
+                Assert.Equal(((byte)102, costId, (byte)120, dj.GTransChkdMasterId, (byte)100, daryaft), (s.OperKind, s.GOperID, t.OperKind, t.GOperID, u.OperKind, u.GOperID));
                 Assert.Equal("تنخواه اداری", TanKhahDAL.Select(fund.GTankhahID).TankhahName);
                 Assert.Equal(300m, new TankhahCostBLL().Select(new TankhahCostModel { GTankhahCostID = costId }).lstTankhahCostDetail.Single().Price);
                 Assert.Equal("صندوق چک", CashDAL.Select(cash.GCashID).CashName);
+                DaryaftModel r = new DaryaftBLL().Select(new DaryaftModel { GDaryaftID = daryaft });
+                Assert.Equal((1040m, 40m, 400m, account.GBankID), (r.lstDaryaftDetail.Single().Price, r.lstKasrDetail.Single().Price, r.lstChkd.Single().CheckPrice, AccountNoDAL.Select(account.GAccountId).GBankID));
                 Assert.Equal(("1", 5000m), ChkdDAL.SelectAllByTransChkdMasterId(dj.GTransChkdMasterId, (byte)OperationKind.واگذاری_چک).Select(x => (x.CheckStatus, x.CheckPrice)).Single());
                 return 0;
             });
