@@ -1,0 +1,369 @@
+using BuyAndSale.Entity;
+using DPA.CRMModel;
+using JalnovoAccData;
+using JalnovoAccModel;
+using Xunit;
+
+namespace ZalnoNix.Tests
+{
+    public class ReceiptsPaymentsTests : DatabaseTest
+    {
+        public ReceiptsPaymentsTests(DatabaseFixture f) : base(f) { }
+
+        private const byte DaryaftKind = 3, PardakhtKind = 4;
+        private static readonly Guid User = Guid.NewGuid();
+        private static readonly Guid CashAcc = Guid.NewGuid(), ChequeAcc = Guid.NewGuid(), ReaderAcc = Guid.NewGuid(), Customer = Guid.NewGuid(), CustomerAcc = Guid.NewGuid();
+
+        private static void Sql(string sql, object args = null) => DbHelper.Execute(sql, args, null, null, "");
+
+        private static object Value(string sql, object args = null) => DbHelper.Scalar(sql, args, null, null, "");
+
+        private static CashModel NewCash()
+        {
+            CashModel c = new CashModel { CashName = "صندوق", GAccID = CashAcc, GTafzilID = Guid.NewGuid(), GAccDarID = ChequeAcc };
+            c.GCashID = new CashBLL().Insert(c);
+            return c;
+        }
+
+        private static AccountNoModel NewAccount()
+        {
+            AccountNoModel a = new AccountNoModel { GAccountId = Guid.NewGuid(), GBankID = Guid.NewGuid(), GBankSubDetailID4 = Guid.NewGuid(), GAccSubDetailID4 = Guid.NewGuid() };
+            Sql("INSERT INTO tblAccountNo (GAccountID, AccountNo, GBankID, GBankSubDetailID4, GAccSubDetailID4, YearMonth, Ask56) VALUES (@GAccountID, '0101', @GBankID, @GBankSubDetailID4, @GAccSubDetailID4, 0, 0)", a);
+            return a;
+        }
+
+        private static SanadModel Voucher(Guid operId) =>
+            DbHelper.Select<SanadModel>("SELECT * FROM tblSanad WHERE GOperID = @operId AND IsDeleted = 0", new { operId }, null, null, "").Select(s => SanadData.Select(s.GSanadID)).SingleOrDefault();
+
+        private static (Guid, decimal, decimal)[] Rows(SanadModel s) => s.lstSanadrad.Select(r => (r.GAccID, r.Debit, r.Credit)).OrderBy(r => r.Item2).ThenBy(r => r.Item3).ThenBy(r => r.Item1).ToArray();
+
+        private static DaryaftModel NewDaryaft(decimal price, int year, string no = "1") => new DaryaftModel
+        {
+            DaryaftNo = no, AtfNo = "", DaryaftDate = year + "/02/10", Description = "", FinancialYear = year, OperKind = DaryaftKind, TotPrice = price, CreatedBy = User,
+            lstDaryaftDetail = { new DaryaftDetailModel { GAccID = CustomerAcc, GTafzilID = Customer, Price = price, pDescription = "" } }
+        };
+
+        private static ChkdModel NewChkd(CashModel cash, string no, decimal price) => new ChkdModel
+        {
+            CheckNo = no, SarDate = "1403/05/01", CheckPrice = price, OperKind = DaryaftKind, CheckStatus = "1", GCashID = cash.GCashID, Cash = cash, DaryaftTypeCode = 1
+        };
+
+        [Fact]
+        public void Daryaft_SaveWithAllPartsReadListAndDeleteWithVoucher()
+        {
+            DaryaftBLL bll = new DaryaftBLL();
+            CashModel cash = NewCash();
+            AccountNoModel account = NewAccount();
+            Guid reader = Guid.NewGuid(), loyalAcc = Guid.NewGuid(), giftAcc = Guid.NewGuid(), kasrAcc = Guid.NewGuid(), otherAcc = Guid.NewGuid();
+            Sql("INSERT INTO tblSubDetailGroup (GSubDetailID, GDetailID, SubDetailCode, SubDetailName) VALUES (@Customer, @Customer, '1001', 'مشتری')", new { Customer });
+            Sql("INSERT INTO tblKartkhan (GKartkhanID, KartkhanName, TerminalNo, GAccountID, GAccID) VALUES (@reader, 'کارتخوان', 'T1', @GAccountId, @ReaderAcc)", new { reader, account.GAccountId, ReaderAcc });
+
+            DaryaftModel d = NewDaryaft(1230, 1401);
+            d.GCashID = cash.GCashID; d.Cash = cash; d.CashPrice = 100;
+            d.GBankID = account.GAccountId; d.accountNo = account; d.FishNo = "55"; d.FishPrice = 200;
+            d.OtherGAccID = otherAcc;
+            d.lstDaryaftKartKhan.Add(new DaryaftKartKhanModel { GKartKhanID = reader, KartkhanPrice = 100, TransNo = "1" });
+            d.lstDaryaftKartKhan.Add(new DaryaftKartKhanModel { GKartKhanID = reader, KartkhanPrice = 200, TransNo = "2" });
+            ChkdModel chkd = NewChkd(cash, "777", 400);
+            d.lstChkd.Add(chkd); d.lstChkd_All.Add(chkd);
+            d.lstKasrDetail.Add(new KasrDetailModel { OperKindID = DaryaftKind, GAccID = kasrAcc, Price = 40, Description = "کارمزد" });
+            d.LoyalCardex = new LoyalKardexModel { CustomerLoyalCardID = Guid.NewGuid(), OperKind = DaryaftKind, FinancialYear = 1401, LoyalPriceSadere = 30, WalletPriceSadere = 20, GLoyalPayAccID = loyalAcc };
+            d.LstGiftKardex.Add(new GiftKardexModel { OperKind = DaryaftKind, GiftCardNo = "G1", SaderePrice = 60, GGiftPayAccID = giftAcc });
+
+            Guid id = bll.InsertUpdateBargeDaryaft(d, new List<SaleFactorGhestModel>(), new List<SaleFactorGhestModel>(), new List<CRMFactorGhestModel>(), new List<CRMFactorGhestModel>());
+
+            SanadModel sanad = Voucher(id);
+            Assert.Equal(new[]
+            {
+                (CustomerAcc, 0m, 1230m), (kasrAcc, 40m, 0m), (loyalAcc, 50m, 0m), (giftAcc, 60m, 0m), (otherAcc, 80m, 0m), (CashAcc, 100m, 0m), (account.GBankID, 200m, 0m),
+                (ReaderAcc, 300m, 0m), (ChequeAcc, 400m, 0m)
+            }, Rows(sanad));
+            Assert.Equal((DaryaftKind, "0"), (sanad.OperKind, sanad.Status));
+
+            DaryaftModel read = bll.Select(new DaryaftModel { GDaryaftID = id });
+            Assert.Equal((sanad.GSanadID, sanad.SanadNo, 1230m, account.GBankID), (read.GSanadID, read.SanadNo, read.TotPrice, read.accountNo.GBankID));
+            Assert.Equal(("مشتری", 1230m), (read.lstDaryaftDetail.Single().TafzilName, read.lstDaryaftDetail.Single().Price));
+            Assert.Equal(new[] { ("T1", 100m), ("T1", 200m) }, read.lstDaryaftKartKhan.Select(k => (k.TerminalNo, k.KartkhanPrice)));
+            Assert.Equal(("777", 400m, id), (read.lstChkd.Single().CheckNo, read.lstChkd.Single().CheckPrice, read.lstChkd.Single().GOperID));
+            Assert.Equal(40m, read.lstKasrDetail.Single().Price);
+            Assert.Equal((50m, "دریافت شماره 1 عطف "), (read.LoyalCardex.TotalPrice, read.LoyalCardex.LkDesc));
+            Assert.Equal(60m, read.LstGiftKardex.Single().SaderePrice);
+
+            Assert.Contains(bll.SelectAllForGrid(1401, User), r => r.GDaryaftID == id && r.SanadNo == sanad.SanadNo);
+            Assert.Empty(bll.SelectAllForGrid(1399, User));
+            Assert.Equal(id, bll.SelectByDaryaftIDForGrid(id, DaryaftKind).GDaryaftID);
+            Assert.Null(bll.SelectByDaryaftIDForGrid(id, PardakhtKind));
+            Assert.Equal(("2", "1"), (bll.SelectMaxNo("0", 1401), bll.SelectMaxNo("0", 1399)));
+
+            bll.Delete(read, new List<SaleFactorGhestModel>(), new List<CRMFactorGhestModel>(), User);
+            Assert.Null(bll.Select(read));
+            Assert.Null(Voucher(id));
+            foreach (string table in new[] { "tblDaryaftDetail WHERE GDaryaftID", "tblDaryaftKartKhan WHERE GDaryaftId", "tblChkd WHERE GOperID", "tblKasrDetail WHERE GPardakhtDaryaftID", "tblLoyalKardex WHERE GOperID", "tblGiftKardex WHERE GOperID" })
+                Assert.Equal(0L, Convert.ToInt64(Value("SELECT COUNT(*) FROM " + table + " = @id", new { id })));
+        }
+
+        [Fact]
+        public void Daryaft_EditReplacesPartsAndKeepsVoucher()
+        {
+            DaryaftBLL bll = new DaryaftBLL();
+            CashModel cash = NewCash();
+            DaryaftModel d = NewDaryaft(500, 1402);
+            d.Cash = cash; d.GCashID = cash.GCashID; d.CashPrice = 500;
+            ChkdModel old = NewChkd(cash, "1", 100);
+            d.lstChkd.Add(old);
+            Guid id = bll.InsertUpdateBargeDaryaft(d, new List<SaleFactorGhestModel>(), new List<SaleFactorGhestModel>(), new List<CRMFactorGhestModel>(), new List<CRMFactorGhestModel>());
+            SanadModel first = Voucher(id);
+
+            DaryaftModel edit = bll.Select(new DaryaftModel { GDaryaftID = id });
+            edit.Cash = cash; edit.CashPrice = 300; edit.TotPrice = 700;
+            edit.lstDaryaftDetail[0].Price = 700;
+            edit.lstDeletedChkd.Add(edit.lstChkd[0]);
+            edit.lstChkd = new List<ChkdModel> { NewChkd(cash, "2", 400) };
+            edit.lstChkd_All = edit.lstChkd;
+            bll.InsertUpdateBargeDaryaft(edit, new List<SaleFactorGhestModel>(), new List<SaleFactorGhestModel>(), new List<CRMFactorGhestModel>(), new List<CRMFactorGhestModel>());
+
+            SanadModel second = Voucher(id);
+            Assert.Equal((first.GSanadID, first.SanadNo), (second.GSanadID, second.SanadNo));
+            Assert.Equal(new[] { (CustomerAcc, 0m, 700m), (CashAcc, 300m, 0m), (ChequeAcc, 400m, 0m) }, Rows(second));
+            Assert.Equal(new[] { "2" }, bll.Select(edit).lstChkd.Select(c => c.CheckNo));
+        }
+
+        [Fact]
+        public void Daryaft_InstalmentsSettledAndPutBackOnDelete()
+        {
+            DaryaftBLL bll = new DaryaftBLL();
+            Guid factor = Guid.NewGuid(), service = Guid.NewGuid();
+            SaleFactorGhestModel ghest = new SaleFactorGhestModel { GSaleFactorMasterID = factor, GCustomerId = Customer, GhestNo = 1, ShGhestDate = "1403/02/01", GhestPrice = 1500, ShPayDate = "" };
+            BuyAndSale.Data.SaleFactorGhestDAL.Insert(ghest);
+            CRMFactorGhestModel crm = new CRMFactorGhestModel { GCRMFactorServiceID = service, GCustomerId = Customer, GhestNo = 1, GhestDate = new DateTime(2024, 4, 20), GhestPrice = 400 };
+            DPA.CRMDAL.CRMFactorGhestDAL.Insert(crm);
+            SaleFactorGhestModel ghestOld = new SaleFactorGhestModel { GSaleFactorGhestID = ghest.GSaleFactorGhestID, GSaleFactorMasterID = factor, GCustomerId = Customer, GhestNo = 1, ShGhestDate = "1403/02/01", GhestPrice = 1500, ShPayDate = "" };
+            CRMFactorGhestModel crmOld = new CRMFactorGhestModel { GCRMFactorGhestID = crm.GCRMFactorGhestID, GCRMFactorServiceID = service, GCustomerId = Customer, GhestNo = 1, GhestDate = crm.GhestDate, GhestPrice = 400 };
+
+            DaryaftModel d = NewDaryaft(1000, 1403);
+            d.OtherGAccID = Guid.NewGuid();
+            Guid id = bll.InsertUpdateBargeDaryaft(d, new List<SaleFactorGhestModel>(), new List<SaleFactorGhestModel> { ghest }, new List<CRMFactorGhestModel>(), new List<CRMFactorGhestModel> { crm });
+            Guid other = new DaryaftBLL().InsertUpdateBargeDaryaft(NewDaryaft(300, 1403, "2"), new List<SaleFactorGhestModel>(), new List<SaleFactorGhestModel>(), new List<CRMFactorGhestModel>(), new List<CRMFactorGhestModel>());
+
+            List<SaleFactorGhestModel> sale = DbHelper.Select<SaleFactorGhestModel>("SELECT * FROM tblSaleFactorGhest WHERE GSaleFactorMasterID = @factor ORDER BY PayPrice DESC", new { factor }, null, null, "");
+            Assert.Equal(new[] { (1000m, 1000m, id, "1403/02/10"), (500m, 0m, Guid.Empty, "") }, sale.Select(g => (g.GhestPrice, g.PayPrice, g.GDaryaftID, g.ShPayDate)));
+            CRMFactorGhestModel crmPaid = DbHelper.SelectOne<CRMFactorGhestModel>("SELECT * FROM tblCRMFactorGhest WHERE GCRMFactorServiceID = @service", new { service }, null, null, "");
+            Assert.Equal((400m, id, new DateTime(2024, 4, 29)), (crmPaid.PayPrice, crmPaid.GDaryaftID, crmPaid.PayDate));
+            Assert.Equal(new[] { other }, bll.SelectForTasvie(1403).Select(r => r.GDaryaftID));
+
+            bll.Delete(bll.Select(new DaryaftModel { GDaryaftID = id }), new List<SaleFactorGhestModel> { ghestOld }, new List<CRMFactorGhestModel> { crmOld }, User);
+            sale = DbHelper.Select<SaleFactorGhestModel>("SELECT * FROM tblSaleFactorGhest WHERE GSaleFactorMasterID = @factor", new { factor }, null, null, "");
+            Assert.Equal(new[] { (1500m, 0m, Guid.Empty) }, sale.Select(g => (g.GhestPrice, g.PayPrice, g.GDaryaftID)));
+            crmPaid = DbHelper.SelectOne<CRMFactorGhestModel>("SELECT * FROM tblCRMFactorGhest WHERE GCRMFactorServiceID = @service", new { service }, null, null, "");
+            Assert.Equal((0m, Guid.Empty, DateTime.MinValue), (crmPaid.PayPrice, crmPaid.GDaryaftID, crmPaid.PayDate));
+        }
+
+        [Fact]
+        public void Daryaft_WithIdFromTabletOfflineAndTransfer()
+        {
+            DaryaftBLL bll = new DaryaftBLL();
+            CashModel cash = NewCash();
+            AccountNoModel account = NewAccount();
+            Guid otherAcc = Guid.NewGuid();
+
+            DaryaftModel withId = NewDaryaft(900, 1404, "10");
+            withId.GDaryaftID = Guid.NewGuid();
+            withId.GCashID = cash.GCashID; withId.CashPrice = 500; withId.GBankID = account.GAccountId; withId.FishPrice = 300; withId.OtherGAccID = otherAcc; withId.OtherPrice = 100;
+            Assert.Equal(withId.GDaryaftID, bll.InsertWithId(withId));
+            Assert.Equal(new[] { (CustomerAcc, 0m, 900m), (otherAcc, 100m, 0m), (account.GBankID, 300m, 0m), (CashAcc, 500m, 0m) }, Rows(Voucher(withId.GDaryaftID)));
+
+            DaryaftModel tablet = NewDaryaft(600, 1404, "11");
+            tablet.GDaryaftID = Guid.NewGuid();
+            tablet.GCashID = cash.GCashID; tablet.Cash = cash; tablet.CashPrice = 200;
+            ChkdModel chkd = NewChkd(cash, "9", 350);
+            tablet.lstChkd.Add(chkd); tablet.lstChkd_All.Add(chkd);
+            tablet.lstKasrDetail.Add(new KasrDetailModel { OperKindID = DaryaftKind, GAccID = otherAcc, Price = 50 });
+            Assert.Equal(tablet.GDaryaftID, bll.InsertDaryaftFromTablet(tablet));
+            Assert.Equal(new[] { (CustomerAcc, 0m, 600m), (otherAcc, 50m, 0m), (CashAcc, 200m, 0m), (ChequeAcc, 350m, 0m) }, Rows(Voucher(tablet.GDaryaftID)));
+            Assert.Equal("9", bll.Select(tablet).lstChkd.Single().CheckNo);
+
+            DaryaftModel offline = NewDaryaft(250, 1404, "T-5");
+            offline.GDaryaftID = Guid.NewGuid();
+            offline.Cash = cash; offline.CashPrice = 250;
+            Assert.True(bll.InsertUpdate(offline, Guid.Empty, Guid.Empty));
+            DaryaftModel read = bll.Select(offline);
+            Assert.Equal(("0000000012", "T-5", true), (read.DaryaftNo, read.AtfNo, read.IsOffline));
+            Assert.Equal(new[] { (CustomerAcc, 0m, 250m), (CashAcc, 250m, 0m) }, Rows(read.sanad));
+            read.Cash = cash; read.CashPrice = 150; read.OtherGAccID = otherAcc;
+            Assert.True(bll.InsertUpdate(read, Guid.Empty, Guid.Empty));
+            Assert.Equal("0000000012", bll.Select(offline).DaryaftNo);
+            Assert.Equal(new[] { (CustomerAcc, 0m, 250m), (otherAcc, 100m, 0m), (CashAcc, 150m, 0m) }, Rows(Voucher(offline.GDaryaftID)));
+
+            List<DaryaftModel> toSend = bll.SelectAllForTransfer(1404, 0);
+            Assert.Equal(3, toSend.Count);
+            DaryaftModel sent = toSend.Single(r => r.GDaryaftID == tablet.GDaryaftID);
+            Assert.Equal((1, 4, cash.GCashID), (sent.lstChkd.Count, sent.sanad.lstSanadrad.Count, sent.Cash.GCashID));
+            bll.UpdateSentStatus(sent, 1);
+            Assert.Equal(new[] { tablet.GDaryaftID }, bll.SelectAllForTransfer(1404, 1).Select(r => r.GDaryaftID));
+        }
+
+        private static CheckDetailModel NewLeaf(AccountNoModel account, int serial)
+        {
+            CheckDetailModel leaf = new CheckDetailModel { GSerialId = Guid.NewGuid(), CheckSerial = serial, GAccountId = account.GAccountId };
+            Sql("INSERT INTO tblCheckDetail (GSerialId, SerialId, CheckSerial, GAccountId, CheckPrice, CheckStatus, OperKind, CurrencyRate, CurrencyPrice, CreateManualy, PardakhtTypeCode) " +
+                "VALUES (@GSerialId, @CheckSerial, @CheckSerial, @GAccountId, 0, '0', 0, 0, 0, 0, 0)", leaf);
+            leaf.SerialId = serial;
+            return leaf;
+        }
+
+        private static PardakhtModel NewPardakht(decimal price, int year, bool request = false) => new PardakhtModel
+        {
+            PardakhtNo = "1", AtfNo = "", PardakhtDate = year + "/03/01", Description = "", FinancialYear = year, OperKind = PardakhtKind, IsRequest = request, CreatedBy = User,
+            lstPardakhtDetail = { new PardakhtDetailModel { GAccID = CustomerAcc, GTafzilID = Customer, Price = price, pDescription = "" } }
+        };
+
+        [Fact]
+        public void Pardakht_SaveWithAllPartsReadListAndDeleteWithVoucher()
+        {
+            PardakhtBLL bll = new PardakhtBLL();
+            CashModel cash = NewCash();
+            AccountNoModel account = NewAccount();
+            Guid payable = Guid.NewGuid(), kasrAcc = Guid.NewGuid(), giftAcc = Guid.NewGuid(), otherAcc = Guid.NewGuid();
+
+            DaryaftModel d = NewDaryaft(700, 1405);
+            d.lstChkd.Add(NewChkd(cash, "555", 700)); d.lstChkd_All.AddRange(d.lstChkd);
+            Guid daryaft = new DaryaftBLL().InsertUpdateBargeDaryaft(d, new List<SaleFactorGhestModel>(), new List<SaleFactorGhestModel>(), new List<CRMFactorGhestModel>(), new List<CRMFactorGhestModel>());
+            Sql("INSERT INTO tblTransChkd (GTransChkdID, GChkdID, RowId, OperKind, FinancialYear, CheckStatus) SELECT @id, GChkdID, 1, 0, 1405, '1' FROM tblChkd WHERE GOperID = @daryaft", new { id = Guid.NewGuid(), daryaft });
+            ChkdModel received = ChkdDAL.SelectByOperID(daryaft).Single();
+            received.Cash = cash;
+            received.CheckStatus = "8";
+
+            PardakhtModel p = NewPardakht(2000, 1405);
+            p.GCashID = cash.GCashID; p.cash = cash; p.CashPrice = 100;
+            p.GBankID = account.GAccountId; p.accountNo = account; p.BankPrice = 200; p.PeygiriNo = "88";
+            p.OtherGAccID = otherAcc;
+            CheckDetailModel leaf = NewLeaf(account, 1001);
+            leaf.CheckDate = "1403/06/01"; leaf.CheckPrice = 500; leaf.PardakhtTypeCode = 1; leaf.GAccID = payable;
+            p.lstCheckDetail.Add(leaf); p.lstAllCheckDetail.Add(leaf);
+            p.lstChkd.Add(received); p.lstChkd_ALL.Add(received);
+            p.lstKasrDetail.Add(new KasrDetailModel { OperKindID = PardakhtKind, GAccID = kasrAcc, Price = 80 });
+            p.LstGiftKardex.Add(new GiftKardexModel { GiftUnitPrice = 120, GGiftPayAccID = giftAcc });
+
+            Guid id = bll.InsertUpdateBargePardakht(p, Guid.Empty, Guid.Empty);
+            SanadModel sanad = Voucher(id);
+            Assert.Equal(new[]
+            {
+                (kasrAcc, 0m, 80m), (CashAcc, 0m, 100m), (giftAcc, 0m, 120m), (account.GBankID, 0m, 200m), (otherAcc, 0m, 300m), (payable, 0m, 500m), (ChequeAcc, 0m, 700m), (CustomerAcc, 2000m, 0m)
+            }, Rows(sanad));
+            Assert.Equal(account.GAccSubDetailID4, sanad.lstSanadrad.Single(r => r.GAccID == payable).GSubDetailID);
+
+            PardakhtModel read = bll.Select(new PardakhtModel { GPardakhtID = id });
+            Assert.Equal((sanad.SanadNo, 2000m, account.GBankID), (read.SanadNo, read.lstPardakhtDetail.Single().Price, read.accountNo.GBankID));
+            Assert.Equal(("1", id, 500d), (read.lstCheckDetail.Single().CheckStatus, read.lstCheckDetail.Single().GOperID, read.lstCheckDetail.Single().CheckPrice));
+            Assert.Equal(("555", id, "8"), (read.lstChkd.Single().CheckNo, read.lstChkd.Single().GParID, read.lstChkd.Single().CheckStatus));
+            Assert.Equal(80m, read.lstKasrDetail.Single().Price);
+
+            Assert.Contains(bll.SelectAll(), r => r.GPardakhtID == id);
+            Assert.Equal(new[] { id }, bll.SelectAllByOperKind_FinancialYear(1405, User).Select(r => r.GPardakhtID));
+            System.Data.DataRow row = bll.SelectAllByOperKind_FinancialYearDataSet(PardakhtKind, 1405).Tables[0].Rows.Cast<System.Data.DataRow>().Single();
+            Assert.Equal((sanad.SanadNo, 2000m), ((string)row["SanadNo"], Convert.ToDecimal(row["Price"])));
+            Assert.Equal(0, bll.SelectAllByOperKind_FinancialYearDataSet(DaryaftKind, 1405).Tables[0].Rows.Count);
+            Assert.Equal(sanad.SanadNo, bll.SelectByPardakhtIDForGrid(id).SanadNo);
+            Assert.Equal("2", bll.SelectMaxNo("000000", 1405));
+
+            bll.Delete(read, User);
+            Assert.Null(bll.Select(read));
+            Assert.Null(Voucher(id));
+            ChkdModel back = ChkdDAL.SelectByOperID(daryaft).Single();
+            Assert.Equal((Guid.Empty, "1"), (back.GParID, back.CheckStatus));
+            Assert.Equal(("0", 0L), ((string)Value("SELECT CheckStatus FROM tblCheckDetail WHERE GSerialId = @GSerialId", leaf), Convert.ToInt64(Value("SELECT COUNT(*) FROM tblTransChkd WHERE GOperId = @id", new { id }))));
+        }
+
+        private static (long, long, long) Counts(Guid id) => (Convert.ToInt64(Value("SELECT COUNT(*) FROM tblCustomerGiftCard WHERE GOperID = @id", new { id })),
+            Convert.ToInt64(Value("SELECT COUNT(*) FROM tblGiftKardex WHERE GOperID = @id", new { id })), Convert.ToInt64(Value("SELECT COUNT(*) FROM tblPardakhtToRequest WHERE GPardakhtId = @id", new { id })));
+
+        [Fact]
+        public void Pardakht_InsertUpdateIssuesGiftCardsAndSettlesRequests()
+        {
+            PardakhtBLL bll = new PardakhtBLL();
+            CashModel cash = NewCash();
+            Guid giftAcc = Guid.NewGuid(), request = Guid.NewGuid(), requestRow = Guid.NewGuid();
+            Sql("INSERT INTO tblRequestPardakhtDetail (RequestPardakhtDetailId, RequestPardakhtId, Price, Status) VALUES (@requestRow, @request, 1000, 0)", new { requestRow, request });
+
+            PardakhtModel p = NewPardakht(1000, 1406);
+            p.GPardakhtID = Guid.NewGuid();
+            p.PardakhtNo = "M-1";
+            p.cash = cash; p.GCashID = cash.GCashID; p.CashPrice = 900;
+            p.LstPardakhtToRequest.Add(new PardakhtToRequestModel { RequestPardakhtDetailId = requestRow });
+            p.LstGiftKardex.Add(new GiftKardexModel { OperKind = PardakhtKind, GiftCardNo = "C-1", GiftUnitPrice = 100, SaderePrice = 100, GGiftPayAccID = giftAcc, OperDate = "1403/03/01" });
+            Assert.True(bll.InsertUpdate(p, Guid.Empty, Guid.Empty, Guid.Empty));
+
+            PardakhtModel read = bll.Select(p);
+            Assert.Equal(("0000000001", "M-1"), (read.PardakhtNo, read.AtfNo));
+            Assert.Equal(new[] { (giftAcc, 0m, 100m), (CashAcc, 0m, 900m), (CustomerAcc, 1000m, 0m) }, Rows(read.sanad));
+            Assert.Equal(p.GPardakhtID, DbHelper.ConvertTo(Value("SELECT GPardakhtId FROM tblRequestPardakhtDetail WHERE RequestPardakhtDetailId = @requestRow", new { requestRow }), typeof(Guid)));
+            Assert.Equal(("C-1", 100m, 1L), (read.LstGiftKardex.Single().GiftCardNo, read.LstGiftKardex.Single().GiftUnitPrice, Convert.ToInt64(Value("SELECT COUNT(*) FROM tblCustomerGiftCard WHERE GOperID = @GPardakhtID", p))));
+
+            read.cash = cash;
+            read.LstGiftKardex[0].GGiftPayAccID = giftAcc;
+            read.LstPardakhtToRequest.Add(new PardakhtToRequestModel { RequestPardakhtDetailId = requestRow });
+            Assert.True(bll.InsertUpdate(read, Guid.Empty, Guid.Empty, Guid.Empty));
+            Assert.Equal((1L, 1L, 1L), (Counts(p.GPardakhtID)));
+            Assert.Equal("0000000001", bll.Select(p).PardakhtNo);
+
+            bll.Delete(bll.Select(p), User);
+            Assert.Equal((0L, 0L, 0L), (Counts(p.GPardakhtID)));
+        }
+
+        [Fact]
+        public void Pardakht_RequestsListedReadAndMergedIntoOne()
+        {
+            PardakhtBLL bll = new PardakhtBLL();
+            Guid kasrAcc = Guid.NewGuid(), row1 = Guid.NewGuid(), row2 = Guid.NewGuid();
+            Sql("INSERT INTO tblRequestPardakhtDetail (RequestPardakhtDetailId, RequestPardakhtId, Price, Status) VALUES (@row1, @row1, 100, 0), (@row2, @row2, 200, 0)", new { row1, row2 });
+            PardakhtModel a = NewPardakht(100, 1407, true), b = NewPardakht(200, 1407, true);
+            a.LstPardakhtToRequest.Add(new PardakhtToRequestModel { RequestPardakhtDetailId = row1 });
+            b.LstPardakhtToRequest.Add(new PardakhtToRequestModel { RequestPardakhtDetailId = row2 });
+            b.lstKasrDetail.Add(new KasrDetailModel { OperKindID = PardakhtKind, GAccID = kasrAcc, Price = 20 });
+            a.GPardakhtID = bll.InsertUpdateBargePardakht(a, Guid.Empty, Guid.Empty);
+            b.GPardakhtID = bll.InsertUpdateBargePardakht(b, Guid.Empty, Guid.Empty);
+            Assert.Null(Voucher(a.GPardakhtID));
+
+            Assert.Equal(2, bll.SelectAllRequest(1407).Count);
+            Assert.DoesNotContain(bll.SelectAll(), r => r.GPardakhtID == a.GPardakhtID);
+            Assert.Equal(200m, bll.SelectRequest(b).lstPardakhtDetail.Single().Price);
+
+            bll.EdghamPardakhtRequest(a, new List<PardakhtModel> { a, b });
+            Assert.Equal(new[] { a.GPardakhtID }, bll.SelectAllRequest(1407).Select(r => r.GPardakhtID));
+            PardakhtModel merged = bll.SelectRequest(a);
+            Assert.Equal(new[] { 200m, 100m }, merged.lstPardakhtDetail.Select(r => r.Price));
+            Assert.Equal(20m, KasrDetailDAL.SelectByParDarID(a.GPardakhtID, PardakhtKind).Single().Price);
+            Assert.Equal(2L, Convert.ToInt64(Value("SELECT COUNT(*) FROM tblRequestPardakhtDetail WHERE GPardakhtId = @GPardakhtID", a)));
+            Assert.Equal(2L, Convert.ToInt64(Value("SELECT COUNT(*) FROM tblPardakhtToRequest WHERE GPardakhtId = @GPardakhtID", a)));
+        }
+
+        [Fact]
+        public void ApprovedVoucher_RefusesChangeAndDeleteOfReceiptAndPayment()
+        {
+            CashModel cash = NewCash();
+            DaryaftBLL daryaftBll = new DaryaftBLL();
+            DaryaftModel d = NewDaryaft(100, 1400);
+            d.Cash = cash; d.CashPrice = 100;
+            Guid daryaft = daryaftBll.InsertUpdateBargeDaryaft(d, new List<SaleFactorGhestModel>(), new List<SaleFactorGhestModel>(), new List<CRMFactorGhestModel>(), new List<CRMFactorGhestModel>());
+            PardakhtBLL pardakhtBll = new PardakhtBLL();
+            PardakhtModel p = NewPardakht(100, 1400);
+            p.cash = cash; p.CashPrice = 100;
+            Guid pardakht = pardakhtBll.InsertUpdateBargePardakht(p, Guid.Empty, Guid.Empty);
+            Sql("UPDATE tblSanad SET Status = '1' WHERE GOperID IN (@daryaft, @pardakht)", new { daryaft, pardakht });
+
+            DaryaftModel dr = daryaftBll.Select(new DaryaftModel { GDaryaftID = daryaft });
+            dr.Cash = cash; dr.CashPrice = 50;
+            Assert.Throws<Exception>(() => daryaftBll.InsertUpdateBargeDaryaft(dr, new List<SaleFactorGhestModel>(), new List<SaleFactorGhestModel>(), new List<CRMFactorGhestModel>(), new List<CRMFactorGhestModel>()));
+            Assert.Throws<Exception>(() => daryaftBll.Delete(dr, new List<SaleFactorGhestModel>(), new List<CRMFactorGhestModel>(), User));
+            PardakhtModel pr = pardakhtBll.Select(new PardakhtModel { GPardakhtID = pardakht });
+            pr.cash = cash; pr.CashPrice = 50;
+            Assert.Throws<Exception>(() => pardakhtBll.InsertUpdateBargePardakht(pr, Guid.Empty, Guid.Empty));
+            Assert.Throws<Exception>(() => pardakhtBll.Delete(pr, User));
+
+            Assert.Equal(new[] { (CustomerAcc, 0m, 100m), (CashAcc, 100m, 0m) }, Rows(Voucher(daryaft)));
+            Assert.Equal(100m, daryaftBll.Select(dr).lstDaryaftDetail.Single().Price);
+            Assert.Equal(new[] { (CashAcc, 0m, 100m), (CustomerAcc, 100m, 0m) }, Rows(Voucher(pardakht)));
+            Assert.NotNull(pardakhtBll.Select(pr));
+        }
+    }
+}
