@@ -201,3 +201,14 @@ CREATE TABLE tblReportGroupDetail (
     GReportGroupID UNIQUEIDENTIFIER NOT NULL,
     GAccID UNIQUEIDENTIFIER NOT NULL
 );
+
+-- Documents of the sales and purchase modules that keep a customer or a visitor from being deleted.
+CREATE TABLE SaleFactorMaster (GCustomerID UNIQUEIDENTIFIER NULL);
+CREATE TABLE SaleReturnFactorMaster (GCustomerID UNIQUEIDENTIFIER NULL);
+CREATE TABLE BuyFacture (VendorID NVARCHAR(50) NULL);
+CREATE TABLE CustomerOrderToVisitor (GVisitorID UNIQUEIDENTIFIER NULL);
+CREATE TABLE PreFactorToVisitor (GVisitorID UNIQUEIDENTIFIER NULL);
+CREATE TABLE SaleElementToVisitor (GVisitorID UNIQUEIDENTIFIER NULL);
+CREATE TABLE SaleFactorToVisitor (GVisitorID UNIQUEIDENTIFIER NULL);
+CREATE TABLE SaleRequestToVisitor (GVisitorID UNIQUEIDENTIFIER NULL);
+CREATE TABLE SaleReturnFactorToVisitor (GVisitorID UNIQUEIDENTIFIER NULL);

@@ -88,17 +88,9 @@ namespace JalnovoAccData
                 "JOIN tblSubDetailGroup s ON s.GSubDetailID = c.GSubDetailID WHERE s.GDetailID = @GDetailID ORDER BY c.CustNo", new { GDetailID }, SqlCon, SqlTran, DatabaseName);
         }
 
-        // True when no row of TableName has FieldName = Value; a table that is not in this database holds none.
         public static bool recordCanDelete(string TableName, string FieldName, string Value, SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
         {
-            try
-            {
-                return Convert.ToInt32(DbHelper.Scalar("SELECT COUNT(*) FROM " + TableName + " WHERE " + FieldName + " = @Value", new { Value }, SqlCon, SqlTran, DatabaseName)) == 0;
-            }
-            catch (SqlException)
-            {
-                return true;
-            }
+            return Convert.ToInt32(DbHelper.Scalar("SELECT COUNT(*) FROM " + TableName + " WHERE " + FieldName + " = @Value", new { Value }, SqlCon, SqlTran, DatabaseName)) == 0;
         }
     }
 }
