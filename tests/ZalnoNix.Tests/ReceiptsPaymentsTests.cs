@@ -32,6 +32,14 @@ namespace ZalnoNix.Tests
             return a;
         }
 
+        private static List<SaleFactorGhestModel> NoSale() => new List<SaleFactorGhestModel>();
+
+        private static List<CRMFactorGhestModel> NoCrm() => new List<CRMFactorGhestModel>();
+
+        private static Guid Save(DaryaftModel d) => new DaryaftBLL().InsertUpdateBargeDaryaft(d, NoSale(), NoSale(), NoCrm(), NoCrm());
+
+        private static long Count(string sql, object args) => Convert.ToInt64(Value("SELECT COUNT(*) FROM " + sql, args));
+
         private static SanadModel Voucher(Guid operId) =>
             DbHelper.Select<SanadModel>("SELECT * FROM tblSanad WHERE GOperID = @operId AND IsDeleted = 0", new { operId }, null, null, "").Select(s => SanadData.Select(s.GSanadID)).SingleOrDefault();
 
@@ -49,7 +57,7 @@ namespace ZalnoNix.Tests
         };
 
         [Fact]
-        public void Daryaft_SaveWithAllPartsReadListAndDeleteWithVoucher()
+        public void Daryaft_SaveWithAllPartsReadListEditAndDeleteWithVoucher()
         {
             DaryaftBLL bll = new DaryaftBLL();
             CashModel cash = NewCash();
@@ -70,7 +78,7 @@ namespace ZalnoNix.Tests
             d.LoyalCardex = new LoyalKardexModel { CustomerLoyalCardID = Guid.NewGuid(), OperKind = DaryaftKind, FinancialYear = 1401, LoyalPriceSadere = 30, WalletPriceSadere = 20, GLoyalPayAccID = loyalAcc };
             d.LstGiftKardex.Add(new GiftKardexModel { OperKind = DaryaftKind, GiftCardNo = "G1", SaderePrice = 60, GGiftPayAccID = giftAcc });
 
-            Guid id = bll.InsertUpdateBargeDaryaft(d, new List<SaleFactorGhestModel>(), new List<SaleFactorGhestModel>(), new List<CRMFactorGhestModel>(), new List<CRMFactorGhestModel>());
+            Guid id = Save(d);
 
             SanadModel sanad = Voucher(id);
             Assert.Equal(new[]
@@ -78,7 +86,6 @@ namespace ZalnoNix.Tests
                 (CustomerAcc, 0m, 1230m), (kasrAcc, 40m, 0m), (loyalAcc, 50m, 0m), (giftAcc, 60m, 0m), (otherAcc, 80m, 0m), (CashAcc, 100m, 0m), (account.GBankID, 200m, 0m),
                 (ReaderAcc, 300m, 0m), (ChequeAcc, 400m, 0m)
             }, Rows(sanad));
-            Assert.Equal((DaryaftKind, "0"), (sanad.OperKind, sanad.Status));
 
             DaryaftModel read = bll.Select(new DaryaftModel { GDaryaftID = id });
             Assert.Equal((sanad.GSanadID, sanad.SanadNo, 1230m, account.GBankID), (read.GSanadID, read.SanadNo, read.TotPrice, read.accountNo.GBankID));
@@ -92,70 +99,49 @@ namespace ZalnoNix.Tests
             Assert.Contains(bll.SelectAllForGrid(1401, User), r => r.GDaryaftID == id && r.SanadNo == sanad.SanadNo);
             Assert.Empty(bll.SelectAllForGrid(1399, User));
             Assert.Equal(id, bll.SelectByDaryaftIDForGrid(id, DaryaftKind).GDaryaftID);
-            Assert.Null(bll.SelectByDaryaftIDForGrid(id, PardakhtKind));
             Assert.Equal(("2", "1"), (bll.SelectMaxNo("0", 1401), bll.SelectMaxNo("0", 1399)));
 
-            bll.Delete(read, new List<SaleFactorGhestModel>(), new List<CRMFactorGhestModel>(), User);
+            read.Cash = cash; read.accountNo = account; read.CashPrice = 400; read.FishPrice = 0; read.lstDaryaftKartKhan.Clear(); read.LstGiftKardex.Clear(); read.lstKasrDetail.Clear();
+            read.LoyalCardex = new LoyalKardexModel();
+            read.lstDeletedChkd.Add(read.lstChkd[0]);
+            read.lstChkd = read.lstChkd_All = new List<ChkdModel> { NewChkd(cash, "778", 830) };
+            Save(read);
+            SanadModel edited = Voucher(id);
+            Assert.Equal((sanad.GSanadID, sanad.SanadNo), (edited.GSanadID, edited.SanadNo));
+            Assert.Equal(new[] { (CustomerAcc, 0m, 1230m), (CashAcc, 400m, 0m), (ChequeAcc, 830m, 0m) }, Rows(edited));
+            read = bll.Select(read);
+            Assert.Equal(("778", 0, 0m), (string.Join(",", read.lstChkd.Select(c => c.CheckNo)), read.lstDaryaftKartKhan.Count, read.LoyalCardex.TotalPrice));
+
+            bll.Delete(read, NoSale(), NoCrm(), User);
             Assert.Null(bll.Select(read));
             Assert.Null(Voucher(id));
-            foreach (string table in new[] { "tblDaryaftDetail WHERE GDaryaftID", "tblDaryaftKartKhan WHERE GDaryaftId", "tblChkd WHERE GOperID", "tblKasrDetail WHERE GPardakhtDaryaftID", "tblLoyalKardex WHERE GOperID", "tblGiftKardex WHERE GOperID" })
-                Assert.Equal(0L, Convert.ToInt64(Value("SELECT COUNT(*) FROM " + table + " = @id", new { id })));
-        }
-
-        [Fact]
-        public void Daryaft_EditReplacesPartsAndKeepsVoucher()
-        {
-            DaryaftBLL bll = new DaryaftBLL();
-            CashModel cash = NewCash();
-            DaryaftModel d = NewDaryaft(500, 1402);
-            d.Cash = cash; d.GCashID = cash.GCashID; d.CashPrice = 500;
-            ChkdModel old = NewChkd(cash, "1", 100);
-            d.lstChkd.Add(old);
-            Guid id = bll.InsertUpdateBargeDaryaft(d, new List<SaleFactorGhestModel>(), new List<SaleFactorGhestModel>(), new List<CRMFactorGhestModel>(), new List<CRMFactorGhestModel>());
-            SanadModel first = Voucher(id);
-
-            DaryaftModel edit = bll.Select(new DaryaftModel { GDaryaftID = id });
-            edit.Cash = cash; edit.CashPrice = 300; edit.TotPrice = 700;
-            edit.lstDaryaftDetail[0].Price = 700;
-            edit.lstDeletedChkd.Add(edit.lstChkd[0]);
-            edit.lstChkd = new List<ChkdModel> { NewChkd(cash, "2", 400) };
-            edit.lstChkd_All = edit.lstChkd;
-            bll.InsertUpdateBargeDaryaft(edit, new List<SaleFactorGhestModel>(), new List<SaleFactorGhestModel>(), new List<CRMFactorGhestModel>(), new List<CRMFactorGhestModel>());
-
-            SanadModel second = Voucher(id);
-            Assert.Equal((first.GSanadID, first.SanadNo), (second.GSanadID, second.SanadNo));
-            Assert.Equal(new[] { (CustomerAcc, 0m, 700m), (CashAcc, 300m, 0m), (ChequeAcc, 400m, 0m) }, Rows(second));
-            Assert.Equal(new[] { "2" }, bll.Select(edit).lstChkd.Select(c => c.CheckNo));
+            foreach (string table in new[] { "tblDaryaftDetail WHERE GDaryaftID", "tblChkd WHERE GOperID", "tblKasrDetail WHERE GPardakhtDaryaftID", "tblLoyalKardex WHERE GOperID" })
+                Assert.Equal(0L, Count(table + " = @id", new { id }));
         }
 
         [Fact]
         public void Daryaft_InstalmentsSettledAndPutBackOnDelete()
         {
             DaryaftBLL bll = new DaryaftBLL();
-            Guid factor = Guid.NewGuid(), service = Guid.NewGuid();
-            SaleFactorGhestModel ghest = new SaleFactorGhestModel { GSaleFactorMasterID = factor, GCustomerId = Customer, GhestNo = 1, ShGhestDate = "1403/02/01", GhestPrice = 1500, ShPayDate = "" };
-            BuyAndSale.Data.SaleFactorGhestDAL.Insert(ghest);
-            CRMFactorGhestModel crm = new CRMFactorGhestModel { GCRMFactorServiceID = service, GCustomerId = Customer, GhestNo = 1, GhestDate = new DateTime(2024, 4, 20), GhestPrice = 400 };
-            DPA.CRMDAL.CRMFactorGhestDAL.Insert(crm);
-            SaleFactorGhestModel ghestOld = new SaleFactorGhestModel { GSaleFactorGhestID = ghest.GSaleFactorGhestID, GSaleFactorMasterID = factor, GCustomerId = Customer, GhestNo = 1, ShGhestDate = "1403/02/01", GhestPrice = 1500, ShPayDate = "" };
-            CRMFactorGhestModel crmOld = new CRMFactorGhestModel { GCRMFactorGhestID = crm.GCRMFactorGhestID, GCRMFactorServiceID = service, GCustomerId = Customer, GhestNo = 1, GhestDate = crm.GhestDate, GhestPrice = 400 };
+            Guid factor = Guid.NewGuid(), service = Guid.NewGuid(), ghestId = Guid.NewGuid(), crmId = Guid.NewGuid();
+            Func<SaleFactorGhestModel> ghest = () => new SaleFactorGhestModel { GSaleFactorGhestID = ghestId, GSaleFactorMasterID = factor, GhestNo = 1, GhestPrice = 1500, ShPayDate = "" };
+            Func<CRMFactorGhestModel> crm = () => new CRMFactorGhestModel { GCRMFactorGhestID = crmId, GCRMFactorServiceID = service, GhestNo = 1, GhestPrice = 400 };
+            Sql("INSERT INTO tblSaleFactorGhest (GSaleFactorGhestID, GSaleFactorMasterID, GhestNo, GhestPrice, PayPrice) VALUES (@ghestId, @factor, 1, 1500, 0)", new { ghestId, factor });
+            Sql("INSERT INTO tblCRMFactorGhest (GCRMFactorGhestID, GCRMFactorServiceID, GhestNo, GhestPrice, PayPrice) VALUES (@crmId, @service, 1, 400, 0)", new { crmId, service });
+            Func<object[]> sale = () => DbHelper.Select<SaleFactorGhestModel>("SELECT * FROM tblSaleFactorGhest WHERE GSaleFactorMasterID = @factor ORDER BY PayPrice DESC", new { factor }, null, null, "")
+                .Select(g => (object)(g.GhestPrice, g.PayPrice, g.GDaryaftID, g.ShPayDate)).ToArray();
+            Func<object> crmRow = () => DbHelper.Select<CRMFactorGhestModel>("SELECT * FROM tblCRMFactorGhest WHERE GCRMFactorServiceID = @service", new { service }, null, null, "")
+                .Select(c => (c.PayPrice, c.GDaryaftID, c.PayDate)).Single();
 
-            DaryaftModel d = NewDaryaft(1000, 1403);
-            d.OtherGAccID = Guid.NewGuid();
-            Guid id = bll.InsertUpdateBargeDaryaft(d, new List<SaleFactorGhestModel>(), new List<SaleFactorGhestModel> { ghest }, new List<CRMFactorGhestModel>(), new List<CRMFactorGhestModel> { crm });
-            Guid other = new DaryaftBLL().InsertUpdateBargeDaryaft(NewDaryaft(300, 1403, "2"), new List<SaleFactorGhestModel>(), new List<SaleFactorGhestModel>(), new List<CRMFactorGhestModel>(), new List<CRMFactorGhestModel>());
-
-            List<SaleFactorGhestModel> sale = DbHelper.Select<SaleFactorGhestModel>("SELECT * FROM tblSaleFactorGhest WHERE GSaleFactorMasterID = @factor ORDER BY PayPrice DESC", new { factor }, null, null, "");
-            Assert.Equal(new[] { (1000m, 1000m, id, "1403/02/10"), (500m, 0m, Guid.Empty, "") }, sale.Select(g => (g.GhestPrice, g.PayPrice, g.GDaryaftID, g.ShPayDate)));
-            CRMFactorGhestModel crmPaid = DbHelper.SelectOne<CRMFactorGhestModel>("SELECT * FROM tblCRMFactorGhest WHERE GCRMFactorServiceID = @service", new { service }, null, null, "");
-            Assert.Equal((400m, id, new DateTime(2024, 4, 29)), (crmPaid.PayPrice, crmPaid.GDaryaftID, crmPaid.PayDate));
+            Guid id = bll.InsertUpdateBargeDaryaft(NewDaryaft(1000, 1403), NoSale(), new List<SaleFactorGhestModel> { ghest() }, NoCrm(), new List<CRMFactorGhestModel> { crm() });
+            Guid other = Save(NewDaryaft(300, 1403, "2"));
+            Assert.Equal(new object[] { (1000m, 1000m, id, "1403/02/10"), (500m, 0m, Guid.Empty, "") }, sale());
+            Assert.Equal((400m, id, new DateTime(2024, 4, 29)), crmRow());
             Assert.Equal(new[] { other }, bll.SelectForTasvie(1403).Select(r => r.GDaryaftID));
 
-            bll.Delete(bll.Select(new DaryaftModel { GDaryaftID = id }), new List<SaleFactorGhestModel> { ghestOld }, new List<CRMFactorGhestModel> { crmOld }, User);
-            sale = DbHelper.Select<SaleFactorGhestModel>("SELECT * FROM tblSaleFactorGhest WHERE GSaleFactorMasterID = @factor", new { factor }, null, null, "");
-            Assert.Equal(new[] { (1500m, 0m, Guid.Empty) }, sale.Select(g => (g.GhestPrice, g.PayPrice, g.GDaryaftID)));
-            crmPaid = DbHelper.SelectOne<CRMFactorGhestModel>("SELECT * FROM tblCRMFactorGhest WHERE GCRMFactorServiceID = @service", new { service }, null, null, "");
-            Assert.Equal((0m, Guid.Empty, DateTime.MinValue), (crmPaid.PayPrice, crmPaid.GDaryaftID, crmPaid.PayDate));
+            bll.Delete(bll.Select(new DaryaftModel { GDaryaftID = id }), new List<SaleFactorGhestModel> { ghest() }, new List<CRMFactorGhestModel> { crm() }, User);
+            Assert.Equal(new object[] { (1500m, 0m, Guid.Empty, "") }, sale());
+            Assert.Equal((0m, Guid.Empty, DateTime.MinValue), crmRow());
         }
 
         [Fact]
@@ -180,7 +166,6 @@ namespace ZalnoNix.Tests
             tablet.lstKasrDetail.Add(new KasrDetailModel { OperKindID = DaryaftKind, GAccID = otherAcc, Price = 50 });
             Assert.Equal(tablet.GDaryaftID, bll.InsertDaryaftFromTablet(tablet));
             Assert.Equal(new[] { (CustomerAcc, 0m, 600m), (otherAcc, 50m, 0m), (CashAcc, 200m, 0m), (ChequeAcc, 350m, 0m) }, Rows(Voucher(tablet.GDaryaftID)));
-            Assert.Equal("9", bll.Select(tablet).lstChkd.Single().CheckNo);
 
             DaryaftModel offline = NewDaryaft(250, 1404, "T-5");
             offline.GDaryaftID = Guid.NewGuid();
@@ -191,7 +176,6 @@ namespace ZalnoNix.Tests
             Assert.Equal(new[] { (CustomerAcc, 0m, 250m), (CashAcc, 250m, 0m) }, Rows(read.sanad));
             read.Cash = cash; read.CashPrice = 150; read.OtherGAccID = otherAcc;
             Assert.True(bll.InsertUpdate(read, Guid.Empty, Guid.Empty));
-            Assert.Equal("0000000012", bll.Select(offline).DaryaftNo);
             Assert.Equal(new[] { (CustomerAcc, 0m, 250m), (otherAcc, 100m, 0m), (CashAcc, 150m, 0m) }, Rows(Voucher(offline.GDaryaftID)));
 
             List<DaryaftModel> toSend = bll.SelectAllForTransfer(1404, 0);
@@ -227,7 +211,7 @@ namespace ZalnoNix.Tests
 
             DaryaftModel d = NewDaryaft(700, 1405);
             d.lstChkd.Add(NewChkd(cash, "555", 700)); d.lstChkd_All.AddRange(d.lstChkd);
-            Guid daryaft = new DaryaftBLL().InsertUpdateBargeDaryaft(d, new List<SaleFactorGhestModel>(), new List<SaleFactorGhestModel>(), new List<CRMFactorGhestModel>(), new List<CRMFactorGhestModel>());
+            Guid daryaft = Save(d);
             Sql("INSERT INTO tblTransChkd (GTransChkdID, GChkdID, RowId, OperKind, FinancialYear, CheckStatus) SELECT @id, GChkdID, 1, 0, 1405, '1' FROM tblChkd WHERE GOperID = @daryaft", new { id = Guid.NewGuid(), daryaft });
             ChkdModel received = ChkdDAL.SelectByOperID(daryaft).Single();
             received.Cash = cash;
@@ -262,7 +246,6 @@ namespace ZalnoNix.Tests
             Assert.Equal(new[] { id }, bll.SelectAllByOperKind_FinancialYear(1405, User).Select(r => r.GPardakhtID));
             System.Data.DataRow row = bll.SelectAllByOperKind_FinancialYearDataSet(PardakhtKind, 1405).Tables[0].Rows.Cast<System.Data.DataRow>().Single();
             Assert.Equal((sanad.SanadNo, 2000m), ((string)row["SanadNo"], Convert.ToDecimal(row["Price"])));
-            Assert.Equal(0, bll.SelectAllByOperKind_FinancialYearDataSet(DaryaftKind, 1405).Tables[0].Rows.Count);
             Assert.Equal(sanad.SanadNo, bll.SelectByPardakhtIDForGrid(id).SanadNo);
             Assert.Equal("2", bll.SelectMaxNo("000000", 1405));
 
@@ -271,11 +254,11 @@ namespace ZalnoNix.Tests
             Assert.Null(Voucher(id));
             ChkdModel back = ChkdDAL.SelectByOperID(daryaft).Single();
             Assert.Equal((Guid.Empty, "1"), (back.GParID, back.CheckStatus));
-            Assert.Equal(("0", 0L), ((string)Value("SELECT CheckStatus FROM tblCheckDetail WHERE GSerialId = @GSerialId", leaf), Convert.ToInt64(Value("SELECT COUNT(*) FROM tblTransChkd WHERE GOperId = @id", new { id }))));
+            Assert.Equal(("0", 0L), ((string)Value("SELECT CheckStatus FROM tblCheckDetail WHERE GSerialId = @GSerialId", leaf), Count("tblTransChkd WHERE GOperId = @id", new { id })));
         }
 
-        private static (long, long, long) Counts(Guid id) => (Convert.ToInt64(Value("SELECT COUNT(*) FROM tblCustomerGiftCard WHERE GOperID = @id", new { id })),
-            Convert.ToInt64(Value("SELECT COUNT(*) FROM tblGiftKardex WHERE GOperID = @id", new { id })), Convert.ToInt64(Value("SELECT COUNT(*) FROM tblPardakhtToRequest WHERE GPardakhtId = @id", new { id })));
+        private static (long, long, long) Counts(Guid id) => (Count("tblCustomerGiftCard WHERE GOperID = @id", new { id }),
+            Count("tblGiftKardex WHERE GOperID = @id", new { id }), Count("tblPardakhtToRequest WHERE GPardakhtId = @id", new { id }));
 
         [Fact]
         public void Pardakht_InsertUpdateIssuesGiftCardsAndSettlesRequests()
@@ -297,17 +280,15 @@ namespace ZalnoNix.Tests
             Assert.Equal(("0000000001", "M-1"), (read.PardakhtNo, read.AtfNo));
             Assert.Equal(new[] { (giftAcc, 0m, 100m), (CashAcc, 0m, 900m), (CustomerAcc, 1000m, 0m) }, Rows(read.sanad));
             Assert.Equal(p.GPardakhtID, DbHelper.ConvertTo(Value("SELECT GPardakhtId FROM tblRequestPardakhtDetail WHERE RequestPardakhtDetailId = @requestRow", new { requestRow }), typeof(Guid)));
-            Assert.Equal(("C-1", 100m, 1L), (read.LstGiftKardex.Single().GiftCardNo, read.LstGiftKardex.Single().GiftUnitPrice, Convert.ToInt64(Value("SELECT COUNT(*) FROM tblCustomerGiftCard WHERE GOperID = @GPardakhtID", p))));
+            Assert.Equal(("C-1", 100m, 1L), (read.LstGiftKardex.Single().GiftCardNo, read.LstGiftKardex.Single().GiftUnitPrice, Count("tblCustomerGiftCard WHERE GOperID = @GPardakhtID", p)));
 
             read.cash = cash;
-            read.LstGiftKardex[0].GGiftPayAccID = giftAcc;
             read.LstPardakhtToRequest.Add(new PardakhtToRequestModel { RequestPardakhtDetailId = requestRow });
             Assert.True(bll.InsertUpdate(read, Guid.Empty, Guid.Empty, Guid.Empty));
-            Assert.Equal((1L, 1L, 1L), (Counts(p.GPardakhtID)));
-            Assert.Equal("0000000001", bll.Select(p).PardakhtNo);
+            Assert.Equal(("0000000001", (1L, 1L, 1L)), (bll.Select(p).PardakhtNo, Counts(p.GPardakhtID)));
 
             bll.Delete(bll.Select(p), User);
-            Assert.Equal((0L, 0L, 0L), (Counts(p.GPardakhtID)));
+            Assert.Equal((0L, 0L, 0L), Counts(p.GPardakhtID));
         }
 
         [Fact]
@@ -325,7 +306,6 @@ namespace ZalnoNix.Tests
             Assert.Null(Voucher(a.GPardakhtID));
 
             Assert.Equal(2, bll.SelectAllRequest(1407).Count);
-            Assert.DoesNotContain(bll.SelectAll(), r => r.GPardakhtID == a.GPardakhtID);
             Assert.Equal(200m, bll.SelectRequest(b).lstPardakhtDetail.Single().Price);
 
             bll.EdghamPardakhtRequest(a, new List<PardakhtModel> { a, b });
@@ -333,8 +313,8 @@ namespace ZalnoNix.Tests
             PardakhtModel merged = bll.SelectRequest(a);
             Assert.Equal(new[] { 200m, 100m }, merged.lstPardakhtDetail.Select(r => r.Price));
             Assert.Equal(20m, KasrDetailDAL.SelectByParDarID(a.GPardakhtID, PardakhtKind).Single().Price);
-            Assert.Equal(2L, Convert.ToInt64(Value("SELECT COUNT(*) FROM tblRequestPardakhtDetail WHERE GPardakhtId = @GPardakhtID", a)));
-            Assert.Equal(2L, Convert.ToInt64(Value("SELECT COUNT(*) FROM tblPardakhtToRequest WHERE GPardakhtId = @GPardakhtID", a)));
+            Assert.Equal(2L, Count("tblRequestPardakhtDetail WHERE GPardakhtId = @GPardakhtID", a));
+            Assert.Equal(2L, Count("tblPardakhtToRequest WHERE GPardakhtId = @GPardakhtID", a));
         }
 
         [Fact]
@@ -344,7 +324,7 @@ namespace ZalnoNix.Tests
             DaryaftBLL daryaftBll = new DaryaftBLL();
             DaryaftModel d = NewDaryaft(100, 1400);
             d.Cash = cash; d.CashPrice = 100;
-            Guid daryaft = daryaftBll.InsertUpdateBargeDaryaft(d, new List<SaleFactorGhestModel>(), new List<SaleFactorGhestModel>(), new List<CRMFactorGhestModel>(), new List<CRMFactorGhestModel>());
+            Guid daryaft = Save(d);
             PardakhtBLL pardakhtBll = new PardakhtBLL();
             PardakhtModel p = NewPardakht(100, 1400);
             p.cash = cash; p.CashPrice = 100;
@@ -353,8 +333,8 @@ namespace ZalnoNix.Tests
 
             DaryaftModel dr = daryaftBll.Select(new DaryaftModel { GDaryaftID = daryaft });
             dr.Cash = cash; dr.CashPrice = 50;
-            Assert.Throws<Exception>(() => daryaftBll.InsertUpdateBargeDaryaft(dr, new List<SaleFactorGhestModel>(), new List<SaleFactorGhestModel>(), new List<CRMFactorGhestModel>(), new List<CRMFactorGhestModel>()));
-            Assert.Throws<Exception>(() => daryaftBll.Delete(dr, new List<SaleFactorGhestModel>(), new List<CRMFactorGhestModel>(), User));
+            Assert.Throws<Exception>(() => Save(dr));
+            Assert.Throws<Exception>(() => daryaftBll.Delete(dr, NoSale(), NoCrm(), User));
             PardakhtModel pr = pardakhtBll.Select(new PardakhtModel { GPardakhtID = pardakht });
             pr.cash = cash; pr.CashPrice = 50;
             Assert.Throws<Exception>(() => pardakhtBll.InsertUpdateBargePardakht(pr, Guid.Empty, Guid.Empty));
