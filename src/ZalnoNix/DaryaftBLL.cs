@@ -523,10 +523,12 @@ namespace ZalnoNix
                 foreach (BuyAndSale.Entity.SaleFactorGhestModel SFGM in LstSaleFactorGhestNew)
                 {
                     SFGM.GDaryaftID = DaryaftM.GDaryaftID;
-                    Tot = Tot - SFGM.PayPrice;
                     SFGM.ShPayDate = DaryaftM.DaryaftDate;
                     if (Tot >= SFGM.GhestPrice)
+                    {
                         SFGM.PayPrice = SFGM.GhestPrice;
+                        Tot = Tot - SFGM.PayPrice;
+                    }
                     else
                     {
                         BuyAndSale.Entity.SaleFactorGhestModel RestSFGM = new BuyAndSale.Entity.SaleFactorGhestModel();
@@ -556,10 +558,12 @@ namespace ZalnoNix
                 foreach (DPA.CRMModel.CRMFactorGhestModel SFGM in LstCRMFactorGhestNew)
                 {
                     SFGM.GDaryaftID = DaryaftM.GDaryaftID;
-                    Tot = Tot - SFGM.PayPrice;
                     SFGM.PayDate = AHelper.ToMiladi(DaryaftM.DaryaftDate).Date;
                     if (Tot >= SFGM.GhestPrice)
+                    {
                         SFGM.PayPrice = SFGM.GhestPrice;
+                        Tot = Tot - SFGM.PayPrice;
+                    }
                     else
                     {
                         DPA.CRMModel.CRMFactorGhestModel RestCFGM = new DPA.CRMModel.CRMFactorGhestModel();

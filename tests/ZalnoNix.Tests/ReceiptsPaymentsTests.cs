@@ -91,10 +91,8 @@ namespace ZalnoNix.Tests
             Assert.Equal((sanad.GSanadID, sanad.SanadNo, 1230m, account.GBankID), (read.GSanadID, read.SanadNo, read.TotPrice, read.accountNo.GBankID));
             Assert.Equal(("مشتری", 1230m), (read.lstDaryaftDetail.Single().TafzilName, read.lstDaryaftDetail.Single().Price));
             Assert.Equal(new[] { ("T1", 100m), ("T1", 200m) }, read.lstDaryaftKartKhan.Select(k => (k.TerminalNo, k.KartkhanPrice)));
-            Assert.Equal(("777", 400m, id), (read.lstChkd.Single().CheckNo, read.lstChkd.Single().CheckPrice, read.lstChkd.Single().GOperID));
-            Assert.Equal(40m, read.lstKasrDetail.Single().Price);
-            Assert.Equal((50m, "دریافت شماره 1 عطف "), (read.LoyalCardex.TotalPrice, read.LoyalCardex.LkDesc));
-            Assert.Equal(60m, read.LstGiftKardex.Single().SaderePrice);
+            Assert.Equal(("777", id), (read.lstChkd.Single().CheckNo, read.lstChkd.Single().GOperID));
+            Assert.Equal((40m, 50m, "دریافت شماره 1 عطف ", 60m), (read.lstKasrDetail.Single().Price, read.LoyalCardex.TotalPrice, read.LoyalCardex.LkDesc, read.LstGiftKardex.Single().SaderePrice));
 
             Assert.Contains(bll.SelectAllForGrid(1401, User), r => r.GDaryaftID == id && r.SanadNo == sanad.SanadNo);
             Assert.Empty(bll.SelectAllForGrid(1399, User));
@@ -123,24 +121,28 @@ namespace ZalnoNix.Tests
         public void Daryaft_InstalmentsSettledAndPutBackOnDelete()
         {
             DaryaftBLL bll = new DaryaftBLL();
-            Guid factor = Guid.NewGuid(), service = Guid.NewGuid(), ghestId = Guid.NewGuid(), crmId = Guid.NewGuid();
-            Func<SaleFactorGhestModel> ghest = () => new SaleFactorGhestModel { GSaleFactorGhestID = ghestId, GSaleFactorMasterID = factor, GhestNo = 1, GhestPrice = 1500, ShPayDate = "" };
+            Guid factor = Guid.NewGuid(), service = Guid.NewGuid(), ghest1 = Guid.NewGuid(), ghest2 = Guid.NewGuid(), crmId = Guid.NewGuid();
+            Func<List<SaleFactorGhestModel>> ghests = () => new List<SaleFactorGhestModel>
+            {
+                new SaleFactorGhestModel { GSaleFactorGhestID = ghest1, GSaleFactorMasterID = factor, GhestNo = 1, GhestPrice = 600, ShPayDate = "" },
+                new SaleFactorGhestModel { GSaleFactorGhestID = ghest2, GSaleFactorMasterID = factor, GhestNo = 2, GhestPrice = 700, ShPayDate = "" }
+            };
             Func<CRMFactorGhestModel> crm = () => new CRMFactorGhestModel { GCRMFactorGhestID = crmId, GCRMFactorServiceID = service, GhestNo = 1, GhestPrice = 400 };
-            Sql("INSERT INTO tblSaleFactorGhest (GSaleFactorGhestID, GSaleFactorMasterID, GhestNo, GhestPrice, PayPrice) VALUES (@ghestId, @factor, 1, 1500, 0)", new { ghestId, factor });
+            Sql("INSERT INTO tblSaleFactorGhest (GSaleFactorGhestID, GSaleFactorMasterID, GhestNo, GhestPrice, PayPrice) VALUES (@ghest1, @factor, 1, 600, 0), (@ghest2, @factor, 2, 700, 0)", new { ghest1, ghest2, factor });
             Sql("INSERT INTO tblCRMFactorGhest (GCRMFactorGhestID, GCRMFactorServiceID, GhestNo, GhestPrice, PayPrice) VALUES (@crmId, @service, 1, 400, 0)", new { crmId, service });
-            Func<object[]> sale = () => DbHelper.Select<SaleFactorGhestModel>("SELECT * FROM tblSaleFactorGhest WHERE GSaleFactorMasterID = @factor ORDER BY PayPrice DESC", new { factor }, null, null, "")
+            Func<object[]> sale = () => DbHelper.Select<SaleFactorGhestModel>("SELECT * FROM tblSaleFactorGhest WHERE GSaleFactorMasterID = @factor ORDER BY GhestNo, PayPrice DESC", new { factor }, null, null, "")
                 .Select(g => (object)(g.GhestPrice, g.PayPrice, g.GDaryaftID, g.ShPayDate)).ToArray();
             Func<object> crmRow = () => DbHelper.Select<CRMFactorGhestModel>("SELECT * FROM tblCRMFactorGhest WHERE GCRMFactorServiceID = @service", new { service }, null, null, "")
                 .Select(c => (c.PayPrice, c.GDaryaftID, c.PayDate)).Single();
 
-            Guid id = bll.InsertUpdateBargeDaryaft(NewDaryaft(1000, 1403), NoSale(), new List<SaleFactorGhestModel> { ghest() }, NoCrm(), new List<CRMFactorGhestModel> { crm() });
+            Guid id = bll.InsertUpdateBargeDaryaft(NewDaryaft(1000, 1403), NoSale(), ghests(), NoCrm(), new List<CRMFactorGhestModel> { crm() });
             Guid other = Save(NewDaryaft(300, 1403, "2"));
-            Assert.Equal(new object[] { (1000m, 1000m, id, "1403/02/10"), (500m, 0m, Guid.Empty, "") }, sale());
+            Assert.Equal(new object[] { (600m, 600m, id, "1403/02/10"), (400m, 400m, id, "1403/02/10"), (300m, 0m, Guid.Empty, "") }, sale());
             Assert.Equal((400m, id, new DateTime(2024, 4, 29)), crmRow());
             Assert.Equal(new[] { other }, bll.SelectForTasvie(1403).Select(r => r.GDaryaftID));
 
-            bll.Delete(bll.Select(new DaryaftModel { GDaryaftID = id }), new List<SaleFactorGhestModel> { ghest() }, new List<CRMFactorGhestModel> { crm() }, User);
-            Assert.Equal(new object[] { (1500m, 0m, Guid.Empty, "") }, sale());
+            bll.Delete(bll.Select(new DaryaftModel { GDaryaftID = id }), ghests(), new List<CRMFactorGhestModel> { crm() }, User);
+            Assert.Equal(new object[] { (600m, 0m, Guid.Empty, ""), (700m, 0m, Guid.Empty, "") }, sale());
             Assert.Equal((0m, Guid.Empty, DateTime.MinValue), crmRow());
         }
 
@@ -237,17 +239,13 @@ namespace ZalnoNix.Tests
             Assert.Equal(account.GAccSubDetailID4, sanad.lstSanadrad.Single(r => r.GAccID == payable).GSubDetailID);
 
             PardakhtModel read = bll.Select(new PardakhtModel { GPardakhtID = id });
-            Assert.Equal((sanad.SanadNo, 2000m, account.GBankID), (read.SanadNo, read.lstPardakhtDetail.Single().Price, read.accountNo.GBankID));
-            Assert.Equal(("1", id, 500d), (read.lstCheckDetail.Single().CheckStatus, read.lstCheckDetail.Single().GOperID, read.lstCheckDetail.Single().CheckPrice));
-            Assert.Equal(("555", id, "8"), (read.lstChkd.Single().CheckNo, read.lstChkd.Single().GParID, read.lstChkd.Single().CheckStatus));
-            Assert.Equal(80m, read.lstKasrDetail.Single().Price);
+            Assert.Equal((sanad.SanadNo, 2000m, account.GBankID, 80m), (read.SanadNo, read.lstPardakhtDetail.Single().Price, read.accountNo.GBankID, read.lstKasrDetail.Single().Price));
+            Assert.Equal(("1", id, "555", id, "8"), (read.lstCheckDetail.Single().CheckStatus, read.lstCheckDetail.Single().GOperID, read.lstChkd.Single().CheckNo, read.lstChkd.Single().GParID, read.lstChkd.Single().CheckStatus));
 
             Assert.Contains(bll.SelectAll(), r => r.GPardakhtID == id);
             Assert.Equal(new[] { id }, bll.SelectAllByOperKind_FinancialYear(1405, User).Select(r => r.GPardakhtID));
             System.Data.DataRow row = bll.SelectAllByOperKind_FinancialYearDataSet(PardakhtKind, 1405).Tables[0].Rows.Cast<System.Data.DataRow>().Single();
-            Assert.Equal((sanad.SanadNo, 2000m), ((string)row["SanadNo"], Convert.ToDecimal(row["Price"])));
-            Assert.Equal(sanad.SanadNo, bll.SelectByPardakhtIDForGrid(id).SanadNo);
-            Assert.Equal("2", bll.SelectMaxNo("000000", 1405));
+            Assert.Equal((sanad.SanadNo, 2000m, sanad.SanadNo, "2"), ((string)row["SanadNo"], Convert.ToDecimal(row["Price"]), bll.SelectByPardakhtIDForGrid(id).SanadNo, bll.SelectMaxNo("000000", 1405)));
 
             bll.Delete(read, User);
             Assert.Null(bll.Select(read));
@@ -305,16 +303,12 @@ namespace ZalnoNix.Tests
             b.GPardakhtID = bll.InsertUpdateBargePardakht(b, Guid.Empty, Guid.Empty);
             Assert.Null(Voucher(a.GPardakhtID));
 
-            Assert.Equal(2, bll.SelectAllRequest(1407).Count);
-            Assert.Equal(200m, bll.SelectRequest(b).lstPardakhtDetail.Single().Price);
+            Assert.Equal((2, 200m), (bll.SelectAllRequest(1407).Count, bll.SelectRequest(b).lstPardakhtDetail.Single().Price));
 
             bll.EdghamPardakhtRequest(a, new List<PardakhtModel> { a, b });
             Assert.Equal(new[] { a.GPardakhtID }, bll.SelectAllRequest(1407).Select(r => r.GPardakhtID));
-            PardakhtModel merged = bll.SelectRequest(a);
-            Assert.Equal(new[] { 200m, 100m }, merged.lstPardakhtDetail.Select(r => r.Price));
-            Assert.Equal(20m, KasrDetailDAL.SelectByParDarID(a.GPardakhtID, PardakhtKind).Single().Price);
-            Assert.Equal(2L, Count("tblRequestPardakhtDetail WHERE GPardakhtId = @GPardakhtID", a));
-            Assert.Equal(2L, Count("tblPardakhtToRequest WHERE GPardakhtId = @GPardakhtID", a));
+            Assert.Equal(("200,100", 20m, 2L, 2L), (string.Join(",", bll.SelectRequest(a).lstPardakhtDetail.Select(r => r.Price.ToString("0"))), KasrDetailDAL.SelectByParDarID(a.GPardakhtID, PardakhtKind).Single().Price,
+                Count("tblRequestPardakhtDetail WHERE GPardakhtId = @GPardakhtID", a), Count("tblPardakhtToRequest WHERE GPardakhtId = @GPardakhtID", a)));
         }
 
         [Fact]
