@@ -154,7 +154,9 @@ CREATE TABLE tblFinancialDisclosureNote (
     NoteNo INT NOT NULL,
     TitleFa NVARCHAR(200) NOT NULL,
     NarrativeText NVARCHAR(4000) NULL,
-    ContentStatusCode TINYINT NOT NULL
+    ContentStatusCode TINYINT NOT NULL,
+    UpdatedBy UNIQUEIDENTIFIER NULL,
+    UpdatedAt DATETIME NULL
 );
 
 CREATE TABLE tblFinancialDisclosureScheduleRow (
@@ -162,7 +164,8 @@ CREATE TABLE tblFinancialDisclosureScheduleRow (
     SortOrder INT NOT NULL,
     RowTitleFa NVARCHAR(200) NOT NULL,
     CurrentAmount DECIMAL(18,4) NOT NULL,
-    ComparativeAmount DECIMAL(18,4) NULL
+    ComparativeAmount DECIMAL(18,4) NULL,
+    GAccID UNIQUEIDENTIFIER NULL
 );
 
 INSERT INTO tblFinancialPresentationProfile (PresentationProfileID, TaxonomyVersionID, ProfileCode, TitleFa, MaxLineLevel, ShowZeroLines, IsDefault, IsActive) VALUES
