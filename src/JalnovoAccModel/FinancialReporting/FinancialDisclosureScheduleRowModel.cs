@@ -1,3 +1,5 @@
+using System;
+
 namespace JalnovoAccModel.FinancialReporting
 {
     public class FinancialDisclosureScheduleRowModel
@@ -6,5 +8,6 @@ namespace JalnovoAccModel.FinancialReporting
         public string RowTitleFa { get; set; }
         public decimal CurrentAmount { get; set; }
         public decimal? ComparativeAmount { get; set; }
+        public Guid? GAccID { get; set; }
     }
 }

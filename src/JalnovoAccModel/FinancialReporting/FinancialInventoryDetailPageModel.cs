@@ -1,0 +1,6 @@
+namespace JalnovoAccModel.FinancialReporting
+{
+    public class FinancialInventoryDetailPageModel : FinancialDisclosureTracePageModel
+    {
+    }
+}
