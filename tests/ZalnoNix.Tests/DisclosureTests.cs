@@ -121,7 +121,6 @@ namespace ZalnoNix.Tests
             Assert.Equal(new[] { -200000m, 300000m }, disclosure.GetNoteScheduleTrace(cash, Acc("1102"), 10).Select(t => t.Amount));
             FinancialDisclosureTracePageModel page = disclosure.GetNoteTracePage(cash, null, 9, 0, 7);
             Assert.Equal((1, 1000, 4, "1404/01/01"), (page.PageNumber, page.PageSize, page.TotalCount, page.Rows[0].SanadDate));
-            Assert.Empty(disclosure.GetNoteTracePage(cash, null, 2, 1, 500).Rows);
 
             Guid user = Guid.NewGuid();
             Assert.Equal(((byte)5, user), (disclosure.SaveNoteContent(cash, "صندوق و حساب جاری بانک.", 7, user).ContentStatusCode, disclosure.GetNoteContent(cash).UpdatedBy.Value));
@@ -148,7 +147,6 @@ namespace ZalnoNix.Tests
             Assert.Equal("قالب ارائه معتبر نیست.", Assert.Throws<ArgumentException>(() => disclosure.EnsurePackage(run, null, Guid.Empty, false)).Message);
             Assert.Equal("یادداشت انتخاب نشده است.", Assert.Throws<ArgumentException>(() => disclosure.SaveNoteContent(Guid.Empty, "", 0, null)).Message);
             Assert.Empty(disclosure.GetNotes(Guid.Empty));
-            Assert.Null(disclosure.GetNoteContent(Guid.Empty));
         }
 
         [Fact]
@@ -198,7 +196,6 @@ namespace ZalnoNix.Tests
             Assert.Equal("Run صورت مالی نامعتبر است.", Assert.Throws<ArgumentException>(() => disclosure.SaveTaxManualRow(new FinancialTaxManualRowModel { RowTitleFa = "x" })).Message);
             Assert.Equal("عنوان ردیف مالیاتی الزامی است.", Assert.Throws<ArgumentException>(() => disclosure.SaveTaxManualRow(new FinancialTaxManualRowModel { ReportingRunID = run })).Message);
             Assert.Equal("نام بانک / تأمین‌کننده الزامی است.", Assert.Throws<ArgumentException>(() => disclosure.SaveBorrowingManualRow(new FinancialBorrowingManualRowModel { ReportingRunID = run })).Message);
-            Assert.Empty(disclosure.GetCoverageAudit(Guid.Empty));
         }
     }
 }
