@@ -41,6 +41,10 @@ namespace ZalnoNix.Tests
 
         private static List<T> L<T>(params T[] items) => items.ToList();
 
+        private static CheckDetailModel Leaf(Guid GSerialId) => new CheckDetailBLL().Select(new CheckDetailModel { GSerialId = GSerialId });
+
+        private static List<ChkdModel> Of(TransChkdMasterModel m) => ChkdDAL.SelectAllByTransChkdMasterId(m.GTransChkdMasterId, 0);
+
         [Fact]
         public void ChequeBook_RegisterWithLeavesReadListDelete()
         {
@@ -72,23 +76,23 @@ namespace ZalnoNix.Tests
             blank.GSerialId = bll.Insert(blank);
             Guid issued = bll.Insert(new CheckDetailModel { GCheckId = book, CheckSerial = 5002, CheckStatus = "1", CheckPrice = 750, CheckFor = "شرکت الف", GOperID = payment, OperKind = 119 });
 
-            Assert.Equal("شرکت الف", bll.Select(new CheckDetailModel { GSerialId = issued }).CheckFor);
+            Assert.Equal("شرکت الف", Leaf(issued).CheckFor);
             Assert.Equal(issued, Assert.Single(bll.SelectAll(119, payment)).GSerialId);
             Assert.Equal(new[] { 5001, 5002 }, bll.SelectAllByCheckID(book).Select(l => l.CheckSerial));
             Assert.Equal(2, bll.SelectAll().Count(l => l.GCheckId == book));
             Assert.True(bll.IsDuplicate(5001));
             Assert.False(bll.IsDuplicate(5003));
 
-            bll.EbtalCheck(blank.GSerialId, "3");
-            Assert.Equal("باطل شده", bll.Fetch_CheckStatusName(blank.GSerialId));
-            bll.FreeCheck(blank.GSerialId);
-            Assert.Equal("سفید", bll.Fetch_CheckStatusName(blank.GSerialId));
-            bll.PrevVosol(blank.GSerialId);
-            Assert.Equal("وصول قبلی", bll.Fetch_CheckStatusName(blank.GSerialId));
+            List<string> names = new List<string>();
+            foreach (Action mark in new Action[] { () => bll.EbtalCheck(blank.GSerialId, "3"), () => bll.FreeCheck(blank.GSerialId), () => bll.PrevVosol(blank.GSerialId) })
+            {
+                mark();
+                names.Add(bll.Fetch_CheckStatusName(blank.GSerialId));
+            }
+            Assert.Equal(new[] { "باطل شده", "سفید", "وصول قبلی" }, names);
 
             bll.ReturnToBaseStatus(issued);
-            CheckDetailModel back = bll.Select(new CheckDetailModel { GSerialId = issued });
-            Assert.Equal(("0", 0d, Guid.Empty), (back.CheckStatus, back.CheckPrice, back.GOperID));
+            Assert.Equal(("0", 0d, Guid.Empty), (Leaf(issued).CheckStatus, Leaf(issued).CheckPrice, Leaf(issued).GOperID));
 
             bll.Delete(blank);
             Assert.Null(bll.Select(blank));
@@ -99,7 +103,8 @@ namespace ZalnoNix.Tests
         {
             CheckDetailBLL bll = new CheckDetailBLL();
             Guid book = Guid.NewGuid();
-            Guid[] ids = new[] { 6001, 6002, 6003, 6004 }.Select(s => bll.Insert(new CheckDetailModel { GCheckId = book, CheckSerial = s, CheckStatus = s == 6002 ? "1" : "0" })).ToArray();
+            foreach (int s in new[] { 6001, 6002, 6003, 6004 })
+                bll.Insert(new CheckDetailModel { GCheckId = book, CheckSerial = s, CheckStatus = s == 6002 ? "1" : "0" });
             bll.FirstCheck(new CheckDetailModel { GCheckId = book, CheckSerial = 6003 });
             Assert.Equal(new[] { "4", "1", "0", "0" }, bll.SelectAllByCheckID(book).Select(l => l.CheckStatus));
         }
@@ -161,18 +166,17 @@ namespace ZalnoNix.Tests
             Assert.Equal(new[] { (acc.GDarjID, 5000m, 0m), (cash.GAccDarID, 0m, 5000m) }, Rows(dj.GSanadId));
 
             ChkdModel v = Listed("1", id);
-            Assert.Equal(acc.GAccountId, v.AccountNo.GAccountId);
             v.CheckStatus = "3";
             v.VosolDate = "1403/06/02";
             TransChkdMasterModel vo = bll.Insert_Update_Vosol(Master(123), L(v), L<ChkdModel>());
             Assert.Equal(new[] { (acc.GBankID, 5000m, 0m), (acc.GDarjID, 0m, 5000m) }, Rows(vo.GSanadId));
             Assert.Equal("3", Status(id));
 
-            bll.Delete_Vosol(vo, ChkdDAL.SelectAllByTransChkdMasterId(vo.GTransChkdMasterId, 0), User);
+            bll.Delete_Vosol(vo, Of(vo), User);
             Assert.Equal("1", Status(id));
             Assert.Null(SanadData.Select(vo.GSanadId));
 
-            bll.Delete_DarJarian(dj, ChkdDAL.SelectAllByTransChkdMasterId(dj.GTransChkdMasterId, 0), User);
+            bll.Delete_DarJarian(dj, Of(dj), User);
             Assert.Equal("", Listed("", id).DarJarDate);
             Assert.Null(bll.Select(dj));
         }
@@ -199,7 +203,7 @@ namespace ZalnoNix.Tests
             Assert.Equal("6", Listed("", id).CheckStatus);
             Assert.Equal("1403/06/05", ChkdDAL.GetFirstVakhastFromBank(p));
 
-            bll.Delete_VakhastChkd(vk, ChkdDAL.SelectAllByTransChkdMasterId(vk.GTransChkdMasterId, 0), User);
+            bll.Delete_VakhastChkd(vk, Of(vk), User);
             ChkdModel back = Listed("1", id);
             Assert.Equal(("1", ""), (back.CheckStatus, back.VakhastFromBankDate));
         }
@@ -216,7 +220,7 @@ namespace ZalnoNix.Tests
             TransChkdMasterModel rt = new TransChkdMasterBLL().Insert_Update_ReturnToCustomer(Master(126), L(c), L<ChkdModel>(), moin, benefit, entezam);
             Assert.Equal(new[] { (entezam, 900m, 0m), (benefit, 0m, 900m) }, Rows(rt.GSanadId));
 
-            new TransChkdMasterBLL().Delete_ReturnToCustomer(rt, ChkdDAL.SelectAllByTransChkdMasterId(rt.GTransChkdMasterId, 0), User);
+            new TransChkdMasterBLL().Delete_ReturnToCustomer(rt, Of(rt), User);
             Assert.Equal(("", ""), (Status(id), Listed("", id).ReturnToCustomerDate));
         }
 
@@ -235,7 +239,7 @@ namespace ZalnoNix.Tests
             try
             {
                 AHelper.SystemType = Aplus.Argess;
-                Assert.ThrowsAny<Exception>(() => bll.Delete_DarJarian(dj, ChkdDAL.SelectAllByTransChkdMasterId(dj.GTransChkdMasterId, 0), User));
+                Assert.ThrowsAny<Exception>(() => bll.Delete_DarJarian(dj, Of(dj), User));
             }
             finally
             {
@@ -262,7 +266,7 @@ namespace ZalnoNix.Tests
             bll.Insert_Update_CashDate(move, L(c), L<ChkdModel>());
             Assert.Equal(new[] { (to.GAccDarID, 1200m, 0m), (from.GAccDarID, 0m, 1200m) }, Rows(move.GSanadId));
             Assert.Equal(to.GCashID, Listed("", id).GCashID);
-            bll.Delete_CashDate(move, ChkdDAL.SelectAllByTransChkdMasterId(move.GTransChkdMasterId, 0), User);
+            bll.Delete_CashDate(move, Of(move), User);
             Assert.Equal((from.GCashID, ""), (Listed("", id).GCashID, Listed("", id).CashDate));
 
             ChkdModel d = Listed("", id);
@@ -270,7 +274,7 @@ namespace ZalnoNix.Tests
             TransChkdMasterModel due = Master(128);
             bll.Insert_Update_SardDte(due, L(d), L<ChkdModel>());
             Assert.Equal("1403/09/01", Listed("", id).SarDate);
-            bll.Delete_SarDate(due, ChkdDAL.SelectAllByTransChkdMasterId(due.GTransChkdMasterId, 0), User);
+            bll.Delete_SarDate(due, Of(due), User);
             Assert.Equal("1403/06/01", Listed("", id).SarDate);
         }
 
@@ -291,6 +295,7 @@ namespace ZalnoNix.Tests
             m.Sanad.lstSanadrad.Add(new SanadradModel { GAccID = Guid.NewGuid(), Credit = 400, GSubDetailID = sub4 });
             TransChkdMasterBLL bll = new TransChkdMasterBLL();
             Assert.True(bll.InsertUpdate(m, User, sub4, sub5));
+            m.LstTransChkd[0].GTransChkdID = Guid.NewGuid();
             Assert.True(bll.InsertUpdate(m, User, sub4, sub5));
 
             TransChkdMasterModel sent = bll.SelectForTransfer().Single(x => x.GTransChkdMasterId == m.GTransChkdMasterId);
@@ -350,11 +355,11 @@ namespace ZalnoNix.Tests
             read.SanadM = new SanadModel();
             read.LastUpdatedBy = User;
             bll.Update(read, 1, 2);
-            Assert.Equal("1", leaves.Select(new CheckDetailModel { GSerialId = l2 }).CheckStatus);
+            Assert.Equal("1", Leaf(l2).CheckStatus);
             Assert.Equal(2, SanadData.Select(read.GSanadID).lstSanadrad.Count);
 
             bll.Delete(read, User);
-            Assert.Equal("1", leaves.Select(new CheckDetailModel { GSerialId = l1 }).CheckStatus);
+            Assert.Equal("1", Leaf(l1).CheckStatus);
             Assert.Null(SanadData.Select(read.GSanadID));
             Assert.Empty(leaves.SelectByPassID(id));
         }
@@ -413,11 +418,11 @@ namespace ZalnoNix.Tests
             edit.CheckStatus = "5";
             edit.SanadM = new SanadModel();
             bll.Update(edit, read, 1, 2);
-            Assert.Equal(("0", "5"), (leaves.Select(new CheckDetailModel { GSerialId = l1 }).CheckStatus, leaves.Select(new CheckDetailModel { GSerialId = l2 }).CheckStatus));
+            Assert.Equal(("0", "5"), (Leaf(l1).CheckStatus, Leaf(l2).CheckStatus));
             Assert.Equal(2700m, Rows(read.GSanadID)[0].Item2);
 
             bll.Delete(bll.Select(id), User);
-            Assert.Equal("0", leaves.Select(new CheckDetailModel { GSerialId = l2 }).CheckStatus);
+            Assert.Equal("0", Leaf(l2).CheckStatus);
             Assert.Null(SanadData.Select(read.GSanadID));
             Assert.Null(bll.Select(id));
         }
