@@ -8,7 +8,7 @@ using System.Transactions;
 using System.ComponentModel;
 using System.Data;
 using System.Data.SqlClient;
-using DPA.CommonLibrary;
+using DORSANEX.CommonLibrary;
 using UserAccessDAL;
 using UserAccessModel;
 
@@ -226,7 +226,7 @@ namespace ZalnoNix
 
             #endregion
 
-            return "تعداد " + strLstID.Where(c => c == ',').Count() + " سند انتقال داده شد.";
+            return "تعداد " + (strLstID.Where(c => c == ',').Count() + 1) + " سند انتقال داده شد.";
         }
 
         public void TransferSanad_Operation(List<SanadModel> LstSanad, string DestinationSqlConnectionString)
