@@ -648,7 +648,7 @@ namespace ZalnoNix
                     sanadM.lstSanadrad.Add(kasrSanadradM);
                 }
 
-                if (AHelper.SystemType == Solrevex.Systems.ArgessAcc)
+                if (AHelper.SystemType == Aplus.Jalnovo)
                     SanadData.CheckCredSanad(sanadM, 1, cn, tr, DatabaseName);
 
                 sanadM.GSanadID = SanadData.Insert(sanadM, cn,tr, DatabaseName);
@@ -686,7 +686,7 @@ namespace ZalnoNix
             SqlTransaction tr = cn.BeginTransaction();
             try
             {
-                if (AHelper.SystemType == Solrevex.Systems.ArgessAcc)
+                if (AHelper.SystemType == Aplus.Jalnovo)
                     SanadData.CheckCredSanad(Pardakht.GSanadID, Pardakht.PardakhtDate, 2, cn, tr, DatabaseName);
 
 
@@ -1111,7 +1111,7 @@ namespace ZalnoNix
                         sanadradM.Description = sanadradDesc;
                         sanadradM.SerialId = PM_CheckDetail.SerialId;
 
-                        if (AHelper.SystemType == Solrevex.Systems.ArgessAcc)
+                        if (AHelper.SystemType == Aplus.Jalnovo)
                         {
                             sanadradM.GSubDetailID = PM_CheckDetail.GSubDetailID;
                             sanadradM.GSubDetailID5 = PM_CheckDetail.GSubDetailID5;
@@ -1234,7 +1234,7 @@ namespace ZalnoNix
                         kasrSanadradM.CurrencyRate = kasrM.CurrencyRate;
                         sanadM.lstSanadrad.Add(kasrSanadradM);
                     }
-                    if (AHelper.SystemType == Solrevex.Systems.ArgessAcc)
+                    if (AHelper.SystemType == Aplus.Jalnovo)
                         SanadData.CheckCredSanad(sanadM, 1, cn, tr, DatabaseName);
                     sanadM.GSanadID = SanadData.Insert(sanadM, cn, tr, DatabaseName);
                     PM.sanad = sanadM;
