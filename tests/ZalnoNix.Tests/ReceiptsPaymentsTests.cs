@@ -10,7 +10,7 @@ namespace ZalnoNix.Tests
     {
         public ReceiptsPaymentsTests(DatabaseFixture f) : base(f) { }
 
-        private const byte DaryaftKind = 3, PardakhtKind = 4;
+        private const byte DaryaftKind = 100, PardakhtKind = 101;
         private static readonly Guid User = Guid.NewGuid();
         private static readonly Guid CashAcc = Guid.NewGuid(), ChequeAcc = Guid.NewGuid(), ReaderAcc = Guid.NewGuid(), Customer = Guid.NewGuid(), CustomerAcc = Guid.NewGuid();
 
