@@ -324,9 +324,12 @@ namespace ZalnoNix.Tests
             ReportGroupModel income = new ReportGroupModel { ReportGroupNo = "102", ReportGroupName = "درآمد" };
             income.lstReportGroupDetail.Add(new ReportGroupDetailModel { GAccID = sale });
             income.GReportGroupID = bll.InsertNew(income);
+            ReportGroupModel empty = new ReportGroupModel { ReportGroupNo = "103", ReportGroupName = "خالی" };
+            empty.GReportGroupID = bll.InsertNew(empty);
 
-            DataTable t = new ReportGroupDetailBLL().SelectReport(new List<ReportGroupModel> { assets, income }, 1403, "1403/01/01", "1403/06/31", Guid.Empty).Tables[0];
-            Assert.Equal(2, t.Rows.Count);
+            DataTable t = new ReportGroupDetailBLL().SelectReport(new List<ReportGroupModel> { assets, income, empty }, 1403, "1403/01/01", "1403/06/31", Guid.Empty).Tables[0];
+            Assert.Equal(3, t.Rows.Count);
+            Assert.Equal(0m, Convert.ToDecimal(t.Rows[2]["Debit"]));
             Assert.Equal((150m, 0m, 150m), (Convert.ToDecimal(t.Rows[0]["Debit"]), Convert.ToDecimal(t.Rows[0]["Credit"]), Convert.ToDecimal(t.Rows[0]["Remain"])));
             Assert.Equal(-150m, Convert.ToDecimal(t.Rows[1]["Remain"]));
         }
