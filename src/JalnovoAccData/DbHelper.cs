@@ -148,8 +148,12 @@ namespace JalnovoAccData
             foreach (string name in Regex.Matches(cmd.CommandText, @"@(\w+)").Cast<Match>().Select(m => m.Groups[1].Value).Distinct(StringComparer.OrdinalIgnoreCase))
             {
                 PropertyInfo property = Args.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
-                if (property != null)
-                    cmd.Parameters.AddWithValue("@" + name, property.GetValue(Args) ?? DBNull.Value);
+                if (property == null)
+                    continue;
+                SqlParameter parameter = cmd.Parameters.AddWithValue("@" + name, property.GetValue(Args) ?? DBNull.Value);
+                // A null parameter would go as nvarchar, which SQL Server does not turn into varbinary.
+                if (property.PropertyType == typeof(byte[]))
+                    parameter.SqlDbType = SqlDbType.VarBinary;
             }
         }
     }
