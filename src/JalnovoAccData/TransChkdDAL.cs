@@ -26,14 +26,14 @@ namespace JalnovoAccData
             return TransChkd.GTransChkdID;
         }
 
-        // Adds the row as the cheque's next one and leaves the cheque as it is.
+        // Adds the row as the cheque's next one with the cheque's status, and leaves the cheque as it is.
         public static Guid Insert_WithOut_Update(Guid GChkdID, string TransDate, byte OperKind, string Description, Guid GBankId, Guid GCashId, Guid GSrcCashId, string TransNo, int FinancialYear,
             string CheckStatus, Guid GTransChkdMasterId, ChkdModel Chkd, Guid GSubDetailId_Par, SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
         {
             TransChkdModel TransChkd = new TransChkdModel
             {
                 GChkdID = GChkdID, TransDate = TransDate, OperKind = OperKind, Description = Description, GBankId = GBankId, GCashId = GCashId, GSrcCashId = GSrcCashId, TransNo = TransNo,
-                FinancialYear = FinancialYear, CheckStatus = string.IsNullOrEmpty(Chkd.CheckStatus) ? CheckStatus : Chkd.CheckStatus, GTransChkdMasterId = GTransChkdMasterId,
+                FinancialYear = FinancialYear, CheckStatus = Chkd.CheckStatus, GTransChkdMasterId = GTransChkdMasterId,
                 GCompanyID = Chkd.GCompanyID, GSubDetailId_Par = GSubDetailId_Par,
                 RowId = NextRowId(GChkdID, SqlCon, SqlTran, DatabaseName)
             };

@@ -274,6 +274,12 @@ namespace ZalnoNix.Tests
             TransChkdMasterModel due = Master(128);
             bll.Insert_Update_SardDte(due, L(d), L<ChkdModel>());
             Assert.Equal("1403/09/01", Listed("", id).SarDate);
+            ChkdModel j = Listed("", id);
+            j.CheckStatus = "1";
+            j.AccountNo = NewAccount();
+            TransChkdMasterModel dj = bll.Insert_Update_DarJarian(Master(120), L(j), L<ChkdModel>());
+            bll.Delete_DarJarian(dj, Of(dj), User);
+            Assert.Equal("", Status(id));
             bll.Delete_SarDate(due, Of(due), User);
             Assert.Equal("1403/06/01", Listed("", id).SarDate);
         }
