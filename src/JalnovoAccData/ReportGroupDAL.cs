@@ -57,7 +57,7 @@ namespace JalnovoAccData
         // posted to the group's accounts or to accounts under them (code starting with theirs).
         public static DataSet SelectReport(List<ReportGroupModel> lst, int FinancialYear, string fromDate, string toDate, Guid GuCode, SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
         {
-            string ids = string.Join(", ", lst.Select(g => "'" + g.GReportGroupID + "'").DefaultIfEmpty("NULL"));
+            string ids = DbHelper.InList(lst.Select(g => g.GReportGroupID));
             return DbHelper.SelectDataSet(
                 "SELECT g.GReportGroupID, g.ReportGroupNo, g.ReportGroupName, COALESCE(SUM(r.Debit), 0) AS Debit, COALESCE(SUM(r.Credit), 0) AS Credit, " +
                 "COALESCE(SUM(r.Debit - r.Credit), 0) AS Remain FROM tblReportGroup g " +

@@ -290,7 +290,7 @@ namespace JalnovoAccData
                 "SUM(r.Debit) AS Debit, SUM(r.Credit) AS Credit, SUM(" + InCurrency + " * CASE WHEN r.Debit > 0 THEN r.CurrencyPrice ELSE -r.CurrencyPrice END) AS CurrencyPrice " +
                 "FROM tblSanadrad r JOIN tblSanad s ON s.GSanadID = r.GSanadID LEFT JOIN tblCoding c ON c.GAccID = r.GAccID " +
                 "WHERE s.IsDeleted = 0 AND s.FinancialYear = @FinancialYear AND s.SanadDate <= @EffectiveDate AND r.GAccID IN (" +
-                string.Join(", ", lstCodes.Select(c => "'" + c.GAccID + "'")) + ") " +
+                DbHelper.InList(lstCodes.Select(c => c.GAccID)) + ") " +
                 "GROUP BY r.GAccID, c.AccCode, c.AccName, c.AccKind, r.GSubDetailID, r.GSubDetailID5, r.GSubDetailID6 HAVING SUM(" + InCurrency + ") > 0 ORDER BY c.AccCode",
                 new { mdl.GCurrencyTypeID, mdl.EffectiveDate, FinancialYear = int.Parse(mdl.EffectiveDate.Substring(0, 4)) }, SqlCon, SqlTran, DatabaseName);
             foreach (SanadradModel row in list)
