@@ -22,12 +22,6 @@ namespace ZalnoNix.Tests
             return g;
         }
 
-        private static object Scalar(string sql)
-        {
-            using SqlConnection con = DorsanexConnectionManager.GetConnection();
-            return new SqlCommand(sql, con).ExecuteScalar();
-        }
-
         [Fact]
         public void AccountCode_RegisterReadFindListEditDelete()
         {
@@ -115,12 +109,12 @@ namespace ZalnoNix.Tests
         {
             DetailGroupModel g = Group("اشخاص", "1000", "1999");
             Guid user = Guid.NewGuid();
-            Scalar($"INSERT INTO tblDetailGroupUser (GDetailID, GUserID) VALUES ('{g.GDetailID}', '{user}')");
+            Sql($"INSERT INTO tblDetailGroupUser (GDetailID, GUserID) VALUES ('{g.GDetailID}', '{user}')");
             SubDetailGroupBLL bll = new SubDetailGroupBLL();
 
             Assert.Equal("1000", bll.MaxSubDetailCode(g));
             Guid ali = bll.Insert(new SubDetailGroupModel { GDetailID = g.GDetailID, SubDetailCode = "1000", SubDetailName = "علی", Status = "1" }, user);
-            Assert.Equal(1L, Convert.ToInt64(Scalar($"SELECT COUNT(*) FROM tblSubDetailUser WHERE GSubDetailID = '{ali}' AND GUserID = '{user}'")));
+            Assert.Equal(1L, Convert.ToInt64(Value($"SELECT COUNT(*) FROM tblSubDetailUser WHERE GSubDetailID = '{ali}' AND GUserID = '{user}'")));
             Assert.Equal("1001", bll.MaxSubDetailCode(g));
 
             Assert.Equal(Guid.Empty, bll.Insert(new SubDetailGroupModel { GDetailID = g.GDetailID, SubDetailCode = "1000", SubDetailName = "رضا" }, user));
@@ -134,7 +128,7 @@ namespace ZalnoNix.Tests
             Assert.Equal("علی رضایی", bll.SelectByDetailID(g.GDetailID, user)[0].SubDetailName);
             bll.Delete(edit);
             Assert.Empty(bll.SelectByDetailID(g.GDetailID, user));
-            Assert.Equal(0L, Convert.ToInt64(Scalar($"SELECT COUNT(*) FROM tblSubDetailUser WHERE GUserID = '{user}'")));
+            Assert.Equal(0L, Convert.ToInt64(Value($"SELECT COUNT(*) FROM tblSubDetailUser WHERE GUserID = '{user}'")));
         }
 
         [Fact]
@@ -260,7 +254,7 @@ namespace ZalnoNix.Tests
 
             bll.Delete(edited);
             Assert.Empty(bll.SelectAllWithSubDetail(g.GDetailID, Guid.Empty));
-            Assert.Equal(0L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM tblVizitorPursantDetail")));
+            Assert.Equal(0L, Convert.ToInt64(Value("SELECT COUNT(*) FROM tblVizitorPursantDetail")));
         }
 
         [Fact]

@@ -11,8 +11,6 @@ namespace ZalnoNix.Tests
 
         private static readonly Guid User = Guid.NewGuid();
 
-        private static void Sql(string sql, object args = null) => DbHelper.Execute(sql, args, null, null, "");
-
         private static AccountNoModel NewAccount(bool YearMonth = false)
         {
             AccountNoModel a = new AccountNoModel { GAccountId = Guid.NewGuid(), AccountName = "جاری ملت", GBankID = Guid.NewGuid(), GAccID = Guid.NewGuid(), GDarjID = Guid.NewGuid(), YearMonth = YearMonth };
@@ -32,7 +30,7 @@ namespace ZalnoNix.Tests
 
         private static ChkdModel Listed(string Status, Guid GChkdID) => new ChkdBLL().SelectAllByStatus(Status, User).Single(c => c.GChkdID == GChkdID);
 
-        private static string Status(Guid GChkdID) => Convert.ToString(DbHelper.Scalar("SELECT CheckStatus FROM tblChkd WHERE GChkdID = @GChkdID", new { GChkdID }, null, null, ""));
+        private static string Status(Guid GChkdID) => Convert.ToString(Value("SELECT CheckStatus FROM tblChkd WHERE GChkdID = @GChkdID", new { GChkdID }));
 
         private static (Guid, decimal, decimal)[] Rows(Guid GSanadID) => SanadData.Select(GSanadID).lstSanadrad.Select(r => (r.GAccID, r.Debit, r.Credit)).ToArray();
 

@@ -35,5 +35,9 @@ namespace ZalnoNix.Tests
         {
             DorsanexConnectionManager.ConnectionString = fixture.ConnectionString;
         }
+
+        protected static void Sql(string sql, object args = null) => DbHelper.Execute(sql, args, null, null, "");
+
+        protected static object Value(string sql, object args = null) => DbHelper.Scalar(sql, args, null, null, "");
     }
 }

@@ -51,7 +51,7 @@ namespace ZalnoNix.Tests
         {
             HolidaysBLL bll = new HolidaysBLL();
             Assert.Throws<SqlException>(() => bll.Insert(new HolidaysModel { Description = "بدون تاریخ" }));
-            Assert.Equal(0L, Convert.ToInt64(DbHelper.Scalar("SELECT COUNT(*) FROM tblHolidays", null, null, null, "")));
+            Assert.Equal(0L, Convert.ToInt64(Value("SELECT COUNT(*) FROM tblHolidays")));
         }
 
         [Fact]

@@ -14,10 +14,6 @@ namespace ZalnoNix.Tests
         private static readonly Guid User = Guid.NewGuid();
         private static readonly Guid CashAcc = Guid.NewGuid(), ChequeAcc = Guid.NewGuid(), ReaderAcc = Guid.NewGuid(), Customer = Guid.NewGuid(), CustomerAcc = Guid.NewGuid();
 
-        private static void Sql(string sql, object args = null) => DbHelper.Execute(sql, args, null, null, "");
-
-        private static object Value(string sql, object args = null) => DbHelper.Scalar(sql, args, null, null, "");
-
         private static CashModel NewCash()
         {
             CashModel c = new CashModel { CashName = "صندوق", GAccID = CashAcc, GTafzilID = Guid.NewGuid(), GAccDarID = ChequeAcc };

@@ -12,12 +12,6 @@ namespace ZalnoNix.Tests
 
         public ReferenceDataTests(DatabaseFixture f) : base(f) { }
 
-        private static void Run(string sql)
-        {
-            using SqlConnection con = DorsanexConnectionManager.GetConnection();
-            new SqlCommand(sql, con).ExecuteNonQuery();
-        }
-
         [Fact]
         public void CurrencyRates()
         {
@@ -66,7 +60,7 @@ namespace ZalnoNix.Tests
         public void ProvincesAndCities()
         {
             Guid tehran = Guid.NewGuid(), fars = Guid.NewGuid();
-            Run($"INSERT INTO tblProvince (GProvinceID, ProvinceName) VALUES ('{tehran}', 'تهران'), ('{fars}', 'فارس')");
+            Sql($"INSERT INTO tblProvince (GProvinceID, ProvinceName) VALUES ('{tehran}', 'تهران'), ('{fars}', 'فارس')");
             Assert.Equal(new[] { "تهران", "فارس" }, new ProvinceBLL().SelectAll().Select(p => p.ProvinceName));
 
             CitiesBLL bll = new CitiesBLL();
@@ -90,12 +84,12 @@ namespace ZalnoNix.Tests
         [Fact]
         public void LookUpLists()
         {
-            Run("INSERT INTO tblPersonType (PersonTypeID, PersonTypeName) VALUES (2, 'حقوقی'), (1, 'حقیقی')");
-            Run("INSERT INTO tblSharingBase (SharingBaseCode, SharingBaseName) VALUES (1, 'مساحت')");
-            Run("INSERT INTO tblCostKind (CostKindID, CostKindName) VALUES (1, 'مشتری')");
-            Run("INSERT INTO tblCenterBaseType (CenterBaseTypeCode, CenterBaseTypeName) VALUES (1, 'تولیدی')");
-            Run("INSERT INTO tblKalaBonusType (KalaBonusTypeCode, KalaBonusTypeName) VALUES (1, 'درصدی')");
-            Run("INSERT INTO tblTreasuryAutoType (TreasuryAutoTypeCode, TreasuryAutoTypeName) VALUES (1, 'صندوق'), (2, 'بانک')");
+            Sql("INSERT INTO tblPersonType (PersonTypeID, PersonTypeName) VALUES (2, 'حقوقی'), (1, 'حقیقی')");
+            Sql("INSERT INTO tblSharingBase (SharingBaseCode, SharingBaseName) VALUES (1, 'مساحت')");
+            Sql("INSERT INTO tblCostKind (CostKindID, CostKindName) VALUES (1, 'مشتری')");
+            Sql("INSERT INTO tblCenterBaseType (CenterBaseTypeCode, CenterBaseTypeName) VALUES (1, 'تولیدی')");
+            Sql("INSERT INTO tblKalaBonusType (KalaBonusTypeCode, KalaBonusTypeName) VALUES (1, 'درصدی')");
+            Sql("INSERT INTO tblTreasuryAutoType (TreasuryAutoTypeCode, TreasuryAutoTypeName) VALUES (1, 'صندوق'), (2, 'بانک')");
 
             Assert.Equal(new[] { (1, "حقیقی"), (2, "حقوقی") }, new PersonTypeBLL().SelectAll().Select(p => (p.PersonTypeID, p.PersonTypeName)));
             Assert.Equal("مساحت", Assert.Single(new SharingBaseBLL().SelectAll()).SharingBaseName);
@@ -108,7 +102,7 @@ namespace ZalnoNix.Tests
         [Fact]
         public void ProductBonuses()
         {
-            Run("INSERT INTO tblKalaBonusType (KalaBonusTypeCode, KalaBonusTypeName) VALUES (7, 'مبلغی')");
+            Sql("INSERT INTO tblKalaBonusType (KalaBonusTypeCode, KalaBonusTypeName) VALUES (7, 'مبلغی')");
             LoyalKalaBonusBLL bll = new LoyalKalaBonusBLL();
             Guid kala = Guid.NewGuid();
             Guid id = bll.Insert(new LoyalKalaBonusModel { GKalaID = kala, KalaBonusTypeCode = 7, BonusValue = 2.5m });

@@ -11,10 +11,6 @@ namespace ZalnoNix.Tests
 
         private static readonly Guid User = Guid.NewGuid();
 
-        private static void Sql(string sql, object args = null) => DbHelper.Execute(sql, args, null, null, "");
-
-        private static object Value(string sql, object args = null) => DbHelper.Scalar(sql, args, null, null, "");
-
         private static AccountNoModel NewAccount()
         {
             AccountNoModel a = new AccountNoModel { GAccountId = Guid.NewGuid(), GBankID = Guid.NewGuid(), GBankSubDetailID4 = Guid.NewGuid() };
