@@ -102,7 +102,7 @@ namespace JalnovoAccData
 
         private static Guid ToGuid(object id)
         {
-            return id == null ? Guid.Empty : (Guid)DbHelper.ConvertTo(id, typeof(Guid));
+            return (Guid)DbHelper.ConvertTo(id, typeof(Guid));
         }
 
         public static List<SubDetailGroupModel> SelectAll(Guid GuCode, SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
