@@ -25,7 +25,8 @@ namespace JalnovoAccData
             return DbHelper.Select<SMTarazModel>("SELECT c.AccCode, SUM(CASE WHEN s.SanadDate >= @FromDate THEN r.Debit ELSE 0 END) AS Debit, " +
                 "SUM(CASE WHEN s.SanadDate >= @FromDate THEN r.Credit ELSE 0 END) AS Credit, SUM(CASE WHEN s.SanadDate < @FromDate THEN r.Debit ELSE 0 END) AS DebitAvaldore, " +
                 "SUM(CASE WHEN s.SanadDate < @FromDate THEN r.Credit ELSE 0 END) AS CreditAvaldore FROM tblSanadrad r JOIN tblSanad s ON s.GSanadID = r.GSanadID " +
-                "JOIN tblCoding c ON c.GAccID = r.GAccID WHERE s.IsDeleted = 0 AND s.FinancialYear = @year AND s.SanadDate <= @ToDate GROUP BY c.AccCode ORDER BY c.AccCode DESC",
+                "JOIN tblCoding c ON c.GAccID = r.GAccID WHERE s.IsDeleted = 0 AND s.FinancialYear = @year AND s.SanadDate <= @ToDate " +
+                "AND s.OperKind NOT IN (" + SanadData.CloseTempKind + ", " + SanadData.CloseYearKind + ") GROUP BY c.AccCode ORDER BY c.AccCode DESC",
                 new { FromDate, ToDate, year }, SqlCon, SqlTran, DatabaseName);
         }
     }

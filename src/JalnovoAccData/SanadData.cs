@@ -13,7 +13,7 @@ namespace JalnovoAccData
     public static class SanadData
     {
         private const string Live = "IsDeleted = 0";
-        private const byte OpeningKind = 1, CloseTempKind = 2, CloseYearKind = 3;
+        internal const byte OpeningKind = 1, CloseTempKind = 2, CloseYearKind = 3;
 
         // Saves a new voucher, or replaces an existing one (header and rows, and a deleted one comes back);
         // an empty SanadNo keeps the voucher's number or takes the next number of the year.

@@ -618,7 +618,7 @@ namespace ZalnoNix
                         SMTarazModel eForm = JalnovoAccData.SMData.Select(s.Trim(), SqlCon, SqlTran, DatabaseName);
                         if (eForm.TCode != null && eForm.TFormulaEng != null)
                         {
-                            FF = FF.Replace(eForm.TCode, eForm.TFormulaEng);
+                            FF = FF.Replace(eForm.TCode, "(" + eForm.TFormulaEng + ")");
                         }
                     }
                 }

@@ -1,7 +1,9 @@
 // Stands in for the Eval3 expression evaluator (not served on NuGet) that Sanad.cs uses:
 // Evaluator(eParserSyntax), Parse(string) giving an object whose value is the result.
-// The arithmetic is handed to System.Data.DataTable.Compute.
+// The arithmetic is handed to System.Data.DataTable.Compute, with whole numbers read as decimals, as amounts are
+// (Compute would take them as 32-bit integers, and 180000000*25 would overflow).
 using System.Data;
+using System.Text.RegularExpressions;
 
 namespace Eval3
 {
@@ -25,7 +27,7 @@ namespace Eval3
 
         public opCode Parse(string str)
         {
-            return new opCode { value = table.Compute(str, "") };
+            return new opCode { value = table.Compute(Regex.Replace(str, @"(?<![\d.])\d+(?![\d.])", "$0.0"), "") };
         }
     }
 }

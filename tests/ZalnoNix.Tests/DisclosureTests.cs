@@ -29,9 +29,9 @@ namespace ZalnoNix.Tests
 
         private static Guid Acc(string code) => AccountCodeData.SelectByCode(code).GAccID;
 
-        private static void Post(string date, params (string Code, decimal Debit, decimal Credit)[] rows)
+        private static Guid Post(string date, params (string Code, decimal Debit, decimal Credit)[] rows)
         {
-            SanadData.Insert(new SanadModel
+            return SanadData.Insert(new SanadModel
             {
                 SanadDate = date,
                 lstSanadrad = rows.Select(r => new SanadradModel { GAccID = Acc(r.Code), GSubDetailID = r.Code == "1301" ? party : Guid.Empty, Debit = r.Debit, Credit = r.Credit, Description = r.Code }).ToList()
@@ -59,6 +59,7 @@ namespace ZalnoNix.Tests
         public void CashFlow_DraftSuggestClassifyValidateActivate()
         {
             MapYear(1403, "SFP.A.CA.TRADE_REC");
+            Sql("UPDATE tblSanad SET OperKind = 1 WHERE GSanadID = @id", new { id = Post("1403/01/01", ("1101", 460, 0), ("5101", 0, 400), ("1301", 0, 60)) });
             Assert.Null(cashFlow.GetCurrentSet(1403));
             FinancialCashFlowClassificationSetModel draft = cashFlow.CreateDraft(1403);
             Guid id = draft.CashFlowClassificationSetID;

@@ -27,9 +27,9 @@ namespace ZalnoNix.Tests
 
         private static Guid Acc(string code) => AccountCodeData.SelectByCode(code).GAccID;
 
-        private static void Post(string date, params (string Code, decimal Debit, decimal Credit)[] rows)
+        private static Guid Post(string date, params (string Code, decimal Debit, decimal Credit)[] rows)
         {
-            SanadData.Insert(new SanadModel
+            return SanadData.Insert(new SanadModel
             {
                 SanadDate = date,
                 lstSanadrad = rows.Select(r => new SanadradModel { GAccID = Acc(r.Code), Debit = r.Debit, Credit = r.Credit, Description = r.Code }).ToList()
@@ -183,6 +183,7 @@ namespace ZalnoNix.Tests
         public void Calculation_InterimPeriodComparativeAndEquityChanges()
         {
             MapYear(1404);
+            Sql("UPDATE tblSanad SET OperKind = 1 WHERE GSanadID = @id", new { id = Post("1404/03/01", ("1101", 400, 0), ("5101", 0, 400)) });
             FinancialCalculationResultModel run = calculation.Calculate(1404, "1404/03/01", "1404/12/29");
             List<FinancialStatementLineViewModel> lines = calculation.GetStatementLines(run.ReportingRunID, "PL").Concat(calculation.GetStatementLines(run.ReportingRunID, "SFP")).ToList();
             Assert.Equal((0m, -200000m, 300000m, 0), (Amount(lines, "FS.PL.REV"), Amount(lines, "FS.PL.NET_PROFIT"), Amount(lines, "FS.SFP.E.CURRENT_PROFIT"), run.ErrorCount));
@@ -196,8 +197,9 @@ namespace ZalnoNix.Tests
             FinancialReportingEquityChangesBLL equity = new FinancialReportingEquityChangesBLL();
             List<FinancialEquityChangeRowModel> matrix = equity.GetMatrix(run.ReportingRunID);
             Assert.Equal(new[] { "FS.SOCE.OPENING", "FS.SOCE.OTHER", "FS.SOCE.PROFIT", "FS.SOCE.CLOSING" }, matrix.Select(r => r.RowCode));
-            Assert.Equal((1000000m, 500000m), (matrix[0].CapitalAmount, matrix[0].RetainedEarningsAmount));
-            Assert.Equal((-200000m, 1300000m), (matrix[2].RetainedEarningsAmount, matrix[3].TotalAmount));
+            Assert.Equal((1000400m, 500000m, 0m), (matrix[0].CapitalAmount, matrix[0].RetainedEarningsAmount, matrix[1].TotalAmount));
+            Assert.Equal((-200000m, 1300400m), (matrix[2].RetainedEarningsAmount, matrix[3].TotalAmount));
+            Assert.Equal(new[] { 1000000m, 400m }, equity.GetTrace(run.ReportingRunID, matrix[0].RowTaxonomyLineID).Where(t => t.AccCode == "5101").Select(t => t.Amount));
             Assert.Equal(new[] { -200000m }, equity.GetTrace(run.ReportingRunID, matrix[2].RowTaxonomyLineID).Select(t => t.Amount));
 
             Assert.StartsWith("برای این سال مالی مجموعه نگاشت فعالی", Assert.Throws<InvalidOperationException>(() => calculation.Calculate(1399, "1399/01/01", "1399/12/29")).Message);

@@ -202,15 +202,18 @@ namespace ZalnoNix.Tests
         public void ProfitAndLoss_EvaluatesStatementFormulas()
         {
             var a = Accounts();
-            bll.Save(Voucher("1406/01/20", (a["1101"], 80, 0), (a["4101"], 0, 80)));
-            bll.Save(Voucher("1406/05/10", (a["1101"], 1000, 0), (a["4101"], 0, 1000)));
-            bll.Save(Voucher("1406/05/11", (a["5101"], 400, 0), (a["1101"], 0, 400)));
+            bll.Save(Voucher("1406/01/20", (a["1101"], 80000000, 0), (a["4101"], 0, 80000000)));
+            bll.Save(Voucher("1406/05/10", (a["1101"], 300000000, 0), (a["4101"], 0, 300000000)));
+            bll.Save(Voucher("1406/05/11", (a["5101"], 120000000, 0), (a["1101"], 0, 120000000)));
+            SanadModel closing = Voucher("1406/06/31", (a["4101"], 380000000, 0), (a["5101"], 0, 120000000), (a["9901"], 0, 260000000));
+            closing.OperKind = 2;
+            bll.Save(closing);
             string sz = "SZ" + Guid.NewGuid().ToString("N").Substring(0, 4);
-            DbHelper.Execute("INSERT INTO tblSM (TCode, TName, TFormulaEng) VALUES (@a, 'سود ناخالص', @fa), (@b, 'سود خالص', @fb)",
-                new { a = sz + "1", fa = "C" + Codes["4101"] + "-C" + Codes["5101"], b = sz + "2", fb = sz + "1-100" }, null, null, "");
+            DbHelper.Execute("INSERT INTO tblSM (TCode, TName, TFormulaEng) VALUES (@a, 'سود ناخالص', @fa), (@b, 'مالیات', @fb)",
+                new { a = sz + "1", fa = "C" + Codes["4101"] + "-C" + Codes["5101"], b = sz + "2", fb = sz + "1*25/100" }, null, null, "");
 
             List<SMTarazModel> lines = bll.Calculate_SMSodZian("1406/04/01", "1406/06/31", 1406).Where(l => l.TCode.StartsWith(sz)).ToList();
-            Assert.Equal(new[] { (600m, 80m), (500m, -20m) }, lines.Select(l => (l.EndPrice, l.FirstPrice)));
+            Assert.Equal(new[] { (180000000m, 80000000m), (45000000m, 20000000m) }, lines.Select(l => (l.EndPrice, l.FirstPrice)));
         }
 
         [Fact]

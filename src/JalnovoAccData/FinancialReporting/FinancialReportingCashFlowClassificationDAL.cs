@@ -64,7 +64,7 @@ namespace JalnovoAccData.FinancialReporting
                 new { setID }, SqlCon, SqlTran, DatabaseName);
         }
 
-        // The year's voucher rows beside a cash row, summed per account and direction (a credit beside cash is cash received),
+        // The year's voucher rows beside a cash row (the opening voucher's balances are not cash flows), summed per account and direction (a credit beside cash is cash received),
         // with the line the year's mapping gives the account and the set's classification of it.
         public static List<FinancialCashFlowAccountCandidateModel> SelectCandidates(int financialYear, Guid setID, SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
         {
@@ -78,8 +78,8 @@ namespace JalnovoAccData.FinancialReporting
                 "SELECT GAccID, DirectionCode, TargetTaxonomyLineID FROM tblFinancialCashFlowClassification WHERE CashFlowClassificationSetID = @setID",
                 new { setID }, SqlCon, SqlTran, DatabaseName);
             List<CashRow> rows = DbHelper.Select<CashRow>(
-                "SELECT r.GSanadID, r.GAccID, r.Debit, r.Credit FROM tblSanadrad r JOIN tblSanad s ON s.GSanadID = r.GSanadID WHERE s.IsDeleted = 0 AND s.FinancialYear = @financialYear",
-                new { financialYear }, SqlCon, SqlTran, DatabaseName);
+                "SELECT r.GSanadID, r.GAccID, r.Debit, r.Credit FROM tblSanadrad r JOIN tblSanad s ON s.GSanadID = r.GSanadID WHERE s.IsDeleted = 0 AND s.FinancialYear = @financialYear " +
+                "AND s.OperKind <> @OpeningKind", new { financialYear, SanadData.OpeningKind }, SqlCon, SqlTran, DatabaseName);
             return rows.GroupBy(r => r.GSanadID).Where(v => v.Any(r => cash.Contains(r.GAccID)))
                 .SelectMany(v => v.Where(r => !cash.Contains(r.GAccID) && r.Debit != r.Credit))
                 .GroupBy(r => new { r.GAccID, DirectionCode = (byte)(r.Credit > r.Debit ? 1 : 2) })

@@ -8,7 +8,8 @@ namespace JalnovoAccData.FinancialReporting
 {
     // The statement of changes in equity of a run: its rows are the SOCE lines, its columns the equity lines (the current
     // year's profit goes with retained earnings); a row gathers the run's source rows on equity lines dated before the period
-    // (opening), the period's rows of the current year's profit (profit) or the other equity rows within it, or all of them (closing).
+    // or on the opening voucher (opening), the period's rows of the current year's profit (profit) or the other equity rows
+    // within it, or all of them (closing).
     public static class FinancialReportingEquityChangesDAL
     {
         public static List<FinancialEquityChangeRowModel> SelectMatrix(Guid reportingRunID, SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
@@ -46,7 +47,7 @@ namespace JalnovoAccData.FinancialReporting
 
         private static bool InRow(string rowCode, FinancialEquityChangeTraceModel source, string periodStart)
         {
-            bool isProfit = source.ColumnLineCode == "FS.SFP.E.CURRENT_PROFIT", inPeriod = string.CompareOrdinal(source.SanadDate, periodStart) >= 0;
+            bool isProfit = source.ColumnLineCode == "FS.SFP.E.CURRENT_PROFIT", inPeriod = source.OperKind != SanadData.OpeningKind && string.CompareOrdinal(source.SanadDate, periodStart) >= 0;
             switch (rowCode)
             {
                 case "FS.SOCE.OPENING": return !inPeriod;
@@ -70,7 +71,7 @@ namespace JalnovoAccData.FinancialReporting
         {
             periodStart = Convert.ToString(DbHelper.Scalar("SELECT PeriodStart FROM tblFinancialReportingRun WHERE ReportingRunID = @reportingRunID", new { reportingRunID }, SqlCon, SqlTran, DatabaseName));
             return DbHelper.Select<FinancialEquityChangeTraceModel>(
-                @"SELECT l.LineCode AS ColumnLineCode, s.GSanadID, d.SanadNo, s.SanadDate, a.AccCode, a.AccName, s.Debit, s.Credit, s.Credit - s.Debit AS Amount
+                @"SELECT l.LineCode AS ColumnLineCode, s.GSanadID, d.SanadNo, s.SanadDate, d.OperKind, a.AccCode, a.AccName, s.Debit, s.Credit, s.Credit - s.Debit AS Amount
                   FROM tblFinancialReportingRunSource s JOIN tblFinancialTaxonomyLine l ON l.TaxonomyLineID = s.TaxonomyLineID
                   LEFT JOIN tblSanad d ON d.GSanadID = s.GSanadID LEFT JOIN tblCoding a ON a.GAccID = s.GAccID
                   WHERE s.ReportingRunID = @reportingRunID AND l.ParentLineCode = 'FS.SFP.E' ORDER BY s.SanadDate, d.SanadNo",

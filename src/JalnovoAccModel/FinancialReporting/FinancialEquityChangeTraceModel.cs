@@ -8,6 +8,7 @@ namespace JalnovoAccModel.FinancialReporting
         public Guid GSanadID { get; set; }
         public string SanadNo { get; set; }
         public string SanadDate { get; set; }
+        public byte OperKind { get; set; }
         public string AccCode { get; set; }
         public string AccName { get; set; }
         public decimal Debit { get; set; }
