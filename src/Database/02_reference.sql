@@ -42,6 +42,9 @@ CREATE TABLE tblCostKind (
     CostKindName NVARCHAR(100) NOT NULL
 );
 
+-- the cost kind that TblCustomerBLL gives each customer's detail account
+INSERT INTO tblCostKind (CostKindID, CostKindName) VALUES (1, 'مشتری');
+
 CREATE TABLE tblCenterBaseType (
     CenterBaseTypeCode INT NOT NULL PRIMARY KEY,
     CenterBaseTypeName NVARCHAR(100) NOT NULL

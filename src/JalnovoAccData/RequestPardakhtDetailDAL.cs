@@ -9,7 +9,8 @@ namespace JalnovoAccData
     {
         public static Guid Insert(RequestPardakhtDetailModel RequestPardakhtDetail, SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
         {
-            RequestPardakhtDetail.RequestPardakhtDetailId = Guid.NewGuid();
+            if (RequestPardakhtDetail.RequestPardakhtDetailId == Guid.Empty)
+                RequestPardakhtDetail.RequestPardakhtDetailId = Guid.NewGuid();
             DbHelper.Execute("INSERT INTO tblRequestPardakhtDetail (RequestPardakhtDetailId, RequestPardakhtId, GSubDetailID, Price, Description, GTankhahCostId, GPreFactorMasterId, GRequestBuyId, Status, GPardakhtId) " +
                 "VALUES (@RequestPardakhtDetailId, @RequestPardakhtId, @GSubDetailID, @Price, @Description, @GTankhahCostId, @GPreFactorMasterId, @GRequestBuyId, @Status, @GPardakhtId)",
                 RequestPardakhtDetail, SqlCon, SqlTran, DatabaseName);

@@ -10,14 +10,14 @@ namespace JalnovoAccData
     public static class TransChkdDAL
     {
         // Adds the row as the cheque's next one (its number is counted here, in the transaction, whatever RowId the caller holds)
-        // and puts the cheque in its new status with its in-process and collection dates.
+        // and puts the cheque in its new status (the row's too; CheckStatus only when the cheque carries none) with its in-process and collection dates.
         public static Guid Insert(Guid GChkdID, string TransDate, byte OperKind, string Description, Guid GBankId, Guid GCashId, Guid GSrcCashId, string TransNo, int FinancialYear, string CheckStatus,
             Guid GTransChkdMasterId, ChkdModel Chkd, Guid GCompanyID, Guid GSubDetailId_Par, int RowId, Guid GOperId, SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
         {
             TransChkdModel TransChkd = new TransChkdModel
             {
                 GChkdID = GChkdID, TransDate = TransDate, OperKind = OperKind, Description = Description, GBankId = GBankId, GCashId = GCashId, GSrcCashId = GSrcCashId, TransNo = TransNo,
-                FinancialYear = FinancialYear, CheckStatus = string.IsNullOrEmpty(Chkd.CheckStatus) ? CheckStatus : Chkd.CheckStatus, GTransChkdMasterId = GTransChkdMasterId, GCompanyID = GCompanyID,
+                FinancialYear = FinancialYear, CheckStatus = Chkd.CheckStatus ?? CheckStatus, GTransChkdMasterId = GTransChkdMasterId, GCompanyID = GCompanyID,
                 GSubDetailId_Par = GSubDetailId_Par, RowId = NextRowId(GChkdID, SqlCon, SqlTran, DatabaseName), GOperId = GOperId
             };
             Add(TransChkd, SqlCon, SqlTran, DatabaseName);

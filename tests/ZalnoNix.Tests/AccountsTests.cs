@@ -163,12 +163,13 @@ namespace ZalnoNix.Tests
         {
             DetailGroupModel g = Group("مشتریان", "3000", "3999");
             TblCustomerBLL bll = new TblCustomerBLL();
-            TblCustomerModel c = new TblCustomerModel { GCustomerID = Guid.NewGuid(), GSubDetailID = Guid.NewGuid(), GDetailID = g.GDetailID, CustNo = "3005", CustName = "رضوی", Status = "1" };
+            TblCustomerModel c = new TblCustomerModel { GDetailID = g.GDetailID, CustNo = "3005", CustName = "رضوی", Status = "1" };
             Assert.True(bll.InsertUpdate(c));
             c.CustName = "رضوی نژاد";
             Assert.True(bll.InsertUpdate(c));
-            Assert.Equal("رضوی نژاد", Assert.Single(bll.SelectAllWithSubDetail(g.GDetailID, Guid.Empty)).CustName);
-            Assert.Equal(1, Assert.Single(new SubDetailGroupBLL().SelectByDetailID(g.GDetailID, Guid.Empty)).CostKindID);
+            TblCustomerModel read = Assert.Single(bll.SelectAllWithSubDetail(g.GDetailID, Guid.Empty));
+            SubDetailGroupModel sub = Assert.Single(new SubDetailGroupBLL().SelectByDetailID(g.GDetailID, Guid.Empty));
+            Assert.Equal(("رضوی نژاد", sub.GSubDetailID, 1), (read.CustName, read.GSubDetailID, sub.CostKindID));
 
             CustomerToPersonBLL persons = new CustomerToPersonBLL();
             persons.Insert(new CustomerToPersoModel { GCustomerID = c.GCustomerID, PersonTypeID = 2 });

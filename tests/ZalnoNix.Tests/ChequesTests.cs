@@ -314,6 +314,28 @@ namespace ZalnoNix.Tests
         }
 
         [Fact]
+        public void ReturnFromSupplier_BackInHandAndKeptThereWhenALaterStepIsUndone()
+        {
+            CashModel cash = NewCash();
+            AccountNoModel acc = NewAccount();
+            Guid id = Receive(cash, 600), moin = Guid.NewGuid();
+            Sql("UPDATE tblChkd SET CheckStatus = '8' WHERE GChkdID = @id", new { id });
+            TransChkdMasterBLL bll = new TransChkdMasterBLL();
+            ChkdModel r = Listed("8", id);
+            r.CheckStatus = "";
+            r.AccountNo = new AccountNoModel();
+            TransChkdMasterModel back = bll.Insert_Update_ReturnChkdFromCustomer(Master(127), L(r), L<ChkdModel>(), moin);
+            Assert.Equal(new[] { (cash.GAccDarID, 600m, 0m), (moin, 0m, 600m) }, Rows(back.GSanadId));
+
+            ChkdModel c = Listed("", id);
+            c.CheckStatus = "1";
+            c.AccountNo = acc;
+            TransChkdMasterModel dj = bll.Insert_Update_DarJarian(Master(120), L(c), L<ChkdModel>());
+            bll.Delete_DarJarian(dj, Of(dj), User);
+            Assert.Equal("", Status(id));
+        }
+
+        [Fact]
         public void Cashing_ReceivedChequesIntoTheCashBoxAndUndo()
         {
             CashModel cash = NewCash(), into = NewCash();

@@ -239,6 +239,7 @@ namespace ZalnoNix.Tests
             Assert.Equal(("1", id, "555", id, "8"), (read.lstCheckDetail.Single().CheckStatus, read.lstCheckDetail.Single().GOperID, read.lstChkd.Single().CheckNo, read.lstChkd.Single().GParID, read.lstChkd.Single().CheckStatus));
 
             Assert.Contains(bll.SelectAll(), r => r.GPardakhtID == id);
+            Assert.Equal("555", bll.SelectAllForTransfer(1405, 0).Single().lstChkd.Single().CheckNo);
             Assert.Equal(new[] { id }, bll.SelectAllByOperKind_FinancialYear(1405, User).Select(r => r.GPardakhtID));
             System.Data.DataRow row = bll.SelectAllByOperKind_FinancialYearDataSet(PardakhtKind, 1405).Tables[0].Rows.Cast<System.Data.DataRow>().Single();
             Assert.Equal((sanad.SanadNo, 2000m, sanad.SanadNo, "2"), ((string)row["SanadNo"], Convert.ToDecimal(row["Price"]), bll.SelectByPardakhtIDForGrid(id).SanadNo, bll.SelectMaxNo("000000", 1405)));
@@ -262,19 +263,31 @@ namespace ZalnoNix.Tests
             Guid giftAcc = Guid.NewGuid(), request = Guid.NewGuid(), requestRow = Guid.NewGuid();
             Sql("INSERT INTO tblRequestPardakhtDetail (RequestPardakhtDetailId, RequestPardakhtId, Price, Status) VALUES (@requestRow, @request, 1000, 0)", new { requestRow, request });
 
-            PardakhtModel p = NewPardakht(1000, 1406);
+            PardakhtModel p = NewPardakht(1500, 1406);
             p.GPardakhtID = Guid.NewGuid();
             p.PardakhtNo = "M-1";
             p.cash = cash; p.GCashID = cash.GCashID; p.CashPrice = 900;
             p.LstPardakhtToRequest.Add(new PardakhtToRequestModel { RequestPardakhtDetailId = requestRow });
             p.LstGiftKardex.Add(new GiftKardexModel { OperKind = PardakhtKind, GiftCardNo = "C-1", GiftUnitPrice = 100, SaderePrice = 100, GGiftPayAccID = giftAcc, OperDate = "1403/03/01" });
+            AccountNoModel monthly = NewAccount();
+            Guid yearMonth = Guid.NewGuid(), payable = Guid.NewGuid();
+            Sql("UPDATE tblAccountNo SET YearMonth = 1 WHERE GAccountID = @GAccountId", monthly);
+            Sql("INSERT INTO tblDetailGroup (GDetailID, DetailName, GroupTypeCode) VALUES (@yearMonth, 'سال و ماه', 7)", new { yearMonth });
+            foreach (int serial in new[] { 2003, 2002 })
+            {
+                CheckDetailModel leaf = NewLeaf(monthly, serial);
+                leaf.CheckDate = "1406/05/1" + serial % 10; leaf.CheckPrice = serial - 1800; leaf.PardakhtTypeCode = 1; leaf.GAccID = payable;
+                p.lstCheckDetail.Add(leaf); p.lstAllCheckDetail.Add(leaf);
+            }
             Assert.True(bll.InsertUpdate(p, Guid.Empty, Guid.Empty, Guid.Empty));
 
             PardakhtModel read = bll.Select(p);
             Assert.Equal(("0000000001", "M-1"), (read.PardakhtNo, read.AtfNo));
-            Assert.Equal(new[] { (giftAcc, 0m, 100m), (CashAcc, 0m, 900m), (CustomerAcc, 1000m, 0m) }, Rows(read.sanad));
+            Assert.Equal(new[] { (giftAcc, 0m, 100m), (payable, 0m, 202m), (payable, 0m, 203m), (CashAcc, 0m, 900m), (CustomerAcc, 1500m, 0m) }, Rows(read.sanad));
             Assert.Equal(p.GPardakhtID, DbHelper.ConvertTo(Value("SELECT GPardakhtId FROM tblRequestPardakhtDetail WHERE RequestPardakhtDetailId = @requestRow", new { requestRow }), typeof(Guid)));
             Assert.Equal(("C-1", 100m, 1L), (read.LstGiftKardex.Single().GiftCardNo, read.LstGiftKardex.Single().GiftUnitPrice, Count("tblCustomerGiftCard WHERE GOperID = @GPardakhtID", p)));
+            Guid month = SubDetailGroupDAL.SelectByDetailID_SubDetailCode(yearMonth, "140605");
+            Assert.Equal(new[] { month, month }, read.sanad.lstSanadrad.Where(r => r.GAccID == payable).Select(r => r.GSubDetailID5));
 
             read.cash = cash;
             read.LstPardakhtToRequest.Add(new PardakhtToRequestModel { RequestPardakhtDetailId = requestRow });

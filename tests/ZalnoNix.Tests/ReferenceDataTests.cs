@@ -86,14 +86,13 @@ namespace ZalnoNix.Tests
         {
             Sql("INSERT INTO tblPersonType (PersonTypeID, PersonTypeName) VALUES (2, 'حقوقی'), (1, 'حقیقی')");
             Sql("INSERT INTO tblSharingBase (SharingBaseCode, SharingBaseName) VALUES (1, 'مساحت')");
-            Sql("INSERT INTO tblCostKind (CostKindID, CostKindName) VALUES (1, 'مشتری')");
             Sql("INSERT INTO tblCenterBaseType (CenterBaseTypeCode, CenterBaseTypeName) VALUES (1, 'تولیدی')");
             Sql("INSERT INTO tblKalaBonusType (KalaBonusTypeCode, KalaBonusTypeName) VALUES (1, 'درصدی')");
             Sql("INSERT INTO tblTreasuryAutoType (TreasuryAutoTypeCode, TreasuryAutoTypeName) VALUES (1, 'صندوق'), (2, 'بانک')");
 
             Assert.Equal(new[] { (1, "حقیقی"), (2, "حقوقی") }, new PersonTypeBLL().SelectAll().Select(p => (p.PersonTypeID, p.PersonTypeName)));
             Assert.Equal("مساحت", Assert.Single(new SharingBaseBLL().SelectAll()).SharingBaseName);
-            Assert.Equal(1, Assert.Single(new CostKindBLL().SelectAll()).CostKindID);
+            Assert.Equal((1, "مشتری"), new CostKindBLL().SelectAll().Select(k => (k.CostKindID, k.CostKindName)).Single());
             Assert.Equal("تولیدی", Assert.Single(new CenterBaseTypeBLL().SelectAll()).CenterBaseTypeName);
             Assert.Contains(new KalaBonusTypeBLL().SelectAll(), t => t.KalaBonusTypeCode == 1 && t.KalaBonusTypeName == "درصدی");
             Assert.Equal(new[] { 1, 2 }, new TreasuryAutoTypeBLL().SelectAll().Select(t => t.TreasuryAutoTypeCode));

@@ -317,10 +317,12 @@ namespace ZalnoNix.Tests
 
             read.Description = "خرید لوازم";
             read.LstRequestPardakhtDetail[1].GRequestBuyId = requestBuy;
+            IEnumerable<Guid> rows = read.LstRequestPardakhtDetail.Select(d => d.RequestPardakhtDetailId).OrderBy(r => r).ToList();
             bll.Update(read);
             Assert.Equal(id, bll.SelectByGRequestBuyId(requestBuy).RequestPardakhtId);
 
             read = bll.Select(read);
+            Assert.Equal(rows, read.LstRequestPardakhtDetail.Select(d => d.RequestPardakhtDetailId).OrderBy(r => r));
             read.Status = 2;
             read.LstRequestPardakhtDetail.ForEach(d => d.Status = 2);
             bll.UpdateStatus(read, User);

@@ -459,11 +459,11 @@ namespace ZalnoNix
                     if (accountNoM.YearMonth)
                     {
                         Guid GOrganDesYearMonthDetailID =
-                            SubDetailGroupDAL.SelectOrganDesYearMonth(null, null, "");
+                            SubDetailGroupDAL.SelectOrganDesYearMonth(cn, tr, DatabaseName);
                         string[] dateArray = pardakhtM_CheckDetail.CheckDate.Split('/');
                         string subDetailCode = dateArray[0] + dateArray[1];
                         Guid GSubDetailID = SubDetailGroupDAL.SelectByDetailID_SubDetailCode(GOrganDesYearMonthDetailID,
-                            subDetailCode, null, null, "");
+                            subDetailCode, cn, tr, DatabaseName);
                         if (GSubDetailID == Guid.Empty)
                         {
                             SubDetailGroupModel subDetailM = new SubDetailGroupModel();
@@ -1279,7 +1279,7 @@ namespace ZalnoNix
             foreach (PardakhtModel pardakhtM in lstPardakhtM)
             {
                 pardakhtM.lstPardakhtDetail = PardakhtDetailDAL.SelectAll(pardakhtM.GPardakhtID, pardakhtM.FinancialYear, null, null, DatabaseName);
-                pardakhtM.lstChkd = ChkdDAL.SelectAll_Kharj(pardakhtM.OperKind, pardakhtM.GPardakhtID, null, null, DatabaseName);
+                pardakhtM.lstChkd = ChkdDAL.SelectAll_Kharj(119, pardakhtM.GPardakhtID, null, null, DatabaseName);
                 pardakhtM.cash = CashDAL.Select(pardakhtM.GCashID, null, null, DatabaseName);
                 pardakhtM.accountNo = JalnovoAccData.AccountNoDAL.SelectByBankID(pardakhtM.GBankID, null, null, DatabaseName);
                 pardakhtM.lstKasrDetail = KasrDetailDAL.SelectByParDarID(pardakhtM.GPardakhtID, (int)pardakhtM.OperKind, null, null, DatabaseName);

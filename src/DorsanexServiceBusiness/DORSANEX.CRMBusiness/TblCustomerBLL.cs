@@ -197,6 +197,7 @@ namespace ZalnoNix
                 SubDetailObject.SubDetailName = Customer.CustName;
 
                 SubDetailGroupDAL.InsertUpdate(SubDetailObject, cn, sqlTrn, DatabaseName);
+                Customer.GSubDetailID = SubDetailObject.GSubDetailID;
                 TblCustomerDAL.Insert_Update(Customer, cn, sqlTrn, DatabaseName);
                 SubDetailUserDAL.InsertByGDetailID(Customer.GSubDetailID, SubDetailObject.GDetailID,cn, sqlTrn, DatabaseName);
                 sqlTrn.Commit();
