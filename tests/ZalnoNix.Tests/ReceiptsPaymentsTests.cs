@@ -273,10 +273,10 @@ namespace ZalnoNix.Tests
             Guid yearMonth = Guid.NewGuid(), payable = Guid.NewGuid();
             Sql("UPDATE tblAccountNo SET YearMonth = 1 WHERE GAccountID = @GAccountId", monthly);
             Sql("INSERT INTO tblDetailGroup (GDetailID, DetailName, GroupTypeCode) VALUES (@yearMonth, 'سال و ماه', 7)", new { yearMonth });
-            foreach (int serial in new[] { 2003, 2002 })
+            foreach ((int serial, string date, double price) in new[] { (2003, "1406/05/13", 203d), (2002, "1406/05/12", 202d) })
             {
                 CheckDetailModel leaf = NewLeaf(monthly, serial);
-                leaf.CheckDate = "1406/05/1" + serial % 10; leaf.CheckPrice = serial - 1800; leaf.PardakhtTypeCode = 1; leaf.GAccID = payable;
+                leaf.CheckDate = date; leaf.CheckPrice = price; leaf.PardakhtTypeCode = 1; leaf.GAccID = payable;
                 p.lstCheckDetail.Add(leaf); p.lstAllCheckDetail.Add(leaf);
             }
             Assert.True(bll.InsertUpdate(p, Guid.Empty, Guid.Empty, Guid.Empty));

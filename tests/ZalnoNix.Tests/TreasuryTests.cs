@@ -317,7 +317,7 @@ namespace ZalnoNix.Tests
 
             read.Description = "خرید لوازم";
             read.LstRequestPardakhtDetail[1].GRequestBuyId = requestBuy;
-            IEnumerable<Guid> rows = read.LstRequestPardakhtDetail.Select(d => d.RequestPardakhtDetailId).OrderBy(r => r).ToList();
+            List<Guid> rows = read.LstRequestPardakhtDetail.Select(d => d.RequestPardakhtDetailId).OrderBy(r => r).ToList();
             bll.Update(read);
             Assert.Equal(id, bll.SelectByGRequestBuyId(requestBuy).RequestPardakhtId);
 

@@ -64,8 +64,9 @@ namespace JalnovoAccData.FinancialReporting
                 new { setID }, SqlCon, SqlTran, DatabaseName);
         }
 
-        // The year's voucher rows beside a cash row (the opening voucher's balances are not cash flows), summed per account and direction (a credit beside cash is cash received),
-        // with the line the year's mapping gives the account and the set's classification of it.
+        // The year's voucher rows beside a cash row (the opening voucher's balances are not cash flows), summed per account and
+        // direction (a credit beside cash is cash received), with the line the year's mapping gives the account and the set's
+        // classification of it.
         public static List<FinancialCashFlowAccountCandidateModel> SelectCandidates(int financialYear, Guid setID, SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
         {
             FinancialMappingSetModel mapping = DbHelper.SelectOne<FinancialMappingSetModel>(
