@@ -291,8 +291,11 @@ namespace ZalnoNix.Tests
 
             read.cash = cash;
             read.LstPardakhtToRequest.Add(new PardakhtToRequestModel { RequestPardakhtDetailId = requestRow });
+            read.lstDeletedCheckDetail.Add(read.lstCheckDetail[0]);
+            read.lstCheckDetail.RemoveAt(0);
             Assert.True(bll.InsertUpdate(read, Guid.Empty, Guid.Empty, Guid.Empty));
             Assert.Equal(("0000000001", (1L, 1L, 1L)), (bll.Select(p).PardakhtNo, Counts(p.GPardakhtID)));
+            Assert.Equal(("0", 1), ((string)Value("SELECT CheckStatus FROM tblCheckDetail WHERE GSerialId = @GSerialId", read.lstDeletedCheckDetail[0]), bll.Select(p).lstCheckDetail.Count));
 
             bll.Delete(bll.Select(p), User);
             Assert.Equal((0L, 0L, 0L), Counts(p.GPardakhtID));

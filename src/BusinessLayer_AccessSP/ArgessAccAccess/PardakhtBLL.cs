@@ -122,14 +122,6 @@ namespace ZalnoNix
                     pardakhtM.AtfNo = pardakhtM.PardakhtNo;
                     pardakhtM.PardakhtNo = PardakhtDAL.SelectMaxNo("000000", pardakhtM.FinancialYear, cn, tr, DatabaseName).PadLeft(10, '0');
                     PardakhtDAL.Insert(pardakhtM, cn, tr, DatabaseName);
-                    foreach (ChkdModel chkdM in pardakhtM.lstDeletedChkd)
-                        ChkdDAL.ReturnToBaseStatus(chkdM, cn, tr, DatabaseName);
-                    foreach (CheckDetailModel checkDetailM in pardakhtM.lstDeletedCheckDetail)
-                    {
-                        CheckDetailDAL.ReturnToBaseStatus(checkDetailM.GSerialId, cn, tr, DatabaseName);
-
-                    }
-
                 }
                 else
                 {
@@ -137,6 +129,17 @@ namespace ZalnoNix
                     pardakhtM.AtfNo = pradakhtM_OLD.AtfNo;
                     PardakhtDAL.Update(pardakhtM, cn, tr, DatabaseName);
                   
+                }
+                foreach (ChkdModel chkdM in pardakhtM.lstDeletedChkd)
+                {
+                    TransChkdModel transChkdM = TransChkdDAL.SelectByRowId(chkdM.GChkdID, chkdM.RowId - 1, cn, tr, DatabaseName);
+                    chkdM.CheckStatus = transChkdM == null ? "" : transChkdM.CheckStatus;
+                    ChkdDAL.ReturnToBaseStatus(chkdM, cn, tr, DatabaseName);
+                }
+                foreach (CheckDetailModel checkDetailM in pardakhtM.lstDeletedCheckDetail)
+                {
+                    CheckDetailDAL.ReturnToBaseStatus(checkDetailM.GSerialId, cn, tr, DatabaseName);
+
                 }
                 #endregion
 
