@@ -156,7 +156,7 @@ namespace ZalnoNix
                     LoyalKardexDAL.DeleteByGOperID(GCode, DaryaftM.OperKind, DaryaftM.FinancialYear,
                         DaryaftM.LoyalCardex.CustomerLoyalCardID,
                         Connection, Transaction, DatabaseName);
-                if ((DaryaftM.LoyalCardex.LoyalPriceSadere + DaryaftM.LoyalCardex.WalletPriceSadere) > 0)
+                if (DaryaftM.LoyalCardex != null && (DaryaftM.LoyalCardex.LoyalPriceSadere + DaryaftM.LoyalCardex.WalletPriceSadere) > 0)
                 {
                     DaryaftM.LoyalCardex.LkDesc = "دریافت شماره " + DaryaftM.DaryaftNo + " عطف " + DaryaftM.AtfNo;
                     DaryaftM.LoyalCardex.GOperID = GCode;
@@ -383,7 +383,7 @@ namespace ZalnoNix
                     }
                 }
 
-                if ((DaryaftM.LoyalCardex.LoyalPriceSadere + DaryaftM.LoyalCardex.WalletPriceSadere) > 0)
+                if (DaryaftM.LoyalCardex != null && (DaryaftM.LoyalCardex.LoyalPriceSadere + DaryaftM.LoyalCardex.WalletPriceSadere) > 0)
                 {
                     SanadradModel SAN = new SanadradModel();
                     string sanadRadifDesc = "کسر از محل اعتبار لویال کارت دریافت " + DaryaftM.DaryaftNo + " طرف مقابل " + DaryaftM.lstDaryaftDetail[0].TafzilName + ": " + DaryaftM.Description;
@@ -1043,7 +1043,7 @@ namespace ZalnoNix
         public bool InsertUpdate(DaryaftModel DaryaftM, Guid GSubDetailId4, Guid GSubDetailId5, string DatabaseName = "")
         {
             bool result = true;
-            DaryaftModel DaryaftMold = DaryaftDAL.Select(DaryaftM.GDaryaftID, null, null, "");
+            DaryaftModel DaryaftMold = DaryaftDAL.Select(DaryaftM.GDaryaftID, null, null, DatabaseName);
             SqlConnection Connection = DorsanexConnectionManager.GetConnection(DatabaseName);
             SqlTransaction Transaction = Connection.BeginTransaction();
             try
@@ -1101,7 +1101,7 @@ namespace ZalnoNix
                         DaryaftM.LoyalCardex.CustomerLoyalCardID,
                         Connection, Transaction, DatabaseName);
 
-                if ((DaryaftM.LoyalCardex.LoyalPriceSadere + DaryaftM.LoyalCardex.WalletPriceSadere) > 0)
+                if (DaryaftM.LoyalCardex != null && (DaryaftM.LoyalCardex.LoyalPriceSadere + DaryaftM.LoyalCardex.WalletPriceSadere) > 0)
                 {
                     DaryaftM.LoyalCardex.LkDesc = "دریافت شماره " + DaryaftM.DaryaftNo + " عطف " + DaryaftM.AtfNo;
                     DaryaftM.LoyalCardex.TotalPrice = DaryaftM.LoyalCardex.LoyalPriceSadere + DaryaftM.LoyalCardex.WalletPriceSadere;
@@ -1295,7 +1295,7 @@ namespace ZalnoNix
                         Sanad.lstSanadrad.Add(SAN);
 
                 }
-                if ((DaryaftM.LoyalCardex.LoyalPriceSadere + DaryaftM.LoyalCardex.WalletPriceSadere) > 0)
+                if (DaryaftM.LoyalCardex != null && (DaryaftM.LoyalCardex.LoyalPriceSadere + DaryaftM.LoyalCardex.WalletPriceSadere) > 0)
                 {
                     SanadradModel SAN1 = new SanadradModel();
                     string sanadRadifDesc = "کسر از محل اعتبار لویال کارت دریافت " + DaryaftM.DaryaftNo + " طرف مقابل " + DaryaftM.lstDaryaftDetail[0].TafzilName;
@@ -1426,7 +1426,8 @@ namespace ZalnoNix
                 DM.lstDeletedChkd = new List<ChkdModel>();
                 DM.lstDaryaftKartKhan = DaryaftKartKhanDAL.SelectAll(DM.GDaryaftID, null, null, DatabaseName);
                 DM.sanad = SanadData.Select(DM.GSanadID, null, null, DatabaseName);
-                DM.sanad.lstSanadrad = SanadradData.SelectAll(DM.GSanadID, "PriceKind, SanadradId", null, null, DatabaseName);
+                if (DM.sanad != null)
+                    DM.sanad.lstSanadrad = SanadradData.SelectAll(DM.GSanadID, "PriceKind, SanadradId", null, null, DatabaseName);
             }
             return lstDaryaft;
         }

@@ -132,7 +132,9 @@ namespace ZalnoNix.Tests
                 .Select(c => (c.PayPrice, c.GDaryaftID, c.PayDate)).Single();
 
             Guid id = bll.InsertUpdateBargeDaryaft(NewDaryaft(1000, 1403), NoSale(), ghests(), NoCrm(), new List<CRMFactorGhestModel> { crm() });
-            Guid other = Save(NewDaryaft(300, 1403, "2"));
+            DaryaftModel noCard = NewDaryaft(300, 1403, "2");
+            noCard.LoyalCardex = null;
+            Guid other = Save(noCard);
             Assert.Equal(new object[] { (600m, 600m, id, "1403/02/10"), (400m, 400m, id, "1403/02/10"), (300m, 0m, Guid.Empty, "") }, sale());
             Assert.Equal((400m, id, new DateTime(2024, 4, 29)), crmRow());
             Assert.Equal(new[] { other }, bll.SelectForTasvie(1403).Select(r => r.GDaryaftID));
@@ -175,6 +177,16 @@ namespace ZalnoNix.Tests
             read.Cash = cash; read.CashPrice = 150; read.OtherGAccID = otherAcc;
             Assert.True(bll.InsertUpdate(read, Guid.Empty, Guid.Empty));
             Assert.Equal(new[] { (CustomerAcc, 0m, 250m), (otherAcc, 100m, 0m), (CashAcc, 150m, 0m) }, Rows(Voucher(offline.GDaryaftID)));
+
+            string db = "R" + Guid.NewGuid().ToString("N");
+            foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Database"), "*.sql").OrderBy(f => f, StringComparer.Ordinal))
+                DbHelper.Execute(File.ReadAllText(file), null, null, null, db);
+            DaryaftModel elsewhere = NewDaryaft(70, 1404, "T-6");
+            elsewhere.GDaryaftID = Guid.NewGuid(); elsewhere.Cash = cash; elsewhere.CashPrice = 70; elsewhere.LoyalCardex = null;
+            Assert.True(bll.InsertUpdate(elsewhere, Guid.Empty, Guid.Empty, db));
+            Assert.True(bll.InsertUpdate(elsewhere, Guid.Empty, Guid.Empty, db));
+            Assert.Equal(("0000000001", "T-6"), (bll.Select(elsewhere, db).DaryaftNo, bll.Select(elsewhere, db).AtfNo));
+            SanadData.Delete(read.GSanadID, User);
 
             List<DaryaftModel> toSend = bll.SelectAllForTransfer(1404, 0);
             Assert.Equal(3, toSend.Count);
