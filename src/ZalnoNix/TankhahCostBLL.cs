@@ -123,6 +123,7 @@ namespace ZalnoNix
                     if (AHelper.SystemType == Aplus.Accounting)
                         SanadData.CheckCredSanad(TankhahCost.GSanadId, TankhahCost.CreateDate, 2, Connection, Transaction, DatabaseName);
                     SanadData.Delete(TankhahCost.GSanadId, TankhahCost.LastUpdatedBy, Connection, Transaction, DatabaseName);
+                    TankhahCostDAL.UpdateSanadID(TankhahCost.GTankhahCostID, new Guid(), Connection, Transaction, DatabaseName);
                 }
                 Transaction.Commit();
                 Transaction = null;

@@ -159,6 +159,7 @@ namespace ZalnoNix.Tests
             Assert.Single(LiveVouchers(id));
             bll.Update(bll.Select(read), false);
             Assert.Empty(LiveVouchers(id));
+            Assert.Equal(Guid.Empty, bll.Select(read).GSanadId);
         }
 
         [Fact]
