@@ -347,7 +347,8 @@ namespace ZalnoNix
                 #region Update Cheques
                 foreach (ChkdModel item in LstChkd)
                 {
-                    item.CheckStatus = "0";
+                    TransChkdModel TC = TransChkdDAL.SelectByRowId(item.GChkdID, item.RowId - 1, SqlCon, SqlTran, DatabaseName);
+                    item.CheckStatus = TC == null ? "" : TC.CheckStatus;
                     item.VakhastFromCustomerDate = "";
                 }
                 ChkdDAL.UpdateStatus(LstChkd, SqlCon, SqlTran, DatabaseName);

@@ -204,6 +204,14 @@ namespace ZalnoNix.Tests
             bll.Delete_VakhastChkd(vk, Of(vk), User);
             ChkdModel back = Listed("1", id);
             Assert.Equal(("1", ""), (back.CheckStatus, back.VakhastFromBankDate));
+
+            back.CheckStatus = "5";
+            back.VakhastFromCustomerDate = "1403/06/07";
+            TransChkdMasterModel vc = Master(125);
+            bll.Insert_Update_VakhastChkdCustomer(vc, L(back), L<ChkdModel>(), Guid.NewGuid());
+            Assert.Equal("5", Status(id));
+            bll.Delete_VakhastChkdCustomer(vc, Of(vc), User);
+            Assert.Equal("1", Status(id));
         }
 
         [Fact]
