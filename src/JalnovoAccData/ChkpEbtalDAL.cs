@@ -30,7 +30,8 @@ namespace JalnovoAccData
                     ChkpEbtal, SqlCon, SqlTran, DatabaseName);
             }
             CheckDetailDAL.ReturnEbtalChkp(ChkpEbtal.GEbtalID, SqlCon, SqlTran, DatabaseName);
-            DbHelper.Execute("UPDATE tblCheckDetail SET CheckStatus = '3', GEbtalID = @GEbtalID WHERE CheckSerial = @CheckSerial", ChkpEbtal, SqlCon, SqlTran, DatabaseName);
+            DbHelper.Execute("UPDATE tblCheckDetail SET CheckStatus = '3', GEbtalID = @GEbtalID WHERE CheckSerial = @CheckSerial AND GAccountId IN " +
+                "(SELECT GAccountID FROM tblAccountNo WHERE GAccID = @GAccID AND COALESCE(GAccSubDetailID4, @GAccSubDetailID4) = @GAccSubDetailID4)", ChkpEbtal, SqlCon, SqlTran, DatabaseName);
             return ChkpEbtal.GEbtalID;
         }
 

@@ -405,6 +405,7 @@ namespace ZalnoNix.Tests
             Guid payment = Guid.NewGuid(), party = Guid.NewGuid(), partyDetail = Guid.NewGuid();
             PardakhtDetailDAL.Insert(new PardakhtDetailModel { GPardakhtID = payment, GAccID = party, GTafzilID = partyDetail, Price = 900 });
             new CheckDetailBLL().Insert(new CheckDetailModel { CheckSerial = 8001, GAccountId = acc.GAccountId, CheckStatus = "1", CheckPrice = 900, GOperID = payment, OperKind = 119 });
+            Guid sameSerial = new CheckDetailBLL().Insert(new CheckDetailModel { CheckSerial = 8001, GAccountId = NewAccount().GAccountId, CheckStatus = "1", CheckPrice = 400 });
 
             PardakhtDetailModel paidTo = new PardakhtDetailBLL().SelectForEbtalChkp(payment);
             ChkpEbtalModel e = new ChkpEbtalModel { EbtalDate = "1403/08/01", CheckSerial = 8001, CheckPrice = 900, OperKind = 131, Description = "ابطال چک 8001", GAccID = acc.GAccID,
@@ -413,6 +414,7 @@ namespace ZalnoNix.Tests
             Guid id = bll.Insert(e, 1, 2);
             Assert.Equal(new[] { (acc.GAccID, 900m, 0m), (party, 0m, 900m) }, Rows(e.GSanadID));
             Assert.Equal("باطل شده", new CheckDetailBLL().Fetch_CheckStatusName(new CheckDetailBLL().SelectAll(119, payment)[0].GSerialId));
+            Assert.Equal("1", Leaf(sameSerial).CheckStatus);
 
             ChkpEbtalModel read = bll.SelectNew(id);
             Assert.Equal((8001, e.GSanadID), (read.CheckSerial, read.GSanadID));
