@@ -399,7 +399,7 @@ namespace ZalnoNix
                     sanadradM.Description = sanadradDesc;
                     sanadradM.SerialId = chkdM.ChkdID;
                     SumSanadradPrice += chkdM.CheckPrice;
-                    if (ChkdDAL.HaveVakhastBefore(chkdM.GChkdID, pardakhtM.PardakhtDate, chkdM.RowId, cn, tr, DatabaseName))
+                    if (ChkdDAL.HaveVakhastBefore(chkdM.GChkdID, pardakhtM.PardakhtDate, chkdM.RowId, cn, tr, DatabaseName) && !chkdM.Cash.GAccVakhId.Equals(Guid.Empty))
                     {
                         #region vonoo
                         if (!chkdM.Cash.GAccVakhId.Equals(Guid.Empty))
@@ -963,7 +963,7 @@ namespace ZalnoNix
                         sanadradM.Description = sanadradDesc;
                         sanadradM.SerialId = chkdM.ChkdID;
                         SumSanadradPrice += chkdM.CheckPrice;
-                        if (ChkdDAL.HaveVakhastBefore(chkdM.GChkdID, PM.PardakhtDate, chkdM.RowId, cn, tr, DatabaseName))
+                        if (ChkdDAL.HaveVakhastBefore(chkdM.GChkdID, PM.PardakhtDate, chkdM.RowId, cn, tr, DatabaseName) && !chkdM.Cash.GAccVakhId.Equals(Guid.Empty))
                         {
                             sanadradM.GAccID = chkdM.Cash.GAccVakhId;
                             if (!chkdM.Cash.GVakhTafzilId.Equals(Guid.Empty))

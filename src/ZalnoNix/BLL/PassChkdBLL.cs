@@ -223,7 +223,7 @@ namespace ZalnoNix
                     string Description = "نقد کردن چک " + chk.CheckNo + " سررسید " + chk.SarDate + " پ/ن " + chk.BackNumber + " // " + TransChkdMaster.Description;
 
                     _Sanadrad.GSanadID = _Sanad.GSanadID;
-                    if (chk.VakhastFromBankDate != "" || chk.VakhastFromCustomerDate != "")
+                    if ((chk.VakhastFromBankDate != "" || chk.VakhastFromCustomerDate != "") && chk.Cash.GAccVakhId != default(Guid))
                     {
                         if (chk.Cash.GAccVakhId != default(Guid))
                         {
