@@ -846,7 +846,7 @@ namespace ZalnoNix
                 #region Insert TransChkd
                 foreach (ChkdModel Item in LstChkd)
                     TransChkdDAL.Insert(Item.GChkdID, TransChkdMaster.TransDate, TransChkdMaster.OperKind, TransChkdMaster.Description,
-                        Item.AccountNo.GAccountId, Item.GCashID, Guid.Empty, "0001", TransChkdMaster.FinancialYear, "واخواست چک از بانک",
+                        Item.AccountNo.GAccountId, Item.GCashID, Guid.Empty, "0001", TransChkdMaster.FinancialYear, "برگشت چک دریافتی به مشتری",
                         TransChkdMaster.GTransChkdMasterId, Item, TransChkdMaster.GCompanyID, Guid.Empty, Item.RowId, TransChkdMaster.GTransChkdMasterId, SqlCon, SqlTran, DatabaseName);
                 #endregion
 
