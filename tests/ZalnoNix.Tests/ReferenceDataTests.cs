@@ -34,7 +34,20 @@ namespace ZalnoNix.Tests
             bll.Delete(rate);
             Assert.Null(bll.Select(rate));
             Assert.Single(bll.SelectAll());
+
+            string other = OtherDatabase();
+            CurrencyPriceModel there = new CurrencyPriceModel { GCurrencyTypeID = dollar, EffectiveDate = "1403/02/01", Price = 1m, GCompanyID = Company };
+            there.GCurrencyPriceID = bll.Insert(there, other);
+            Assert.Single(bll.SelectAll(other));
+            there.Price = 2m;
+            bll.Update(there, other);
+            Assert.Equal(2m, bll.Select(there, other).Price);
+            bll.Delete(there, other);
+            Assert.Empty(bll.SelectAll(other));
+            Assert.Single(bll.SelectAll());
         }
+
+        private static string OtherDatabase() => new SqlConnectionStringBuilder(new DatabaseFixture().ConnectionString).InitialCatalog;
 
         [Fact]
         public void AccountCurrencies()
@@ -79,6 +92,14 @@ namespace ZalnoNix.Tests
 
             bll.Delete(city);
             Assert.Empty(bll.SelectAllByProvince(tehran));
+
+            string other = OtherDatabase();
+            CitiesModel there = new CitiesModel { GProvinceID = fars, CityNameFarsi = "مرودشت", CityTelCode = "071", GCompanyID = Company };
+            there.GCitiesID = bll.Insert(there, other);
+            there.CityNameFarsi = "کازرون";
+            bll.Update(there, other);
+            Assert.Equal("کازرون", bll.Select(there, other).CityNameFarsi);
+            Assert.Equal("شیراز", Assert.Single(bll.SelectAllByProvince(fars)).CityNameFarsi);
         }
 
         [Fact]

@@ -23,7 +23,7 @@ namespace ZalnoNix
 
                 retVal = CitiesDAL.Insert(citiesModel.GProvinceID, 
                     citiesModel.CityNameFarsi, citiesModel.CityNameLatin, 
-                    citiesModel.CityTelCode, citiesModel.GCompanyID, null, null,"");
+                    citiesModel.CityTelCode, citiesModel.GCompanyID, null, null, DatabaseName);
 
 
             }
@@ -64,7 +64,7 @@ namespace ZalnoNix
                 CitiesDAL.Update(citiesModel.GCitiesID, citiesModel.GProvinceID,
                         citiesModel.CityNameFarsi, citiesModel.CityNameLatin,
                         citiesModel.CityTelCode,
-                        null, null, "");
+                        null, null, DatabaseName);
 
             }
             catch

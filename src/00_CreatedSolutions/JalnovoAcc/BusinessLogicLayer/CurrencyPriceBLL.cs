@@ -34,7 +34,7 @@ namespace ZalnoNix
                 using (TransactionScope scope = new TransactionScope())
                 {
                     GCurrencyPriceID = CurrencyPriceDAL.Insert(currencypriceModel.GCurrencyTypeID, currencypriceModel.EffectiveDate, currencypriceModel.Price,
-                                                          currencypriceModel.GCompanyID);
+                                                          currencypriceModel.GCompanyID, DatabaseName: DatabaseName);
 
                     scope.Complete();
                 }
@@ -54,7 +54,7 @@ namespace ZalnoNix
          public CurrencyPriceModel Select(CurrencyPriceModel currencypriceModel, string DatabaseName = "")
          {
             if (currencypriceModel != null)
-                return CurrencyPriceDAL.Select(currencypriceModel.GCurrencyPriceID);
+                return CurrencyPriceDAL.Select(currencypriceModel.GCurrencyPriceID, DatabaseName: DatabaseName);
             else
                 return null;
          }
@@ -79,7 +79,7 @@ namespace ZalnoNix
                  using (TransactionScope scope = new TransactionScope())
                  {
                      CurrencyPriceDAL.Update(currencypriceModel.GCurrencyPriceID, currencypriceModel.GCurrencyTypeID, currencypriceModel.EffectiveDate, 
-                                             currencypriceModel.Price);
+                                             currencypriceModel.Price, DatabaseName: DatabaseName);
                      scope.Complete();
                  }
              }
@@ -118,7 +118,7 @@ namespace ZalnoNix
                  using (TransactionScope scope = new TransactionScope())
                  {
 
-                     CurrencyPriceDAL.Delete(currencypriceModel.GCurrencyPriceID);
+                     CurrencyPriceDAL.Delete(currencypriceModel.GCurrencyPriceID, DatabaseName: DatabaseName);
                      scope.Complete();
                  }
              }
