@@ -253,6 +253,10 @@ namespace ZalnoNix.Tests
             Assert.Equal(("کریمی نیا", 0, 2), (edited.VizitorName, edited.lstVisitor2Kala.Count, edited.lstVizitorPursantDetail.Count));
             Assert.Single(bll.SelectAllWithSubDetail(g.GDetailID, Guid.Empty));
 
+            Sql($"INSERT INTO SaleFactorToVisitor (GVisitorID) VALUES ('{edited.GVisitorID}')");
+            Assert.Throws<Exception>(() => bll.Delete(edited));
+            Assert.Single(bll.SelectAllWithSubDetail(g.GDetailID, Guid.Empty));
+            Sql("DELETE FROM SaleFactorToVisitor");
             bll.Delete(edited);
             Assert.Empty(bll.SelectAllWithSubDetail(g.GDetailID, Guid.Empty));
             Assert.Equal(0L, Convert.ToInt64(Value("SELECT COUNT(*) FROM tblVizitorPursantDetail")));

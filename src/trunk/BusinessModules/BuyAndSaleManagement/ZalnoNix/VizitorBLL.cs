@@ -126,7 +126,7 @@ namespace ZalnoNix
         public void Delete(VizitorModel vizitorModel, string DatabaseName = "")
         {
             if (!CanDelete(vizitorModel, DatabaseName))
-                return;
+                throw new Exception("امکان حذف بازاریاب وجود ندارد؛ در سفارش، پیش فاکتور، فاکتور یا درخواست فروش به کار رفته است.");
             System.Data.SqlClient.SqlConnection SqlCon = DorsanexConnectionManager.GetConnection(DatabaseName);
             System.Data.SqlClient.SqlTransaction SqlTran = SqlCon.BeginTransaction();
             try
