@@ -6,7 +6,7 @@ namespace JalnovoAccData
     public static class DorsanexConnectionManager
     {
         public static string ConnectionString { get; set; } =
-            Environment.GetEnvironmentVariable("ZALNONIX_CONNECTION_STRING") ?? "Data Source=localhost;Initial Catalog=ZalnoNix;User ID=sa;Password=sa;Encrypt=False";
+            Environment.GetEnvironmentVariable("ZALNONIX_CONNECTION_STRING") ?? "Data Source=localhost;Initial Catalog=ZalnoNix;Integrated Security=True;Encrypt=True";
 
         public static SqlConnection GetConnection(string DatabaseName = "")
         {
