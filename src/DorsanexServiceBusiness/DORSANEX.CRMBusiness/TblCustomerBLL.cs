@@ -139,7 +139,10 @@ namespace ZalnoNix
         public void Delete(TblCustomerModel Customer, Guid GuCode, string DatabaseName = "")
         {
             if (!CanDelete(Customer, DatabaseName))
+            {
+                ErrorMessage = "امکان حذف مشتری وجود ندارد؛ در فاکتور، پیش فاکتور یا رسید انبار به کار رفته است.";
                 return;
+            }
             var cn = DorsanexConnectionManager.GetConnection(DatabaseName);
             var sqlTrn = cn.BeginTransaction();
             try
@@ -205,11 +208,12 @@ namespace ZalnoNix
                 DorsanexConnectionManager.CloseConnection(cn, sqlTrn);
                 result = true;
             }
-            catch
+            catch (Exception ex)
             {
                 sqlTrn.Rollback();
                 sqlTrn = null;
                 DorsanexConnectionManager.CloseConnection(cn, sqlTrn);
+                ErrorMessage = ex.Message;
             }
             return result;
         }
