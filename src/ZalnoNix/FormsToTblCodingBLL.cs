@@ -24,7 +24,7 @@ namespace ZalnoNix
                     FormsToTblCodingDAL.DeleteByFormsID(item, conn, trans, DatabaseName);
 
                 foreach (FormsToTblCodingModel file in lstFormstotblcodingModel)
-                    FormsToTblCodingDAL.Insert(file.FormsID, file.GAccID, file.Description, conn, trans, DatabaseName);
+                    id = FormsToTblCodingDAL.Insert(file.FormsID, file.GAccID, file.Description, conn, trans, DatabaseName);
 
                 trans.Commit();
                 trans = null;
