@@ -610,6 +610,7 @@ namespace ZalnoNix
             string FF = EngFormula;
             while (FF.Contains("SZ") || FF.Contains("TB") || FF.Contains("TD") || FF.Contains("TS"))
             {
+                string last = FF;
                 string[] ff = FF.Replace('-', '+').Replace('/', '+').Replace('*', '+').Replace("(", "").Replace(")", "").Split('+');
                 foreach (string s in ff)
                 {
@@ -622,6 +623,8 @@ namespace ZalnoNix
                         }
                     }
                 }
+                if (FF == last)
+                    break;
             }//-----end while همه اطلاعات همه حسابها اوردخور و جاري شد
             return FF;
         }

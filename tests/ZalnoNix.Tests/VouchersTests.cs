@@ -209,11 +209,14 @@ namespace ZalnoNix.Tests
             closing.OperKind = 2;
             bll.Save(closing);
             string sz = "SZ" + Guid.NewGuid().ToString("N").Substring(0, 4);
-            DbHelper.Execute("INSERT INTO tblSM (TCode, TName, TFormulaEng) VALUES (@a, 'سود ناخالص', @fa), (@b, 'مالیات', @fb)",
-                new { a = sz + "1", fa = "C" + Codes["4101"] + "-C" + Codes["5101"], b = sz + "2", fb = sz + "1*25/100" }, null, null, "");
+            DbHelper.Execute("INSERT INTO tblSM (TCode, TName, TFormulaEng) VALUES (@a, 'سود ناخالص', @fa), (@b, 'مالیات', @fb), (@c, 'ناقص', @fc)",
+                new { a = sz + "1", fa = "C" + Codes["4101"] + "-C" + Codes["5101"], b = sz + "2", fb = sz + "1*25/100", c = sz + "3", fc = sz + "9*2" }, null, null, "");
 
-            List<SMTarazModel> lines = bll.Calculate_SMSodZian("1406/04/01", "1406/06/31", 1406).Where(l => l.TCode.StartsWith(sz)).ToList();
-            Assert.Equal(new[] { (180000000m, 80000000m), (45000000m, 20000000m) }, lines.Select(l => (l.EndPrice, l.FirstPrice)));
+            // The third line names a line that is not defined: it is reported as not worked out (-1), not waited on for ever.
+            Task<List<SMTarazModel>> run = Task.Run(() => bll.Calculate_SMSodZian("1406/04/01", "1406/06/31", 1406));
+            Assert.True(run.Wait(TimeSpan.FromMinutes(1)));
+            List<SMTarazModel> lines = run.Result.Where(l => l.TCode.StartsWith(sz)).ToList();
+            Assert.Equal(new[] { (180000000m, 80000000m), (45000000m, 20000000m), (-1m, -1m) }, lines.Select(l => (l.EndPrice, l.FirstPrice)));
         }
 
         [Fact]
