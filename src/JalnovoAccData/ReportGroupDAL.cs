@@ -54,16 +54,16 @@ namespace JalnovoAccData
         }
 
         // One row per given group: debit, credit and remain (debit - credit) of the voucher rows of the financial year, dated fromDate to toDate,
-        // posted to the group's accounts or to accounts under them (code starting with theirs).
+        // posted to the group's accounts or to accounts under them (code starting with theirs), each row once however many of its accounts it falls under.
         public static DataSet SelectReport(List<ReportGroupModel> lst, int FinancialYear, string fromDate, string toDate, Guid GuCode, SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
         {
             string ids = DbHelper.InList(lst.Select(g => g.GReportGroupID));
             return DbHelper.SelectDataSet(
                 "SELECT g.GReportGroupID, g.ReportGroupNo, g.ReportGroupName, COALESCE(SUM(r.Debit), 0) AS Debit, COALESCE(SUM(r.Credit), 0) AS Credit, " +
                 "COALESCE(SUM(r.Debit - r.Credit), 0) AS Remain FROM tblReportGroup g " +
-                "LEFT JOIN tblReportGroupDetail d ON d.GReportGroupID = g.GReportGroupID LEFT JOIN tblCoding k ON k.GAccID = d.GAccID " +
                 "LEFT JOIN (SELECT a.AccCode, sr.Debit, sr.Credit FROM tblSanadrad sr JOIN tblSanad s ON s.GSanadID = sr.GSanadID JOIN tblCoding a ON a.GAccID = sr.GAccID " +
-                "WHERE s.IsDeleted = 0 AND s.FinancialYear = @FinancialYear AND s.SanadDate >= @fromDate AND s.SanadDate <= @toDate) r ON k.AccCode IS NOT NULL AND r.AccCode LIKE CONCAT(k.AccCode, '%') " +
+                "WHERE s.IsDeleted = 0 AND s.FinancialYear = @FinancialYear AND s.SanadDate >= @fromDate AND s.SanadDate <= @toDate) r ON EXISTS (SELECT 1 FROM tblReportGroupDetail d " +
+                "JOIN tblCoding k ON k.GAccID = d.GAccID WHERE d.GReportGroupID = g.GReportGroupID AND r.AccCode LIKE CONCAT(k.AccCode, '%')) " +
                 "WHERE g.GReportGroupID IN (" + ids + ") GROUP BY g.GReportGroupID, g.ReportGroupNo, g.ReportGroupName ORDER BY g.ReportGroupNo",
                 new { FinancialYear, fromDate, toDate }, SqlCon, SqlTran, DatabaseName);
         }

@@ -315,6 +315,7 @@ namespace ZalnoNix.Tests
             ReportGroupBLL bll = new ReportGroupBLL();
             ReportGroupModel assets = new ReportGroupModel { ReportGroupNo = "101", ReportGroupName = "دارایی" };
             assets.lstReportGroupDetail.Add(new ReportGroupDetailModel { GAccID = kol });
+            assets.lstReportGroupDetail.Add(new ReportGroupDetailModel { GAccID = cash });
             assets.GReportGroupID = bll.InsertNew(assets);
             ReportGroupModel income = new ReportGroupModel { ReportGroupNo = "102", ReportGroupName = "درآمد" };
             income.lstReportGroupDetail.Add(new ReportGroupDetailModel { GAccID = sale });
