@@ -82,7 +82,7 @@ namespace ZalnoNix
 
                 lstSanadrad.Add(tasirArzAccM);
             }
-            else
+            else if (lstSanadrad.All(r => r.Debit == 0 && r.Credit == 0))
             {
                 lstSanadrad.Clear();
             }

@@ -239,6 +239,19 @@ namespace ZalnoNix.Tests
             SanadModel down = bll.Select(bll.GenerateSanadTasirArz(new CurrencyPriceModel { GCurrencyTypeID = usd, EffectiveDate = "1407/03/01", Price = 45 }, User, Guid.Empty, codes, a["9901"]));
             Assert.Equal(new[] { (a["1102"], 0m, 1500m), (a["9901"], 1500m, 0m) }, Rows(down));
             Assert.Equal(("000003", "1407/03/01"), (down.SanadNo, down.SanadDate));
+
+            // Two holdings, one up and one down by the same amount: both adjustments are kept though they net to nothing.
+            SanadModel two = Voucher("1407/03/15", (a["1101"], 800, 0), (a["1101"], 1000, 0), (a["4101"], 0, 1800));
+            for (int i = 0; i < 2; i++)
+            {
+                two.lstSanadrad[i].GSubDetailID = Guid.NewGuid();
+                two.lstSanadrad[i].GCurrencyTypeID = usd;
+                two.lstSanadrad[i].CurrencyPrice = 20;
+            }
+            bll.Save(two);
+            SanadModel net = bll.Select(bll.GenerateSanadTasirArz(new CurrencyPriceModel { GCurrencyTypeID = usd, EffectiveDate = "1407/04/01", Price = 45 }, User, Guid.Empty,
+                new List<AccountCodeModel> { new AccountCodeModel { GAccID = a["1101"] } }, a["9901"]));
+            Assert.Equal(new[] { (a["1101"], 100m, 0m), (a["1101"], 0m, 100m) }, Rows(net).OrderBy(r => r.Item3));
         }
     }
 }
