@@ -42,11 +42,12 @@ namespace JalnovoAccData
             return DbHelper.Select<DetailGroupModel>("SELECT * FROM tblDetailGroup ORDER BY MinSubDetailCode", null, SqlCon, SqlTran, DatabaseName);
         }
 
-        // One error for each other group whose code range [Min, Max] meets the given one.
+        // One error for each other group whose code range [Min, Max] meets the given one; a range whose ends are not numbers (the given one or a group's) meets none.
         public static List<ErrorEntity> CheckTadakholeCode(string MinSubDetailCode, string MaxSubDetailCode, Guid GDetailID, SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
         {
             List<ErrorEntity> errors = new List<ErrorEntity>();
-            long min = long.Parse(MinSubDetailCode), max = long.Parse(MaxSubDetailCode);
+            if (!long.TryParse(MinSubDetailCode, out long min) || !long.TryParse(MaxSubDetailCode, out long max))
+                return errors;
             foreach (DetailGroupModel g in SelectAll(GDetailID, SqlCon, SqlTran, DatabaseName))
             {
                 if (g.GDetailID != GDetailID && long.TryParse(g.MinSubDetailCode, out long gMin) && long.TryParse(g.MaxSubDetailCode, out long gMax) && min <= gMax && gMin <= max)

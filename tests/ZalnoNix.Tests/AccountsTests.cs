@@ -96,6 +96,7 @@ namespace ZalnoNix.Tests
             Assert.Empty(bll.CheckTadakholeCode("82000", "82999", Guid.Empty));
             Assert.Empty(bll.CheckTadakholeCode("80000", "80999", persons.GDetailID));
             Assert.Equal("اشخاص", Assert.Single(bll.CheckTadakholeCode("80500", "81200", centres.GDetailID)).EName);
+            Assert.Empty(bll.CheckTadakholeCode("", "80500", Guid.Empty));
 
             centres.MaxSubDetailCode = "81499";
             bll.Update(centres);
