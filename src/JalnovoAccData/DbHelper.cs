@@ -133,7 +133,12 @@ namespace JalnovoAccData
                     using (SqlCommand cmd = new SqlCommand(sql, SqlCon))
                     {
                         foreach (DataColumn c in columns)
-                            cmd.Parameters.AddWithValue("@" + c.ColumnName, row[c]);
+                        {
+                            SqlParameter parameter = cmd.Parameters.AddWithValue("@" + c.ColumnName, row[c]);
+                            // A null binary value would go as nvarchar, as in AddParameters.
+                            if (c.DataType == typeof(byte[]))
+                                parameter.SqlDbType = SqlDbType.VarBinary;
+                        }
                         if (cmd.ExecuteNonQuery() > 0)
                             inserted.Add(row[Key].ToString());
                     }
