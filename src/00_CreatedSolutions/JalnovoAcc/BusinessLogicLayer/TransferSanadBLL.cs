@@ -182,6 +182,8 @@ namespace ZalnoNix
             {
                 strLstID += ", '" + item.GSanadID.ToString() + "'";
             }
+            if (strLstID == string.Empty)
+                return "تعداد 0 سند انتقال داده شد.";
             strLstID = strLstID.Substring(1);
 
             #region TransferSanad
@@ -528,6 +530,10 @@ namespace ZalnoNix
         private void Transfer_Vagozari(SanadModel SanadMdl, string DestinationSqlConnectionString)
         {
             TransChkdMasterModel TransChkdMasterMdl = TransChkdMasterDAL.Select(SanadMdl.GOperID);
+
+            if (TransChkdMasterMdl == null)
+                return;
+
             List<ChkdModel> lstChkd = ChkdDAL.SelectAllByTransChkdMasterId(SanadMdl.GOperID, (byte)OperationKind.واگذاری_چک);
 
             List<AccountNoModel> lstAccountNoMdl = new List<AccountNoModel>();
@@ -559,6 +565,10 @@ namespace ZalnoNix
         private void Transfer_Vosool(SanadModel SanadMdl, string DestinationSqlConnectionString)
         {
             TransChkdMasterModel TransChkdMasterMdl = TransChkdMasterDAL.Select(SanadMdl.GOperID);
+
+            if (TransChkdMasterMdl == null)
+                return;
+
             List<ChkdModel> lstChkd = ChkdDAL.SelectAllByTransChkdMasterId(SanadMdl.GOperID, (byte)OperationKind.وصول_چک);
 
             List<AccountNoModel> lstAccountNoMdl = new List<AccountNoModel>();
