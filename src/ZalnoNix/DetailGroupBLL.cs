@@ -59,7 +59,7 @@ namespace ZalnoNix
 			}
 			catch
 			{
-				return null;
+				throw;
 			}
 	        
 		}

@@ -49,7 +49,7 @@ namespace ZalnoNix
             }
             catch
             {
-                returnValue = null;
+                throw;
             }
             return returnValue;
         }
