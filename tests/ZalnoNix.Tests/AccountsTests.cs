@@ -96,6 +96,7 @@ namespace ZalnoNix.Tests
             Assert.Empty(bll.CheckTadakholeCode("82000", "82999", Guid.Empty));
             Assert.Empty(bll.CheckTadakholeCode("80000", "80999", persons.GDetailID));
             Assert.Equal("اشخاص", Assert.Single(bll.CheckTadakholeCode("80500", "81200", centres.GDetailID)).EName);
+            Assert.Empty(bll.CheckTadakholeCode("", "80500", Guid.Empty));
 
             centres.MaxSubDetailCode = "81499";
             bll.Update(centres);
@@ -319,6 +320,7 @@ namespace ZalnoNix.Tests
             ReportGroupBLL bll = new ReportGroupBLL();
             ReportGroupModel assets = new ReportGroupModel { ReportGroupNo = "101", ReportGroupName = "دارایی" };
             assets.lstReportGroupDetail.Add(new ReportGroupDetailModel { GAccID = kol });
+            assets.lstReportGroupDetail.Add(new ReportGroupDetailModel { GAccID = cash });
             assets.GReportGroupID = bll.InsertNew(assets);
             ReportGroupModel income = new ReportGroupModel { ReportGroupNo = "102", ReportGroupName = "درآمد" };
             income.lstReportGroupDetail.Add(new ReportGroupDetailModel { GAccID = sale });

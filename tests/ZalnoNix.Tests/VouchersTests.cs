@@ -209,11 +209,14 @@ namespace ZalnoNix.Tests
             closing.OperKind = 2;
             bll.Save(closing);
             string sz = "SZ" + Guid.NewGuid().ToString("N").Substring(0, 4);
-            DbHelper.Execute("INSERT INTO tblSM (TCode, TName, TFormulaEng) VALUES (@a, 'سود ناخالص', @fa), (@b, 'مالیات', @fb)",
-                new { a = sz + "1", fa = "C" + Codes["4101"] + "-C" + Codes["5101"], b = sz + "2", fb = sz + "1*25/100" }, null, null, "");
+            DbHelper.Execute("INSERT INTO tblSM (TCode, TName, TFormulaEng) VALUES (@a, 'سود ناخالص', @fa), (@b, 'مالیات', @fb), (@c, 'ناقص', @fc)",
+                new { a = sz + "1", fa = "C" + Codes["4101"] + "-C" + Codes["5101"], b = sz + "2", fb = sz + "1*25/100", c = sz + "3", fc = sz + "9*2" }, null, null, "");
 
-            List<SMTarazModel> lines = bll.Calculate_SMSodZian("1406/04/01", "1406/06/31", 1406).Where(l => l.TCode.StartsWith(sz)).ToList();
-            Assert.Equal(new[] { (180000000m, 80000000m), (45000000m, 20000000m) }, lines.Select(l => (l.EndPrice, l.FirstPrice)));
+            // The third line names a line that is not defined: it is reported as not worked out (-1), not waited on for ever.
+            Task<List<SMTarazModel>> run = Task.Run(() => bll.Calculate_SMSodZian("1406/04/01", "1406/06/31", 1406));
+            Assert.True(run.Wait(TimeSpan.FromMinutes(1)));
+            List<SMTarazModel> lines = run.Result.Where(l => l.TCode.StartsWith(sz)).ToList();
+            Assert.Equal(new[] { (180000000m, 80000000m), (45000000m, 20000000m), (-1m, -1m) }, lines.Select(l => (l.EndPrice, l.FirstPrice)));
         }
 
         [Fact]
@@ -236,6 +239,19 @@ namespace ZalnoNix.Tests
             SanadModel down = bll.Select(bll.GenerateSanadTasirArz(new CurrencyPriceModel { GCurrencyTypeID = usd, EffectiveDate = "1407/03/01", Price = 45 }, User, Guid.Empty, codes, a["9901"]));
             Assert.Equal(new[] { (a["1102"], 0m, 1500m), (a["9901"], 1500m, 0m) }, Rows(down));
             Assert.Equal(("000003", "1407/03/01"), (down.SanadNo, down.SanadDate));
+
+            // Two holdings, one up and one down by the same amount: both adjustments are kept though they net to nothing.
+            SanadModel two = Voucher("1407/03/15", (a["1101"], 800, 0), (a["1101"], 1000, 0), (a["4101"], 0, 1800));
+            for (int i = 0; i < 2; i++)
+            {
+                two.lstSanadrad[i].GSubDetailID = Guid.NewGuid();
+                two.lstSanadrad[i].GCurrencyTypeID = usd;
+                two.lstSanadrad[i].CurrencyPrice = 20;
+            }
+            bll.Save(two);
+            SanadModel net = bll.Select(bll.GenerateSanadTasirArz(new CurrencyPriceModel { GCurrencyTypeID = usd, EffectiveDate = "1407/04/01", Price = 45 }, User, Guid.Empty,
+                new List<AccountCodeModel> { new AccountCodeModel { GAccID = a["1101"] } }, a["9901"]));
+            Assert.Equal(new[] { (a["1101"], 100m, 0m), (a["1101"], 0m, 100m) }, Rows(net).OrderBy(r => r.Item3));
         }
     }
 }
