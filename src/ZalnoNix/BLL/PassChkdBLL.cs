@@ -294,7 +294,7 @@ namespace ZalnoNix
             SqlTransaction tran = conn.BeginTransaction();
             try
             {    
-                List<ChkdModel> ListOldChkd = ChkdDAL.SelectAllByTransChkdMasterId(TransChkdMaster.GTransChkdMasterId, (byte)121,
+                List<ChkdModel> ListOldChkd = ChkdDAL.SelectAllByTransChkdMasterId(TransChkdMaster.GTransChkdMasterId, (byte)OperationKind.پاس_چکدهنده,
                                                                                     conn, tran, DatabaseName);
                 foreach (var item in ListOldChkd)
                 {
