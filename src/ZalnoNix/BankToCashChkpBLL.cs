@@ -89,7 +89,7 @@ namespace ZalnoNix
                 banktocashchkpModel.SanadM.lstSanadrad.Add(sanadradModelModel);
 
                 if (AHelper.SystemType == DORSANEX.CommonLibrary.Aplus.Artina)
-                    SanadData.CheckCredSanad(banktocashchkpModel.SanadM, 1, mySqlConnection, myTransaction, DatabaseName);
+                    SanadData.CheckCredSanad(banktocashchkpModel.SanadM, (byte)FormConstant.SanadRadif.FromDarFirst, mySqlConnection, myTransaction, DatabaseName);
 
                 SanadData.Insert(banktocashchkpModel.SanadM, mySqlConnection, myTransaction, DatabaseName);
 
@@ -178,7 +178,7 @@ namespace ZalnoNix
                 BankToCashChkp.SanadM.lstSanadrad.Add(sanadradModelModel);
 
                 if (AHelper.SystemType == DORSANEX.CommonLibrary.Aplus.Artina)
-                    SanadData.CheckCredSanad(BankToCashChkp.SanadM, 1, mySqlConnection, myTransaction, DatabaseName);
+                    SanadData.CheckCredSanad(BankToCashChkp.SanadM, (byte)FormConstant.SanadRadif.FromDarFirst, mySqlConnection, myTransaction, DatabaseName);
 
                 SanadData.Insert(BankToCashChkp.SanadM, mySqlConnection, myTransaction, DatabaseName);
 
@@ -203,7 +203,7 @@ namespace ZalnoNix
             {
                 if (AHelper.SystemType == DORSANEX.CommonLibrary.Aplus.Artina)
                     SanadData.CheckCredSanad(BankToCashChkp.GSanadID, BankToCashChkp.BankToCashDate,
-                        2, mySqlConnection, myTransaction, DatabaseName);
+                        (byte)FormConstant.SanadRadif.FromDarLast, mySqlConnection, myTransaction, DatabaseName);
 
                 // حذف سند
                 SanadradData.DeleteBySanadID(BankToCashChkp.GSanadID, mySqlConnection, myTransaction, DatabaseName);

@@ -107,7 +107,7 @@ namespace ZalnoNix
                 ChkpEbtal.SanadM.lstSanadrad.Add(sanadradModelModel);
 
                 if (AHelper.SystemType == DORSANEX.CommonLibrary.Aplus.Artina)
-                    SanadData.CheckCredSanad(ChkpEbtal.SanadM, 1, mySqlConnection, myTransaction, DatabaseName);
+                    SanadData.CheckCredSanad(ChkpEbtal.SanadM, (byte)FormConstant.SanadRadif.FromDarFirst, mySqlConnection, myTransaction, DatabaseName);
 
                 SanadData.Insert(ChkpEbtal.SanadM, mySqlConnection, myTransaction, DatabaseName);
 
@@ -207,7 +207,7 @@ namespace ZalnoNix
                 ChkpEbtal.SanadM.lstSanadrad.Add(sanadradModelModel);
 
                 if (AHelper.SystemType == DORSANEX.CommonLibrary.Aplus.Artina)
-                    SanadData.CheckCredSanad(ChkpEbtal.SanadM, 1, mySqlConnection, myTransaction, DatabaseName);
+                    SanadData.CheckCredSanad(ChkpEbtal.SanadM, (byte)FormConstant.SanadRadif.FromDarFirst, mySqlConnection, myTransaction, DatabaseName);
 
                 SanadData.Insert(ChkpEbtal.SanadM, mySqlConnection, myTransaction, DatabaseName);
 
@@ -236,7 +236,7 @@ namespace ZalnoNix
                 //------------------------
                 if (AHelper.SystemType == DORSANEX.CommonLibrary.Aplus.Artina)
                     SanadData.CheckCredSanad(chkpebtalModel.GSanadID, chkpebtalModel.EbtalDate, 
-                        2, mySqlConnection, myTransaction, DatabaseName);
+                        (byte)FormConstant.SanadRadif.FromDarLast, mySqlConnection, myTransaction, DatabaseName);
                 // حذف ابطال
                 ChkpEbtalDAL.Delete(chkpebtalModel.GEbtalID, mySqlConnection, myTransaction, DatabaseName);
 

@@ -115,7 +115,7 @@ namespace ZalnoNix
                 }
 
                 if (AHelper.SystemType == Aplus.Standard)
-                    SanadData.CheckCredSanad(ChkpPass.SanadM, 1, conn, trans, DatabaseName);
+                    SanadData.CheckCredSanad(ChkpPass.SanadM, (byte)FormConstant.SanadRadif.FromDarFirst, conn, trans, DatabaseName);
 
                 SanadData.Insert(ChkpPass.SanadM, conn, trans, DatabaseName);
 
@@ -244,7 +244,7 @@ namespace ZalnoNix
                 }
 
                 if (AHelper.SystemType == Aplus.Standard)
-                    SanadData.CheckCredSanad(ChkpPass.SanadM, 1, conn, trans, DatabaseName);
+                    SanadData.CheckCredSanad(ChkpPass.SanadM, (byte)FormConstant.SanadRadif.FromDarFirst, conn, trans, DatabaseName);
 
                 SanadData.Insert(ChkpPass.SanadM, conn, trans, DatabaseName);
 
@@ -272,7 +272,7 @@ namespace ZalnoNix
             try
             {
                 if (AHelper.SystemType == Aplus.Standard)
-                    SanadData.CheckCredSanad(chkppassModel.GSanadID, chkppassModel.PassDate, 2, conn, trans, DatabaseName);
+                    SanadData.CheckCredSanad(chkppassModel.GSanadID, chkppassModel.PassDate, (byte)FormConstant.SanadRadif.FromDarLast, conn, trans, DatabaseName);
 
                 ChkpPassDAL.Delete(chkppassModel.GPassID, conn, trans, DatabaseName);
                 CheckDetailDAL.ReturnBaseFromChkpPassWhenDelete(chkppassModel.GPassID, conn, trans, DatabaseName);

@@ -652,7 +652,7 @@ namespace ZalnoNix
                 }
 
                 if (AHelper.SystemType == Aplus.Jalnovo)
-                    SanadData.CheckCredSanad(sanadM, 1, cn, tr, DatabaseName);
+                    SanadData.CheckCredSanad(sanadM, (byte)FormConstant.SanadRadif.FromDarFirst, cn, tr, DatabaseName);
 
                 sanadM.GSanadID = SanadData.Insert(sanadM, cn,tr, DatabaseName);
                 pardakhtM.sanad = sanadM;
@@ -690,7 +690,7 @@ namespace ZalnoNix
             try
             {
                 if (AHelper.SystemType == Aplus.Jalnovo)
-                    SanadData.CheckCredSanad(Pardakht.GSanadID, Pardakht.PardakhtDate, 2, cn, tr, DatabaseName);
+                    SanadData.CheckCredSanad(Pardakht.GSanadID, Pardakht.PardakhtDate, (byte)FormConstant.SanadRadif.FromDarLast, cn, tr, DatabaseName);
 
 
                 PardakhtToRequestDAL.DeleteByGPardakhtId(Pardakht.GPardakhtID, cn, tr, DatabaseName);
@@ -1238,7 +1238,7 @@ namespace ZalnoNix
                         sanadM.lstSanadrad.Add(kasrSanadradM);
                     }
                     if (AHelper.SystemType == Aplus.Jalnovo)
-                        SanadData.CheckCredSanad(sanadM, 1, cn, tr, DatabaseName);
+                        SanadData.CheckCredSanad(sanadM, (byte)FormConstant.SanadRadif.FromDarFirst, cn, tr, DatabaseName);
                     sanadM.GSanadID = SanadData.Insert(sanadM, cn, tr, DatabaseName);
                     PM.sanad = sanadM;
                     PardakhtDAL.InsertSanadID(sanadM.GSanadID, PM.GPardakhtID, cn, tr, DatabaseName);

@@ -48,7 +48,7 @@ namespace ZalnoNix
                 {
                     SanadModel Sanad = GetSanadInfo(TankhahCost);
                     if (AHelper.SystemType == Aplus.Accounting)
-                        SanadData.CheckCredSanad(Sanad, 1, Connection, Transaction, DatabaseName);
+                        SanadData.CheckCredSanad(Sanad, (byte)FormConstant.SanadRadif.FromDarFirst, Connection, Transaction, DatabaseName);
                     Sanad.GSanadID = SanadData.Insert(Sanad, Connection, Transaction, DatabaseName);
                     TankhahCostDAL.UpdateSanadID(Result, Sanad.GSanadID, Connection, Transaction, DatabaseName);
                 }
@@ -113,7 +113,7 @@ namespace ZalnoNix
                 {
                     SanadModel Sanad = GetSanadInfo(TankhahCost);
                     if (AHelper.SystemType == Aplus.Accounting)
-                        SanadData.CheckCredSanad(Sanad, 1, Connection, Transaction, DatabaseName);
+                        SanadData.CheckCredSanad(Sanad, (byte)FormConstant.SanadRadif.FromDarFirst, Connection, Transaction, DatabaseName);
                     Sanad.GSanadID = SanadData.Insert(Sanad, Connection, Transaction, DatabaseName);
 
                     TankhahCostDAL.UpdateSanadID(TankhahCost.GTankhahCostID, Sanad.GSanadID, Connection, Transaction, DatabaseName);
@@ -121,7 +121,7 @@ namespace ZalnoNix
                 else
                 {
                     if (AHelper.SystemType == Aplus.Accounting)
-                        SanadData.CheckCredSanad(TankhahCost.GSanadId, TankhahCost.CreateDate, 2, Connection, Transaction, DatabaseName);
+                        SanadData.CheckCredSanad(TankhahCost.GSanadId, TankhahCost.CreateDate, (byte)FormConstant.SanadRadif.FromDarLast, Connection, Transaction, DatabaseName);
                     SanadData.Delete(TankhahCost.GSanadId, TankhahCost.LastUpdatedBy, Connection, Transaction, DatabaseName);
                     TankhahCostDAL.UpdateSanadID(TankhahCost.GTankhahCostID, new Guid(), Connection, Transaction, DatabaseName);
                 }
@@ -322,7 +322,7 @@ namespace ZalnoNix
             {
                 //بررسی وضعیت سند بودن سند در صورت قفل نبودن دوره مالی
                 if (AHelper.SystemType == Aplus.Accounting)
-                    SanadData.CheckCredSanad(tankhahCostM.GSanadId, tankhahCostM.CreateDate, 2, Connection, Transaction, DatabaseName);
+                    SanadData.CheckCredSanad(tankhahCostM.GSanadId, tankhahCostM.CreateDate, (byte)FormConstant.SanadRadif.FromDarLast, Connection, Transaction, DatabaseName);
                 foreach (TankhahCostDetailModel item in tankhahCostM.lstTankhahCostDetail)
                 {
 
@@ -361,7 +361,7 @@ namespace ZalnoNix
             {
                 // بررسی وضعیت سند بودن سند در صورت قفل نبودن دوره مالی
                 if (AHelper.SystemType == Aplus.Accounting)
-                    SanadData.CheckCredSanad(TankhahCost.GSanadId, TankhahCost.CreateDate, 2, Connection, Transaction, DatabaseName);
+                    SanadData.CheckCredSanad(TankhahCost.GSanadId, TankhahCost.CreateDate, (byte)FormConstant.SanadRadif.FromDarLast, Connection, Transaction, DatabaseName);
                 TankhahCostDAL.UpdateSanadID(TankhahCost.GTankhahCostID, new Guid(), Connection, Transaction, DatabaseName);
                 SanadradData.DeleteBySanadID(TankhahCost.GSanadId, Connection, Transaction, DatabaseName);
                 SanadData.Delete(TankhahCost.GSanadId, GuCode, Connection, Transaction, DatabaseName);

@@ -105,7 +105,7 @@ namespace ZalnoNix
 
                 if (DORSANEX.CommonLibrary.AHelper.SystemType == DORSANEX.CommonLibrary.Aplus.ARGESS)
                 {
-                    SanadData.CheckCredSanad(SanadM, 1, cnn, trn, DatabaseName);
+                    SanadData.CheckCredSanad(SanadM, (byte)DORSANEX.CommonLibrary.FormConstant.SanadRadif.FromDarFirst, cnn, trn, DatabaseName);
                 }
                 SanadM.GSanadID = SanadData.Insert(SanadM, cnn, trn, DatabaseName);
                 TasvKartkhanDAL.UpdateSanadID(TasvKartkhan.GTasvID, SanadM.GSanadID, cnn, trn, DatabaseName);
@@ -148,7 +148,7 @@ namespace ZalnoNix
             {
                 if (DORSANEX.CommonLibrary.AHelper.SystemType == DORSANEX.CommonLibrary.Aplus.ARGESS)
                 {
-                    SanadData.CheckCredSanad(TasvKartkhanM.GSanadID, TasvKartkhanM.TasvCreatedDate, 2, cnn, trn, DatabaseName);
+                    SanadData.CheckCredSanad(TasvKartkhanM.GSanadID, TasvKartkhanM.TasvCreatedDate, (byte)DORSANEX.CommonLibrary.FormConstant.SanadRadif.FromDarLast, cnn, trn, DatabaseName);
                 }
                 TasvKartkhanDetailDAL.DeleteByTasvKartkhanID(TasvKartkhanM.GTasvID, cnn, trn, DatabaseName);
                 TasvKartkhanDAL.Delete(TasvKartkhanM.GTasvID, cnn, trn, DatabaseName);

@@ -72,7 +72,7 @@ namespace ZalnoNix
                 #region Check Ok Sanads
                 if (AHelper.SystemType == Aplus.Argess)//فقط برای طرح سنتی فعال شود
                 {
-                    SanadData.CheckCredSanad(TransChkdMaster.GSanadId, TransChkdMaster.TransDate, 2, SqlCon, SqlTran, DatabaseName);
+                    SanadData.CheckCredSanad(TransChkdMaster.GSanadId, TransChkdMaster.TransDate, (byte)FormConstant.SanadRadif.FromDarLast, SqlCon, SqlTran, DatabaseName);
                 }
                 #endregion
 
@@ -291,7 +291,7 @@ namespace ZalnoNix
                 #region Check Cred Sanad
                 if (AHelper.SystemType == Aplus.Argess)//فقط برای طرح سنتی فعال شود
                 {
-                    SanadData.CheckCredSanad(SNTemp, 1, SqlCon, SqlTran, DatabaseName);
+                    SanadData.CheckCredSanad(SNTemp, (byte)FormConstant.SanadRadif.FromDarFirst, SqlCon, SqlTran, DatabaseName);
                 }
                 #endregion
 
@@ -332,7 +332,7 @@ namespace ZalnoNix
                 #region Check Ok Sanads
                 if (AHelper.SystemType == Aplus.Argess)//فقط برای طرح سنتی فعال شود
                 {
-                    SanadData.CheckCredSanad(TransChkdMaster.GSanadId, TransChkdMaster.TransDate, 2, SqlCon, SqlTran, DatabaseName);
+                    SanadData.CheckCredSanad(TransChkdMaster.GSanadId, TransChkdMaster.TransDate, (byte)FormConstant.SanadRadif.FromDarLast, SqlCon, SqlTran, DatabaseName);
                 }
                 #endregion
 
@@ -554,7 +554,7 @@ namespace ZalnoNix
                 #region Check Cred Sanad
                 if (AHelper.SystemType == Aplus.Argess)//فقط برای طرح سنتی فعال شود
                 {
-                    SanadData.CheckCredSanad(SNTemp, 1, SqlCon, SqlTran, DatabaseName);
+                    SanadData.CheckCredSanad(SNTemp, (byte)FormConstant.SanadRadif.FromDarFirst, SqlCon, SqlTran, DatabaseName);
                 }
                 #endregion
 
@@ -725,7 +725,7 @@ namespace ZalnoNix
                 #region Check Cred Sanad
                 if (AHelper.SystemType == Aplus.Argess)//فقط برای طرح سنتی فعال شود
                 {
-                    SanadData.CheckCredSanad(SNTemp, 1, SqlCon, SqlTran, DatabaseName);
+                    SanadData.CheckCredSanad(SNTemp, (byte)FormConstant.SanadRadif.FromDarFirst, SqlCon, SqlTran, DatabaseName);
                 }
                 #endregion
 
@@ -767,7 +767,7 @@ namespace ZalnoNix
                 #region Check Ok Sanads
                 if (AHelper.SystemType == Aplus.Argess)//فقط برای طرح سنتی فعال شود
                 {
-                    SanadData.CheckCredSanad(TransChkdMaster.GSanadId, TransChkdMaster.TransDate, 2, SqlCon, SqlTran, DatabaseName);
+                    SanadData.CheckCredSanad(TransChkdMaster.GSanadId, TransChkdMaster.TransDate, (byte)FormConstant.SanadRadif.FromDarLast, SqlCon, SqlTran, DatabaseName);
                 }
                 #endregion
 
@@ -1009,7 +1009,7 @@ namespace ZalnoNix
                 #region Check Cred Sanad
                 if (AHelper.SystemType == Aplus.Argess)//فقط برای طرح سنتی فعال شود
                 {
-                    SanadData.CheckCredSanad(SNTemp, 1, SqlCon, SqlTran, DatabaseName);
+                    SanadData.CheckCredSanad(SNTemp, (byte)FormConstant.SanadRadif.FromDarFirst, SqlCon, SqlTran, DatabaseName);
                 }
                 #endregion
 
@@ -1051,7 +1051,7 @@ namespace ZalnoNix
                 #region Check Ok Sanads
                 if (AHelper.SystemType == Aplus.Argess)//فقط برای طرح سنتی فعال شود
                 {
-                    SanadData.CheckCredSanad(TransChkdMaster.GSanadId, TransChkdMaster.TransDate, 2, SqlCon, SqlTran, DatabaseName);
+                    SanadData.CheckCredSanad(TransChkdMaster.GSanadId, TransChkdMaster.TransDate, (byte)FormConstant.SanadRadif.FromDarLast, SqlCon, SqlTran, DatabaseName);
                 }
                 #endregion
 
@@ -1272,7 +1272,7 @@ namespace ZalnoNix
                         #region Check Cred Sanad
                         if (AHelper.SystemType == Aplus.Argess)//فقط برای طرح سنتی فعال شود
                         {
-                            SanadData.CheckCredSanad(SNTemp, 1, SqlCon, SqlTran, DatabaseName);
+                            SanadData.CheckCredSanad(SNTemp, (byte)FormConstant.SanadRadif.FromDarFirst, SqlCon, SqlTran, DatabaseName);
                         }
                         #endregion
 
@@ -1331,7 +1331,7 @@ namespace ZalnoNix
                 #region Check Ok Sanads
                 if (AHelper.SystemType == Aplus.Argess)//فقط برای طرح سنتی فعال شود
                 {
-                    SanadData.CheckCredSanad(TransChkdMaster.GSanadId, TransChkdMaster.TransDate, 2, SqlCon, SqlTran, DatabaseName);
+                    SanadData.CheckCredSanad(TransChkdMaster.GSanadId, TransChkdMaster.TransDate, (byte)FormConstant.SanadRadif.FromDarLast, SqlCon, SqlTran, DatabaseName);
                 }
                 #endregion
 
@@ -1511,7 +1511,7 @@ namespace ZalnoNix
                         #region Check Cred Sanad
                         if (AHelper.SystemType == Aplus.Argess)//فقط برای طرح سنتی فعال شود
                         {
-                            SanadData.CheckCredSanad(SNTemp, 1, SqlCon, SqlTran, DatabaseName);
+                            SanadData.CheckCredSanad(SNTemp, (byte)FormConstant.SanadRadif.FromDarFirst, SqlCon, SqlTran, DatabaseName);
                         }
                         #endregion
 
@@ -1853,7 +1853,7 @@ namespace ZalnoNix
                 #region Check Cred Sanad
                 if (AHelper.SystemType == Aplus.Argess)//فقط برای طرح سنتی فعال شود
                 {
-                    SanadData.CheckCredSanad(SNTemp, 1, SqlCon, SqlTran, DatabaseName);
+                    SanadData.CheckCredSanad(SNTemp, (byte)FormConstant.SanadRadif.FromDarFirst, SqlCon, SqlTran, DatabaseName);
                 }
                 #endregion
 
@@ -1893,7 +1893,7 @@ namespace ZalnoNix
                 #region Check Ok Sanads
                 if (AHelper.SystemType == Aplus.Argess)//فقط برای طرح سنتی فعال شود
                 {
-                    SanadData.CheckCredSanad(TransChkdMaster.GSanadId, TransChkdMaster.TransDate, 2, SqlCon, SqlTran, DatabaseName);
+                    SanadData.CheckCredSanad(TransChkdMaster.GSanadId, TransChkdMaster.TransDate, (byte)FormConstant.SanadRadif.FromDarLast, SqlCon, SqlTran, DatabaseName);
                 }
                 #endregion
 

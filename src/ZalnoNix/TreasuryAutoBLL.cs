@@ -188,7 +188,7 @@ namespace ZalnoNix
             try
             {
                 if (AHelper.SystemType == Aplus.Debit)
-                    SanadData.CheckCredSanad(TreasuryAuto.GSanadID, TreasuryAuto.TreasuryAutoDate, (byte)2, SqlCon, SqlTran, DatabaseName);
+                    SanadData.CheckCredSanad(TreasuryAuto.GSanadID, TreasuryAuto.TreasuryAutoDate, (byte)FormConstant.SanadRadif.FromDarLast, SqlCon, SqlTran, DatabaseName);
                 SanadradData.DeleteBySanadID(TreasuryAuto.GSanadID, SqlCon, SqlTran, DatabaseName);
                 SanadData.Delete(TreasuryAuto.GSanadID,GuCode,  SqlCon, SqlTran, DatabaseName);
                 TreasuryAutoIncomeDAL.DeleteByGTreasuryAutoID(TreasuryAuto.GTreasuryAutoID, SqlCon, SqlTran, DatabaseName);

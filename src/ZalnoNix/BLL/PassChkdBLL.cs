@@ -21,7 +21,7 @@ namespace ZalnoNix
             try
             {
                 if (AHelper.SystemType == Aplus.Hesabdari)
-                    SanadData.CheckCredSanad(CurrentTransChkdMaster.GSanadId, CurrentTransChkdMaster.TransDate, 2, conn, tran, DatabaseName);
+                    SanadData.CheckCredSanad(CurrentTransChkdMaster.GSanadId, CurrentTransChkdMaster.TransDate, (byte)FormConstant.SanadRadif.FromDarLast, conn, tran, DatabaseName);
 
 
                 PassChkdDAL.DeleteByTransChkdMasterId(CurrentTransChkdMaster.GTransChkdMasterId, conn, tran, DatabaseName);
@@ -264,7 +264,7 @@ namespace ZalnoNix
                 }
 
                 if (AHelper.SystemType == Aplus.Hesabdari)
-                    SanadData.CheckCredSanad(_Sanad, 1, conn, tran, DatabaseName);
+                    SanadData.CheckCredSanad(_Sanad, (byte)FormConstant.SanadRadif.FromDarFirst, conn, tran, DatabaseName);
 
                 TransChkdMaster.GSanadId = SanadData.Insert(_Sanad, conn, tran, DatabaseName);
                 TransChkdMaster.SanadNo = _Sanad.SanadNo;
