@@ -60,7 +60,7 @@ namespace ZalnoNix
                 if (Daryaft.LoyalCardex != null)
                     LoyalKardexDAL.DeleteByGOperID(Daryaft.GDaryaftID, Daryaft.OperKind, Daryaft.FinancialYear, Daryaft.LoyalCardex.CustomerLoyalCardID, Connection, Transaction, DatabaseName);
                 GiftKardexDAL.DeleteByGOperID(Daryaft.GDaryaftID, Connection, Transaction, DatabaseName);
-                KasrDetailDAL.DeleteByOperKind_ParDarID(Daryaft.GDaryaftID, (int)Daryaft.OperKind, Connection, Transaction, DatabaseName);
+                KasrDetailDAL.DeleteByOperKind_ParDarID(Daryaft.GDaryaftID, Daryaft.OperKind, Connection, Transaction, DatabaseName);
                 DaryaftDAL.Delete(Daryaft.GDaryaftID, GuCode, Connection, Transaction, DatabaseName);
                 BuyAndSale.Data.SaleFactorGhestDAL.Update(LstSaleFactorGhestOld, Connection, Transaction, DatabaseName);
                 DPA.CRMDAL.CRMFactorGhestDAL.Update(LstCRMFactorGhestOld, Connection, Transaction, DatabaseName);
@@ -123,7 +123,7 @@ namespace ZalnoNix
                 GCode = DaryaftM.GDaryaftID;
                 DaryaftDAL.UpdateSentStatus(DaryaftM.GDaryaftID, 0, Connection, Transaction, DatabaseName);
 
-                KasrDetailDAL.DeleteByOperKind_ParDarID(DaryaftM.GDaryaftID, (int)DaryaftM.OperKind, Connection, Transaction, DatabaseName);
+                KasrDetailDAL.DeleteByOperKind_ParDarID(DaryaftM.GDaryaftID, DaryaftM.OperKind, Connection, Transaction, DatabaseName);
                 foreach (KasrDetailModel KDM in DaryaftM.lstKasrDetail)
                 {
                     KDM.GPardakhtDaryaftID = DaryaftM.GDaryaftID;
@@ -1068,7 +1068,7 @@ namespace ZalnoNix
                     ChkdDAL.Delete(chkd.GChkdID, Connection, Transaction, DatabaseName);
                 }
 
-                KasrDetailDAL.DeleteByOperKind_ParDarID(DaryaftM.GDaryaftID, (int)DaryaftM.OperKind, Connection, Transaction, DatabaseName);
+                KasrDetailDAL.DeleteByOperKind_ParDarID(DaryaftM.GDaryaftID, DaryaftM.OperKind, Connection, Transaction, DatabaseName);
                 foreach (KasrDetailModel KDM in DaryaftM.lstKasrDetail)
                 {
                     KDM.GPardakhtDaryaftID = DaryaftM.GDaryaftID;

@@ -147,7 +147,7 @@ namespace ZalnoNix
 
 
                 #region [ KasrDetailDAL ]
-                KasrDetailDAL.DeleteByOperKind_ParDarID(pardakhtM.GPardakhtID, (int)pardakhtM.OperKind, cn, tr, DatabaseName);
+                KasrDetailDAL.DeleteByOperKind_ParDarID(pardakhtM.GPardakhtID, pardakhtM.OperKind, cn, tr, DatabaseName);
                 
                 foreach (KasrDetailModel kasrDetailM in pardakhtM.lstKasrDetail)
                 {
@@ -319,7 +319,7 @@ namespace ZalnoNix
                 else
                     sanadM.SanadDesc = pardakhtM.Description;
 
-                sanadM.OperKind = (byte)pardakhtM.OperKind;
+                sanadM.OperKind = pardakhtM.OperKind;
 
                 sanadM.GOperID = pardakhtM.GPardakhtID;
                 sanadM.Status = "0";
@@ -710,7 +710,7 @@ namespace ZalnoNix
 
                 foreach (CheckDetailModel checkDetailM in Pardakht.lstCheckDetail)
                     CheckDetailDAL.ReturnToBaseStatus(checkDetailM.GSerialId, cn, tr, DatabaseName);
-                KasrDetailDAL.DeleteByOperKind_ParDarID(Pardakht.GPardakhtID, (int)Pardakht.OperKind, cn, tr, DatabaseName);
+                KasrDetailDAL.DeleteByOperKind_ParDarID(Pardakht.GPardakhtID, Pardakht.OperKind, cn, tr, DatabaseName);
                 GiftKardexDAL.DeleteByGOperID(Pardakht.GPardakhtID, cn, tr, DatabaseName);
                 GiftKardexDAL.DeleteCustomerGiftCardByGOperID(Pardakht.GPardakhtID, cn, tr, DatabaseName);
                 PardakhtDAL.Delete(Pardakht.GPardakhtID, GuCode, cn, tr, DatabaseName);
@@ -764,7 +764,7 @@ namespace ZalnoNix
                     }
                 }
                 GPardakhtId = PM.GPardakhtID;
-                KasrDetailDAL.DeleteByOperKind_ParDarID(PM.GPardakhtID, (int)PM.OperKind, cn, tr, DatabaseName);
+                KasrDetailDAL.DeleteByOperKind_ParDarID(PM.GPardakhtID, PM.OperKind, cn, tr, DatabaseName);
                 foreach (KasrDetailModel kasrDetailM in PM.lstKasrDetail)
                 {
                     KasrDetailDAL.Insert(PM.GPardakhtID, kasrDetailM.OperKindID, kasrDetailM.GAccID, kasrDetailM.GTafzilID, kasrDetailM.GTafzilID5, kasrDetailM.GTafzilID6, kasrDetailM.Price, kasrDetailM.GCurrencyTypeID, kasrDetailM.CurrencyPrice, kasrDetailM.CurrencyRate, kasrDetailM.Description, kasrDetailM.GCompanyID, cn, tr, DatabaseName);
@@ -892,7 +892,7 @@ namespace ZalnoNix
                     else
                         sanadM.SanadDesc = PM.Description;
 
-                    sanadM.OperKind = (byte)PM.OperKind;
+                    sanadM.OperKind = PM.OperKind;
 
                     sanadM.GOperID = PM.GPardakhtID;
                     sanadM.Status = "0";
@@ -1285,7 +1285,7 @@ namespace ZalnoNix
                 pardakhtM.lstChkd = ChkdDAL.SelectAll_Kharj(119, pardakhtM.GPardakhtID, null, null, DatabaseName);
                 pardakhtM.cash = CashDAL.Select(pardakhtM.GCashID, null, null, DatabaseName);
                 pardakhtM.accountNo = JalnovoAccData.AccountNoDAL.SelectByBankID(pardakhtM.GBankID, null, null, DatabaseName);
-                pardakhtM.lstKasrDetail = KasrDetailDAL.SelectByParDarID(pardakhtM.GPardakhtID, (int)pardakhtM.OperKind, null, null, DatabaseName);
+                pardakhtM.lstKasrDetail = KasrDetailDAL.SelectByParDarID(pardakhtM.GPardakhtID, pardakhtM.OperKind, null, null, DatabaseName);
                 pardakhtM.lstCheckDetail = CheckDetailDAL.SelectByPardakhtID(pardakhtM.GPardakhtID, pardakhtM.OperKind, null, null, DatabaseName);
                 pardakhtM.sanad = SanadData.Select(pardakhtM.GSanadID, null, null, DatabaseName);
                 if (pardakhtM.sanad!=null)
