@@ -38,9 +38,7 @@ namespace ZalnoNix
 
         private bool CanDelete(TanKhahModel tankhahModel, string DatabaseName = "")
         {
-            bool b;
-            b = true;
-            return b;
+            return true;
         }
 
 
