@@ -71,15 +71,15 @@ namespace ZalnoNix
                     GSubDetailIDKesr = SubDetailGroupDAL.SelectByDetailID_SubDetailCode(OrganizationIdDesDetail, subDetailCode, mySqlConnection, myTransaction, DatabaseName);
                     if (GSubDetailIDKesr == Guid.Empty)
                     {
-                        SubDetailGroupModel _stubDetailGroup = new SubDetailGroupModel();
-                        _stubDetailGroup.GDetailID = OrganizationIdDesDetail;
-                        _stubDetailGroup.SubDetailName = checkDate[0] + BaseEntity.GetShamsiMothName(byte.Parse(checkDate[1].ToString()));
-                        _stubDetailGroup.Description = "";
-                        _stubDetailGroup.Status = "1";
-                        _stubDetailGroup.SubDetailCode = subDetailCode;
-                        _stubDetailGroup.CostKindID = 7;
-                        _stubDetailGroup.GCompanyID = ChkpEbtal.GCompanyID;
-                        GSubDetailIDKesr = new SubDetailGroupBLL().Insert(_stubDetailGroup, ChkpEbtal.CreatedBy, mySqlConnection, myTransaction, DatabaseName);
+                        SubDetailGroupModel _subDetailGroup = new SubDetailGroupModel();
+                        _subDetailGroup.GDetailID = OrganizationIdDesDetail;
+                        _subDetailGroup.SubDetailName = checkDate[0] + BaseEntity.GetShamsiMothName(byte.Parse(checkDate[1].ToString()));
+                        _subDetailGroup.Description = "";
+                        _subDetailGroup.Status = "1";
+                        _subDetailGroup.SubDetailCode = subDetailCode;
+                        _subDetailGroup.CostKindID = 7;
+                        _subDetailGroup.GCompanyID = ChkpEbtal.GCompanyID;
+                        GSubDetailIDKesr = new SubDetailGroupBLL().Insert(_subDetailGroup, ChkpEbtal.CreatedBy, mySqlConnection, myTransaction, DatabaseName);
 
                     }
                     sanadradModelModel.GSubDetailID5 = GSubDetailIDKesr;
@@ -168,15 +168,15 @@ namespace ZalnoNix
                     GSubDetailIDKesr = SubDetailGroupDAL.SelectByDetailID_SubDetailCode(OrganizationIdDesDetail, subDetailCode, mySqlConnection, myTransaction, DatabaseName);
                     if (GSubDetailIDKesr == Guid.Empty)
                     {
-                        SubDetailGroupModel _stubDetailGroup = new SubDetailGroupModel();
-                        _stubDetailGroup.GDetailID = OrganizationIdDesDetail;
-                        _stubDetailGroup.SubDetailName = checkDate[0] + BaseEntity.GetShamsiMothName(byte.Parse(checkDate[1].ToString()));
-                        _stubDetailGroup.Description = "";
-                        _stubDetailGroup.Status = "1";
-                        _stubDetailGroup.SubDetailCode = subDetailCode;
-                        _stubDetailGroup.CostKindID = 7;
-                        _stubDetailGroup.GCompanyID = ChkpEbtal.GCompanyID;
-                        GSubDetailIDKesr = new SubDetailGroupBLL().Insert(_stubDetailGroup, ChkpEbtal.LastUpdatedBy, mySqlConnection, myTransaction, DatabaseName);
+                        SubDetailGroupModel _subDetailGroup = new SubDetailGroupModel();
+                        _subDetailGroup.GDetailID = OrganizationIdDesDetail;
+                        _subDetailGroup.SubDetailName = checkDate[0] + BaseEntity.GetShamsiMothName(byte.Parse(checkDate[1].ToString()));
+                        _subDetailGroup.Description = "";
+                        _subDetailGroup.Status = "1";
+                        _subDetailGroup.SubDetailCode = subDetailCode;
+                        _subDetailGroup.CostKindID = 7;
+                        _subDetailGroup.GCompanyID = ChkpEbtal.GCompanyID;
+                        GSubDetailIDKesr = new SubDetailGroupBLL().Insert(_subDetailGroup, ChkpEbtal.LastUpdatedBy, mySqlConnection, myTransaction, DatabaseName);
 
                     }
                     sanadradModelModel.GSubDetailID5 = GSubDetailIDKesr;
