@@ -243,7 +243,7 @@ namespace ZalnoNix.FinancialReporting
             }
             else if (statementCode == "SOCE")
             {
-                // FR-05.2 UI / چاپ ماتریس حقوق مالکانه.
+                // چاپ ماتریس حقوق مالکانه.
                 package.CurrentEquityRows = FinancialReportingPrintDAL.SelectEquityMatrix(
                     presentationSnapshotID,
                     1,
