@@ -522,7 +522,7 @@ namespace ZalnoNix
 
         #endregion
 
-        #region 4.Transfer_Vagozari
+        #region Transfer_Vagozari
 
         /// <summary>
         /// واگذاری چک
@@ -595,7 +595,7 @@ namespace ZalnoNix
 
         #endregion
 
-        #region 7.Transfer_ChkpEbtal
+        #region Transfer_ChkpEbtal
 
         /// <summary>
         /// ابطال چک
