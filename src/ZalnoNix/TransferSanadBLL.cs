@@ -265,17 +265,17 @@ namespace ZalnoNix
                     case 119: // تسویه
                         break;
 
-                    case 120: // واگذاری چک
+                    case (byte)OperationKind.واگذاری_چک:
                         Transfer_Vagozari(item, DestinationSqlConnectionString);
                         SanadData.UpdateOperKindInOtherDB(item, DestinationSqlConnectionString);
                         break;
 
-                    case 121: // پاس چکدهنده
+                    case (byte)OperationKind.پاس_چکدهنده:
                         Transfer_ChkdNaghd(item, DestinationSqlConnectionString);
                         SanadData.UpdateOperKindInOtherDB(item, DestinationSqlConnectionString);
                         break;
 
-                    case 122: // وصول چک
+                    case (byte)OperationKind.وصول_چک:
                         Transfer_Vosool(item, DestinationSqlConnectionString);
                         SanadData.UpdateOperKindInOtherDB(item, DestinationSqlConnectionString);
                         break;
