@@ -7,7 +7,8 @@ using System.Transactions;
 using System.Data.SqlClient;
 namespace ZalnoNix
 {
-    [DataObject]    public class CenterBaseBLL
+    [DataObject]
+    public class CenterBaseBLL
     {
         public CenterBaseBLL()
         {
