@@ -8,7 +8,6 @@ using System.ComponentModel;
 using System.Transactions;
 
 using System.Data.SqlClient;
-using System.Transactions;
 using JalnovoAccModel;
 using JalnovoAccData;
 
