@@ -13,7 +13,8 @@ using JalnovoAccData;
 
 namespace ZalnoNix
 {
-    [DataObject]    public class BabatBLL
+    [DataObject]
+    public class BabatBLL
     {
         public BabatBLL()
         {

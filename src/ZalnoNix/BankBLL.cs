@@ -10,7 +10,8 @@ using JalnovoAccModel;
 using JalnovoAccData;
 namespace ZalnoNix
 {
-    [DataObject]    public class BankBLL
+    [DataObject]
+    public class BankBLL
     {
         public BankBLL()
         {

@@ -16,7 +16,8 @@ using JalnovoAccData;
 
 namespace ZalnoNix
 {
-    [DataObject]    public class BankTemplateBLL
+    [DataObject]
+    public class BankTemplateBLL
     {
         public BankTemplateBLL()
         {

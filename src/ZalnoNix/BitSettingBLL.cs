@@ -8,7 +8,8 @@ using System.ComponentModel;
 using System.Transactions;
 namespace ZalnoNix
 {
-    [DataObject]    public class BitSettingBLL
+    [DataObject]
+    public class BitSettingBLL
     {
         public BitSettingBLL()
         {

@@ -7,7 +7,8 @@ using JalnovoAccModel;
 
 namespace ZalnoNix
 {
-    [DataObject]    public class CenterBaseTypeBLL
+    [DataObject]
+    public class CenterBaseTypeBLL
     {
         public CenterBaseTypeBLL()
         {

@@ -7,7 +7,8 @@ using System.Transactions;
 
 namespace ZalnoNix
 {
-    [DataObject]    public class CitiesBLL
+    [DataObject]
+    public class CitiesBLL
     {
         public CitiesBLL()
         {
