@@ -17,15 +17,7 @@ namespace ZalnoNix
 
         public Guid Insert( BitSettingModel bitsettingModel, string DatabaseName ="")
         {
-            
-
-            Guid retVal = new Guid ();
-
-            retVal = BitSettingDAL.Insert(bitsettingModel, null, null, DatabaseName);
-
-            return retVal;
-
-        
+            return BitSettingDAL.Insert(bitsettingModel, null, null, DatabaseName);
         }
 
         public BitSettingModel Select(BitSettingModel bitsettingModel, string DatabaseName = "")

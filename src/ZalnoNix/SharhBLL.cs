@@ -14,11 +14,7 @@ namespace ZalnoNix
 
         public Guid Insert(SharhModel tblsharhModel, string DatabaseName = ""/*0.4.0.7*/)
         {
-            Guid result;
-            result = new System.Guid();
-            result = SharhDAL.Insert(tblsharhModel.sharh, tblsharhModel.GCompanyID, DatabaseName: DatabaseName);
-
-            return result;
+            return SharhDAL.Insert(tblsharhModel.sharh, tblsharhModel.GCompanyID, DatabaseName: DatabaseName);
         }
 
         public JalnovoAccModel.SharhModel Select(SharhModel tblsharhModel, string DatabaseName = ""/*0.4.0.7*/)
