@@ -23,8 +23,8 @@ namespace ZalnoNix
                 foreach (int item in LstFormsID)
                     FormsToTblCodingDAL.DeleteByFormsID(item, conn, trans, DatabaseName);
 
-                foreach (FormsToTblCodingModel file in lstFormstotblcodingModel)
-                    id = FormsToTblCodingDAL.Insert(file.FormsID, file.GAccID, file.Description, conn, trans, DatabaseName);
+                foreach (FormsToTblCodingModel item in lstFormstotblcodingModel)
+                    id = FormsToTblCodingDAL.Insert(item.FormsID, item.GAccID, item.Description, conn, trans, DatabaseName);
 
                 trans.Commit();
                 trans = null;
