@@ -39,7 +39,7 @@ namespace JalnovoAccData
             Guid GAreaGeoghrafiID, string BirthDate, int VisitPriod, string CardNo, byte CustomerTypeCode, byte CustomerTaxType,
             SqlConnection SqlCon = null, SqlTransaction SqlTran = null, string DatabaseName = "")
         {
-            var m = new { GCustomerID = GCustomerID, CustNo, PreName, CustName, CustomerName, Address, Phone, Phone2, Phone3, Mobile, Mobile2, Mobile3, Mobile4, FaxNo, GSubDetailID, Status, SaleStatus,
+            var m = new { GCustomerID, CustNo, PreName, CustName, CustomerName, Address, Phone, Phone2, Phone3, Mobile, Mobile2, Mobile3, Mobile4, FaxNo, GSubDetailID, Status, SaleStatus,
                 EshterakNo, Credit, Debit, CompanyName, EconomNo, RegistNo, PostCode, GProvinceID, GCityID, Email, WebSite, CustDesc, CityTelCode, CreditChkd, Semat,
                 UserCount, CallStatus, Ranking, CallWithEmailSend, CallWithTel, CallWithFax, CallWithLetter, GCrmIndustryID, CustTypeCode, CreatedBy = CreatedBy_1,
                 CreatedDate, LastUpdatedBy = LastUpdatedBy_1, LastUpdatedDate, GKnowModeID, GCampainID, uID, NationalID, GEshterakTypeID, GRouteID, GAreaGeoghrafiID,
