@@ -8,13 +8,13 @@ using System.ComponentModel;
 using System.Transactions;
 
 using System.Data.SqlClient;
-using System.Transactions;
 using JalnovoAccModel;
 using JalnovoAccData;
 
 namespace ZalnoNix
 {
-    [DataObject]    public class BabatBLL
+    [DataObject]
+    public class BabatBLL
     {
         public BabatBLL()
         {

@@ -8,7 +8,6 @@ using System.ComponentModel;
 using System.Transactions;
 
 using System.Data.SqlClient;
-using System.Transactions;
 
 using System.Data;
 
@@ -17,7 +16,8 @@ using JalnovoAccData;
 
 namespace ZalnoNix
 {
-    [DataObject]    public class BankTemplateBLL
+    [DataObject]
+    public class BankTemplateBLL
     {
         public BankTemplateBLL()
         {
