@@ -7,7 +7,8 @@ using System.ComponentModel;
 using System.Transactions;
 namespace ZalnoNix
 {
-    [DataObject]    public class CashBLL
+    [DataObject]
+    public class CashBLL
     {
         public CashBLL()
         {

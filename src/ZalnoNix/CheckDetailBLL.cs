@@ -6,7 +6,8 @@ using JalnovoAccModel;
 using System.Transactions;
 namespace ZalnoNix
 {
-    [DataObject]    public class CheckDetailBLL
+    [DataObject]
+    public class CheckDetailBLL
     {
         public CheckDetailBLL()
         {

@@ -7,7 +7,8 @@ using System.Transactions;
 using System.Collections.Generic;
 namespace ZalnoNix
 {
-    [DataObject]    public class ChkdBLL
+    [DataObject]
+    public class ChkdBLL
     {
         public ChkdBLL()
         {
