@@ -402,26 +402,23 @@ namespace ZalnoNix
                     if (ChkdDAL.HaveVakhastBefore(chkdM.GChkdID, pardakhtM.PardakhtDate, chkdM.RowId, cn, tr, DatabaseName) && !chkdM.Cash.GAccVakhId.Equals(Guid.Empty))
                     {
                         #region vonoo
-                        if (!chkdM.Cash.GAccVakhId.Equals(Guid.Empty))
+                        sanadradM.GAccID = chkdM.Cash.GAccVakhId;
+                        if (!chkdM.Cash.GVakhTafzilId.Equals(Guid.Empty))
                         {
-                            sanadradM.GAccID = chkdM.Cash.GAccVakhId;
-                            if (!chkdM.Cash.GVakhTafzilId.Equals(Guid.Empty))
-                            {
-                                sanadradM.GSubDetailID = chkdM.Cash.GVakhTafzilId;
-                                sanadradM.GSubDetailID5 = chkdM.GSubDetailId_Dar;
-                                sanadradM.GSubDetailID6 = chkdM.Cash.GVakhTafzilId6;
+                            sanadradM.GSubDetailID = chkdM.Cash.GVakhTafzilId;
+                            sanadradM.GSubDetailID5 = chkdM.GSubDetailId_Dar;
+                            sanadradM.GSubDetailID6 = chkdM.Cash.GVakhTafzilId6;
 
-                            }
-                            else
-                            {
-                                sanadradM.GSubDetailID = chkdM.GSubDetailId_Dar;
-                                sanadradM.GSubDetailID5 = default(Guid);
-                                sanadradM.GSubDetailID6 = default(Guid);
-
-                            }
-
-                            #endregion
                         }
+                        else
+                        {
+                            sanadradM.GSubDetailID = chkdM.GSubDetailId_Dar;
+                            sanadradM.GSubDetailID5 = default(Guid);
+                            sanadradM.GSubDetailID6 = default(Guid);
+
+                        }
+
+                        #endregion
                     }
                     else
                     {

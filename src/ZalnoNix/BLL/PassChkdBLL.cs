@@ -225,22 +225,19 @@ namespace ZalnoNix
                     _Sanadrad.GSanadID = _Sanad.GSanadID;
                     if ((chk.VakhastFromBankDate != "" || chk.VakhastFromCustomerDate != "") && chk.Cash.GAccVakhId != default(Guid))
                     {
-                        if (chk.Cash.GAccVakhId != default(Guid))
-                        {
-                            _Sanadrad.GAccID = chk.Cash.GAccVakhId;
+                        _Sanadrad.GAccID = chk.Cash.GAccVakhId;
 
-                            if (chk.Cash.GVakhTafzilId != default(Guid))
-                            {
-                                _Sanadrad.GSubDetailID = chk.Cash.GVakhTafzilId;
-                                _Sanadrad.GSubDetailID5 = chk.GSubDetailId_Dar;
-                                _Sanadrad.GSubDetailID6 = chk.Cash.GVakhTafzilId6;
-                            }
-                            else
-                            {
-                                _Sanadrad.GSubDetailID = chk.GSubDetailId_Dar;
-                                _Sanadrad.GSubDetailID5 = default(Guid);
-                                _Sanadrad.GSubDetailID6 = default(Guid);
-                            }
+                        if (chk.Cash.GVakhTafzilId != default(Guid))
+                        {
+                            _Sanadrad.GSubDetailID = chk.Cash.GVakhTafzilId;
+                            _Sanadrad.GSubDetailID5 = chk.GSubDetailId_Dar;
+                            _Sanadrad.GSubDetailID6 = chk.Cash.GVakhTafzilId6;
+                        }
+                        else
+                        {
+                            _Sanadrad.GSubDetailID = chk.GSubDetailId_Dar;
+                            _Sanadrad.GSubDetailID5 = default(Guid);
+                            _Sanadrad.GSubDetailID6 = default(Guid);
                         }
                     }
                     else
