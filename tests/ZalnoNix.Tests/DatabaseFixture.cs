@@ -39,5 +39,8 @@ namespace ZalnoNix.Tests
         protected static void Sql(string sql, object args = null) => DbHelper.Execute(sql, args, null, null, "");
 
         protected static object Value(string sql, object args = null) => DbHelper.Scalar(sql, args, null, null, "");
+
+        // the name of another fresh database on the same server
+        protected static string OtherDatabase() => new SqlConnectionStringBuilder(new DatabaseFixture().ConnectionString).InitialCatalog;
     }
 }

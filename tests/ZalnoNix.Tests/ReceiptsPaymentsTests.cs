@@ -178,9 +178,7 @@ namespace ZalnoNix.Tests
             Assert.True(bll.InsertUpdate(read, Guid.Empty, Guid.Empty));
             Assert.Equal(new[] { (CustomerAcc, 0m, 250m), (otherAcc, 100m, 0m), (CashAcc, 150m, 0m) }, Rows(Voucher(offline.GDaryaftID)));
 
-            string db = "R" + Guid.NewGuid().ToString("N");
-            foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Database"), "*.sql").OrderBy(f => f, StringComparer.Ordinal))
-                DbHelper.Execute(File.ReadAllText(file), null, null, null, db);
+            string db = OtherDatabase();
             DaryaftModel elsewhere = NewDaryaft(70, 1404, "T-6");
             elsewhere.GDaryaftID = Guid.NewGuid(); elsewhere.Cash = cash; elsewhere.CashPrice = 70; elsewhere.LoyalCardex = null;
             Assert.True(bll.InsertUpdate(elsewhere, Guid.Empty, Guid.Empty, db));

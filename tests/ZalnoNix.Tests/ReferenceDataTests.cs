@@ -47,8 +47,6 @@ namespace ZalnoNix.Tests
             Assert.Single(bll.SelectAll());
         }
 
-        private static string OtherDatabase() => new SqlConnectionStringBuilder(new DatabaseFixture().ConnectionString).InitialCatalog;
-
         [Fact]
         public void AccountCurrencies()
         {

@@ -18,9 +18,7 @@ namespace ZalnoNix.Tests
         public TransferTests(DatabaseFixture f) : base(f)
         {
             Src = f.ConnectionString;
-            Dst = new SqlConnectionStringBuilder(Src) { InitialCatalog = "D" + Guid.NewGuid().ToString("N") }.ConnectionString;
-            foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Database"), "*.sql").OrderBy(x => x, StringComparer.Ordinal))
-                Sql(File.ReadAllText(file), null, Dst);
+            Dst = new DatabaseFixture().ConnectionString;
         }
 
         private static void Sql(string sql, object args = null, string cs = null) => DbHelper.Execute(sql, args, cs == null ? null : new SqlConnection(cs), null, "");
