@@ -133,12 +133,7 @@ namespace JalnovoAccData
                     using (SqlCommand cmd = new SqlCommand(sql, SqlCon))
                     {
                         foreach (DataColumn c in columns)
-                        {
-                            SqlParameter parameter = cmd.Parameters.AddWithValue("@" + c.ColumnName, row[c]);
-                            // A null binary value would go as nvarchar, as in AddParameters.
-                            if (c.DataType == typeof(byte[]))
-                                parameter.SqlDbType = SqlDbType.VarBinary;
-                        }
+                            AddParameter(cmd, c.ColumnName, row[c], c.DataType);
                         if (cmd.ExecuteNonQuery() > 0)
                             inserted.Add(row[Key].ToString());
                     }
@@ -155,11 +150,16 @@ namespace JalnovoAccData
                 PropertyInfo property = Args.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
                 if (property == null)
                     continue;
-                SqlParameter parameter = cmd.Parameters.AddWithValue("@" + name, property.GetValue(Args) ?? DBNull.Value);
-                // A null parameter would go as nvarchar, which SQL Server does not turn into varbinary.
-                if (property.PropertyType == typeof(byte[]))
-                    parameter.SqlDbType = SqlDbType.VarBinary;
+                AddParameter(cmd, name, property.GetValue(Args) ?? DBNull.Value, property.PropertyType);
             }
+        }
+
+        private static void AddParameter(SqlCommand cmd, string name, object value, Type type)
+        {
+            SqlParameter parameter = cmd.Parameters.AddWithValue("@" + name, value);
+            // A null parameter would go as nvarchar, which SQL Server does not turn into varbinary.
+            if (type == typeof(byte[]))
+                parameter.SqlDbType = SqlDbType.VarBinary;
         }
     }
 }
